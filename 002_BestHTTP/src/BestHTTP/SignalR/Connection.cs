@@ -1,0 +1,17 @@
+using BestHTTP;
+using BestHTTP.SignalR.Transports;
+using BestHTTP.SignalR.Authentication;
+using BestHTTP.SignalR.Hubs;
+using BestHTTP.SignalR.Messages;
+using BestHTTP.SignalR.JsonEncoders;
+
+namespace BestHTTP.SignalR
+{
+    public delegate void OnConnectedDelegate(Connection connection);
+    public delegate void OnClosedDelegate(Connection connection);
+    /// <summary>
+    /// Shares its name with ServerSentEvents.OnErrorDelegate, so code importing both namespaces
+    /// must qualify it.
+    /// </summary>
+    public delegate void OnErrorDelegate(Connection connection, string error);
+}

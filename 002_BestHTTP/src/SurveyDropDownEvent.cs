@@ -1,0 +1,38 @@
+using UnityEngine;
+using TMPro;
+using UnityEngine.UI;
+
+public class SurveyDropDownEvent : MonoBehaviour
+{
+    public Survey survey;
+    public SurveyDropDown surveyDropDown;
+    public Toggle toggle;
+
+    /// <summary>
+    /// Toggle callback for one dropdown item; the first call after setup is skipped.
+    /// </summary>
+    public void SelectOnChanged(bool last)
+    {
+        if (toggle.isOn)
+        {
+            // The first time the toggle is on only clears the flag, so that first event reports no
+            // choice.
+            if (surveyDropDown.firstSelect)
+            {
+                surveyDropDown.firstSelect = false;
+                return;
+            }
+            survey = GetComponentInParent<Survey>();
+            // Matches the item's label text against the option texts; if none matches, nothing is
+            // reported.
+            foreach(var x in surveyDropDown.dropdown.options)
+            {
+                if(x.text == gameObject.GetComponentInChildren<TextMeshProUGUI>().text)
+                {
+                    survey.SelectOnChanged(surveyDropDown, x);
+                    return;
+                }
+            }
+        }
+    }
+}
