@@ -174,9 +174,9 @@ public class ComplianceGame : MonoBehaviour
 		if( GeneralData.debugInfo.alwaysPass )
 			return true;
 		// In sales or demo builds, passing one topic counts as passing all of them.
-		if(GeneralData.SalesVersion || GeneralData.SalesVersion_Login || MelriDor.MelriDor.IsDemo())
+		if(GeneralData.SalesVersion || GeneralData.SalesVersion_Login || StudentTags.IsDemo())
 		{
-			if(MelriDor.MelriDor.IsDemo())
+			if(StudentTags.IsDemo())
 			{
 				if(GeneralData.ScoreEntry_CountTopicsPassed() >= 1 )
 				{

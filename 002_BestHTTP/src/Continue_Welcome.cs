@@ -6,7 +6,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.Networking;
 using UnityEngine.UI;
 using TMPro;
-using HUB_Feedback;
+using static HUB_Feedback;
 
 /// <summary>
 /// Home screen panel: shows progress, days left, replay warnings and the update prompt, and

@@ -4,6 +4,10 @@ using UnityEngine;
 
 public static class Debug 
 {
+    public static bool isDebugBuild
+    {
+        get { return UnityEngine.Debug.isDebugBuild; }
+    }
 
     [Conditional("VERBOSE_EXTRA")]
     public static void LogInfo(string message, UnityEngine.Object obj = null)

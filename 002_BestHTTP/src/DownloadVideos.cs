@@ -4,11 +4,26 @@ using UnityEngine.Networking;
 
 public class DownloadVideos : SimplePanel
 {
-    public static UpdateVideos instance;
+    public static DownloadVideos instance;
+
+    public bool dontWantWIFI;
 
     void Awake()
     {
         base.Awake();
+        instance = this;
+    }
+
+    /// <summary>
+    /// Answer to the no-WiFi dialogue: "Continue Without Wifi" (false) lets the downloads go on over
+    /// mobile data; retry leaves it to wait for WiFi.
+    /// </summary>
+    public void RetryWIFI(bool retry)
+    {
+        if (!retry)
+        {
+            dontWantWIFI = true;
+        }
     }
 
     private void OnEnable()

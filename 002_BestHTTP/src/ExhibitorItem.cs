@@ -1,5 +1,3 @@
-using Coffee.UIExtensions;
-using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
 using RENSANOR;

@@ -128,7 +128,7 @@ public class GameDataJSON_Data : playerPrefsLoadSave
         JObject o = JObject.Parse(jsonText);
         if (o.Property("minigame") != null)
         {
-            o.Property("minigame").Rename(rename);
+            o.Property("minigame").Replace(new JProperty(rename, o.Property("minigame").Value));
             jsonText = o.ToString();
         }
 

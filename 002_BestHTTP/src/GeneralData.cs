@@ -11,6 +11,7 @@ using System.IO;
 
 public class GeneralData : MonoBehaviour {
 	public enum GameStateMode { Continue, WelcomeBack, FirstTime, Passed, PassedDone};
+	public enum RoundNumber { SAMPLE = 0, GRADED = 1, PRACTICE = 2 };
 	[NonSerialized]
     public static bool justSigningIn = false;
 

@@ -3,12 +3,8 @@ using UnityEngine;
 using Object = System.Object;
 using BestHTTP;
 
-using Java.Security;
-using DotNetJava.Utilities;
-using evverel.dotNetUtilities;
 
 using System;
-using StudentTags;
 
 /// <summary>
 /// Panel that loads saved and server progress one stage per frame, then requests the player's
@@ -38,7 +34,7 @@ public class GetProgressFromServer : SimplePanel
     {
         // Offline and demo sessions load local course data and close the panel at once, every
         // frame the panel stays active.
-        if (GeneralData.DontAccessInternet() || StudentTags.StudentTags.IsDemo())
+        if (GeneralData.DontAccessInternet() || StudentTags.IsDemo())
         {
             LoadSalesVersion();
             ExitThisPanel();

@@ -4,7 +4,7 @@ using System;
 using BestHTTP;
 using TMPro;
 using UnityEngine.UI;
-using url = UV.Url;
+using url = RENSANOR.Url;
 using static LeaderboardScores;
 
 [Serializable]

@@ -1,4 +1,3 @@
-using BestHTTP.Caching;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -682,7 +681,7 @@ public class HUB_Main : IntroPanel
         contactingServerPanel.SendFirstTimeLoginRequest();
 
         GeneralData.Instance.MinigameSetupCore();
-        translate.instance.LoadCourseTranslation(GeneralData.Instance.courseDataLoader, GeneralData.Instance.panelMinigame, GeneralData.Instance.panelMinigameIntro);
+        translate.instance.LoadCourseTranslation(GeneralData.Instance.courseDataLoader, new GameObject[] { GeneralData.Instance.panelMinigame, GeneralData.Instance.panelMinigameIntro });
         // The hub is hidden only after a one-second delay, so the sign-in panel is shown before
         // the hub disappears.
         StartCoroutine(Done());

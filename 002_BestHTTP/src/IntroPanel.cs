@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
-using evverel.lms;
 
 // This is a placeholder panel, for  use where we need
 //  a panel to open when previous animtions have finished, 
@@ -71,7 +70,7 @@ public class IntroPanel : MonoBehaviour
         {
             // Sales and demo sessions go to SalesVersionNextPanel when one is set; a set return
             // panel comes first in all cases.
-            if ((GeneralData.SalesVersion)||(StudentTags.StudentTags.IsDemo()))
+            if ((GeneralData.SalesVersion)||(StudentTags.IsDemo()))
             {
                 if (SalesVersionNextPanel != null)
                 {

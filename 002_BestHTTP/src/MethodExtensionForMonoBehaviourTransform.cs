@@ -15,4 +15,11 @@ public static class MethodExtensionForMonoBehaviourTransform
 		return result;
 	}
 	
+	/// <summary>
+	/// The RectTransform of a UI object, or null when it has none.
+	/// </summary>
+	public static RectTransform rectTransform(this Component component)
+	{
+		return component.transform as RectTransform;
+	}
 }

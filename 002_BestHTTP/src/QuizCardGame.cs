@@ -472,7 +472,7 @@ public class QuizCardGame : MonoBehaviour
         StartCoroutine(QuestionWrong(correctIndex, buttonCorrect));
 
         answersArray.Add(answerResult);
-        scoreThisRound += ScoreSystem.Score(value);
+        scoreThisRound += ScoreSystem.Score(value, null, 0, false);
 
         GeneralData.ScoreEntry_SetStats(QuizQuestionsData.GetCurrentTopic(), GeneralData.Round, correctAnswers, wrongAnswers, 0, 0, scoreThisRound, gameElapsedTime);
         GeneralData.ScoreEntry_SetTopicAnswersInfo(answersArray, GeneralData.Round);
@@ -512,7 +512,7 @@ public class QuizCardGame : MonoBehaviour
 
         answersArray.Add(answerResult);
 
-        scoreThisRound += ScoreSystem.Score(value);
+        scoreThisRound += ScoreSystem.Score(value, null, 0, false);
 
         GeneralData.ScoreEntry_SetStats(QuizQuestionsData.GetCurrentTopic(), GeneralData.Round, correctAnswers, wrongAnswers, 0, 0, scoreThisRound, gameElapsedTime);
         GeneralData.ScoreEntry_SetTopicAnswersInfo(answersArray, GeneralData.Round);

@@ -997,8 +997,8 @@ public class QuizQuestionsGame : MonoBehaviour
 		}
 
 		// What we get anyway:
-		int GUID = NudgeData.GetQuestionGUID(QuizQuestionsData.GetCurrentRound());      // This is actually a GUID, _not_ a question number.  Really not used - allows us to try and work out what happened if something goes wrong server side - would require a lot of work from the server however, for what is is worth.
-  		int questionId =  currentQuestion.uniqueID;  // We could of course send a UID for topic, but the current one is messy and unhelpful (the CGI version only sends id for regular compliance)
+		string GUID = NudgeData.GetQuestionGUID(QuizQuestionsData.GetCurrentRound());      // This is actually a GUID, _not_ a question number.  Really not used - allows us to try and work out what happened if something goes wrong server side - would require a lot of work from the server however, for what is is worth.
+  		uint questionId =  currentQuestion.uniqueID;  // We could of course send a UID for topic, but the current one is messy and unhelpful (the CGI version only sends id for regular compliance)
 
  		// Time is sent in whole milliseconds, truncated: 2.3456 s becomes 2345. The result codes
  		// used by callers are 0 wrong, 1 correct, 2 out of time and 3 don't know.

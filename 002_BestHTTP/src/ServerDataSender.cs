@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using RENSANOR;
 using BestHTTP;
-using StudentTags;
 using Newtonsoft.Json;
 
 public class ServerDataSender : MonoBehaviour
@@ -311,7 +310,7 @@ public class ServerDataSender : MonoBehaviour
                         {
                             // A malformed tags reply is logged and leaves the previous StudentTags
                             // data in place; the item is already removed so it is not re-queried.
-                            StudentTags.StudentTags.data = JsonConvert.DeserializeObject<StudentTagsData>(response.DataAsText);
+                            StudentTags.data = JsonConvert.DeserializeObject<StudentTagsData>(response.DataAsText);
                         }
                         catch (Exception exception)
                         {

@@ -5,7 +5,6 @@ using System.Net.NetworkInformation;
 using BestHTTP;
 using System;
 using UnityEngine.Networking;
-using Debug = UnityEngine.Debug;
 
 /// <summary>
 /// Error panel shared by the single-game sign-in and the hub sign-in; whichever of the two

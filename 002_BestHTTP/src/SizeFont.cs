@@ -1,4 +1,3 @@
-using SelmeVio;
 using System.Collections.Generic;
 using TMPro;
 using UnityEngine;

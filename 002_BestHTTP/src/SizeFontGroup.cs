@@ -1,4 +1,3 @@
-using SelmeVio;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;

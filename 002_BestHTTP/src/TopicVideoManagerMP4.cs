@@ -958,7 +958,7 @@ public class TopicVideoManagerMP4 : MonoBehaviour
 
     public bool FailedWIFI()
     {
-        if (UpdateVideos.instance.dontWantWIFI == false && GeneralData.HaveLANInternetAccess() == false)
+        if (global::DownloadVideos.instance.dontWantWIFI == false && GeneralData.HaveLANInternetAccess() == false)
         {
             return true;
         }
@@ -979,7 +979,7 @@ public class TopicVideoManagerMP4 : MonoBehaviour
             message += "\n\n";
             message = message + (potentialDataUsage / (1024 * 1024)).ToString() + "MB";
 
-            GeneralData.Instance.serverPanel.errorScreen.SetupDialogue(message, new DialogueResponseCallback(UpdateVideos.instance.RetryWIFI), "Continue Without Wifi");
+            GeneralData.Instance.serverPanel.errorScreen.SetupDialogue(message, new DialogueResponseCallback(global::DownloadVideos.instance.RetryWIFI), "Continue Without Wifi");
         }
     }
 

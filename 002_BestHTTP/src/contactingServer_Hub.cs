@@ -5,7 +5,7 @@ using System;
 using BestHTTP;
 using TMPro;
 using UnityEngine.UI;
-using ContactUs;
+using static ContactUs;
 
 public class contactingServer_Hub : MonoBehaviour
 {

@@ -1,5 +1,4 @@
 using BestHTTP;
-using Student;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -13,7 +12,7 @@ namespace Pulse
     {
         public string introText;
         public string selectorText;
-        public DropDownSelector[] dropDowns;
+        public Survey.Selector[] dropDowns;
     }
 
     public class StarQuestion

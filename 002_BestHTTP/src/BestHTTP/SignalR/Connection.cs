@@ -1,9 +1,4 @@
 using BestHTTP;
-using BestHTTP.SignalR.Transports;
-using BestHTTP.SignalR.Authentication;
-using BestHTTP.SignalR.Hubs;
-using BestHTTP.SignalR.Messages;
-using BestHTTP.SignalR.JsonEncoders;
 
 namespace BestHTTP.SignalR
 {

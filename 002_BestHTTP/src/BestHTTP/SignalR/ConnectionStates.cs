@@ -1,16 +1,8 @@
 using System;
 
 using BestHTTP;
-using BestHTTP.JSON;
-using BestHTTP.Cookies;
 using BestHTTP.Logger;
 using BestHTTP.Extensions;
-using BestHTTP.WebSocket;
-using BestHTTP.SignalR.Hubs;
-using BestHTTP.SignalR.Messages;
-using BestHTTP.SignalR.Authentication;
-using BestHTTP.SignalR.JsonEncoders;
-using BestHTTP.SignalR.Transports;
 
 namespace BestHTTP.SignalR
 {

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// The particle effect of a UI star.
+/// </summary>
+public class UIParticleScaler : MonoBehaviour
+{
+}
