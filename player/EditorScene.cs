@@ -1,0 +1,5 @@
+// The question editor's scene.
+static class EditorScene
+{
+    public static void Build() { }
+}

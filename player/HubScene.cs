@@ -1,0 +1,5 @@
+// The hub's scene.
+static class HubScene
+{
+    public static void Build() { }
+}
