@@ -15,6 +15,7 @@ static class Program
     {
         string app = Arg(args, "--app", "core");
         GeneralData.URL_HEADER = Arg(args, "--server", GeneralData.URL_HEADER);
+        GeneralData.ErrorLogURL = Arg(args, "--log", GeneralData.URL_HEADER + "/log");
         Host.DataPath = Arg(args, "--data", Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".quizapp"));
         Directory.CreateDirectory(Host.DataPath);
         Host.FixedStep = float.Parse(Arg(args, "--step", "0"), System.Globalization.CultureInfo.InvariantCulture);

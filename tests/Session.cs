@@ -61,13 +61,19 @@ public static class Session
 
     /// <summary>Runs the player on `script` (one command a line) with a fixed frame step; returns what it printed on
     /// standard output (the screen) and standard error (the app's log).</summary>
-    public static (string Out, string Log) Play(Server server, string data, string app, string script, params string[] extra)
+    public static (string Out, string Log) Play(Server server, string data, string app, string script, params string[] extra) =>
+        Play(server, data, app, script, null, extra);
+
+    /// <summary>As above; once the script is sent, `then` gives the commands that follow it (e.g. with the PIN the
+    /// server has printed meanwhile).</summary>
+    public static (string Out, string Log) Play(Server server, string data, string app, string script, Func<string> then, params string[] extra)
     {
         var args = new List<string> { "--app", app, "--server", server.Url, "--data", data, "--step", "0.1" };
         args.AddRange(extra);
         Process p = Start("player.dll", args.ToArray());
         var log = p.StandardError.ReadToEndAsync();
         p.StandardInput.Write(script.Replace("\n    ", "\n").Trim() + "\n");
+        if (then != null) p.StandardInput.Write(then().Replace("\n    ", "\n").Trim() + "\n");
         p.StandardInput.Close();
         string output = p.StandardOutput.ReadToEnd();
         if (!p.WaitForExit(120000)) p.Kill(true);

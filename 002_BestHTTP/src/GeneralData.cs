@@ -699,13 +699,7 @@ public class GeneralData : MonoBehaviour {
         }
     }
 
-    public static string ErrorLogURL
-    {
-        get
-        {
-            return "https://logger.quizhost.example/YOUR_LOGGER_ID/app.log";
-        }
-    }
+    public static string ErrorLogURL = "https://logger.quizhost.example/YOUR_LOGGER_ID/app.log";
 
     public static string PingAPIURL
     {

@@ -175,7 +175,7 @@ public class HUB_Main : IntroPanel
 
             if (newObject)
             {
-                HUB_CoreItemCard itemCard = newObject.GetComponentInChildren<HUB_CoreItemCard>();
+                HUB_CoreItemCard itemCard = newObject.GetComponentInChildren<HUB_CoreItemCard>(true);
                 // Tracked before the card check, so ClearOldElement also destroys objects whose
                 // prefab lacks a HUB_CoreItemCard.
                 gridObjectList.Add(newObject);

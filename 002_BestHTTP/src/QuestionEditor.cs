@@ -20,6 +20,7 @@ public class QuestionEditor : MonoBehaviour
 
     private void Awake()
     {
+        instance = this;
         // Starts hidden until something turns it on.
         gameObject.SetActive(false);
     }

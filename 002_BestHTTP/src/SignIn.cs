@@ -259,11 +259,12 @@ public class SignIn : MonoBehaviour
             contact.Close(true);
         }
 
+        ProcessCommandLineParamaters();
         SetUsernameAndEmail();
         
-        if(userEnteredPin != null && userEnteredPin.text != null && GeneralData.UserEnteredPin != null )
+        if(userEnteredPin != null && userEnteredPin.text != null && GeneralData.UserName != null )
         {
-            userEnteredPin.text = GeneralData.UserEnteredPin;
+            userEnteredPin.text = GeneralData.UserName;
         }
 
         // Sales, sales-login and demo builds always force a manual, logged-out start.
@@ -448,7 +449,7 @@ public class SignIn : MonoBehaviour
         signIn.Close();
         panelConnecting.GetComponent<contactingServer>().firstTimeLogin = true;
         signIn.Close();
-        enterPin.Open();
+        ShowEnterPinScreen();
     }
 
     public void ShowCountdownScreen()
@@ -464,7 +465,7 @@ public class SignIn : MonoBehaviour
     }
 
     /// <summary>
-    /// During a silent login the stored PIN is filled in and sent straight on. Otherwise the
+    /// During a silent login the stored name is filled in and sent straight on. Otherwise the
     /// stay-logged-in toggle is offered only on desktop.
     /// </summary>
     public void ShowEnterPinScreen()
@@ -473,7 +474,7 @@ public class SignIn : MonoBehaviour
         {
             if (userEnteredPin)
             {
-                userEnteredPin.text = GeneralData.UserEnteredPin;
+                userEnteredPin.text = GeneralData.UserName;
             }
 
             OnClick_Pin_Next();

@@ -353,9 +353,7 @@ public class UpdateQuestions : PlaceholderPanel
                         {
                             brandingLoaded = true;
                             brandImagesLoaded = 1;
-                            // Nothing calls BrandingSplashLoaded for this load, so
-                            // brandImagesLoaded stays at 1 and BrandingExit keeps polling.
-                            BrandingHandler.Instance.customerSmall.LoadTexture(GameDataJSON_Data.data.quiz.branding.logo, GeneralData.Instance.header.BrandingLoaded);
+                            BrandingHandler.Instance.customerSmall.LoadTexture(GameDataJSON_Data.data.quiz.branding.logo, (bOk, tex) => { GeneralData.Instance.header.BrandingLoaded(bOk, tex); --brandImagesLoaded; });
                             if (this.gameObject.activeSelf)
                                 StartCoroutine(BrandingExit());
                                 

@@ -177,9 +177,9 @@ public class contactingServer_Hub : MonoBehaviour
 			if (emoc != null)
 				emoc.Close();
 			if (response != null && response.Message != null && response.Message != string.Empty)
-				ErrorMessage((request.Exception.Message +" "+ response.Message), null);
+				ErrorMessage((request.Exception?.Message +" "+ response.Message), null);
 			else
-				ErrorMessage(request.Exception.Message, null);
+				ErrorMessage(request.Exception?.Message, null);
 			break;
 
 		case HTTPRequestStates.Aborted:

@@ -98,16 +98,16 @@ public class infobox : MonoBehaviour
 
     public void OnClickRound1()
     {
+        round = 0;
         round2.SetActive(false);
         round1.SetActive(true);
-        round = 0;
     }
 
     public void OnClickRound2()
     {
+        round = 1;
         round1.SetActive(false);
         round2.SetActive(true);
-        round = 1;
     }
 
 
@@ -136,7 +136,7 @@ public class infobox : MonoBehaviour
     /// leaves the popup as it was.
     /// </summary>
     public void OnGetLatestQuestions_Finished(BestHTTP.HTTPRequest request, BestHTTP.HTTPResponse response){
-        Debug.Log("DecodeServerJsonToQuestions " + response.StatusCode);
+        Debug.Log("DecodeServerJsonToQuestions " + response?.StatusCode);
 
 		switch (request.State)
 		{

@@ -34,6 +34,10 @@ namespace UnityEngine
 
         public static void Post(Action action) => posted.Enqueue(action);
 
+        // Work off the main thread that will Post its result (web requests); with a fixed step each frame first waits for it,
+        // so the network answers within a step however fast the frames run.
+        public static int Pending;
+
         public static void BeginScene() => building = true;
 
         public static void EndScene()
@@ -111,6 +115,7 @@ namespace UnityEngine
             Time.time += Time.deltaTime;
             Input.BeginFrame();
 
+            if (FixedStep > 0) while (Volatile.Read(ref Pending) > 0) Thread.Sleep(1);
             while (posted.TryDequeue(out var a)) try { a(); } catch (Exception ex) { Debug.LogException(ex); }
             var list = behaviours.ToArray();
             foreach (var b in list) if (b && !b.started && b.live) { b.started = true; b.Send("Start"); }

@@ -2,6 +2,7 @@
 using System;
 using System.IO;
 using System.Net.Http;
+using System.Threading;
 using System.Threading.Tasks;
 
 namespace UnityEngine.Networking
@@ -29,6 +30,7 @@ namespace UnityEngine.Networking
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
             var op = new UnityWebRequestAsyncOperation();
+            Interlocked.Increment(ref Host.Pending);
             Task.Run(async () =>
             {
                 long code = 0; byte[] body = null; string err = null;
@@ -51,6 +53,7 @@ namespace UnityEngine.Networking
                     if (body != null) total = body.Length;
                     op.isDone = true;
                 });
+                Interlocked.Decrement(ref Host.Pending);
             });
             return op;
         }

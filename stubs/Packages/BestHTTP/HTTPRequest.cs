@@ -53,6 +53,7 @@ namespace BestHTTP
 		{
 			State = HTTPRequestStates.Processing;
 			Interlocked.Increment(ref HTTPManager.activeRequests);
+			Interlocked.Increment(ref UnityEngine.Host.Pending);
 			Task.Run(Run);
 			return this;
 		}
@@ -115,6 +116,7 @@ namespace BestHTTP
 				CurrentUri = finalUri;
 				callback(this, response);
 			});
+			Interlocked.Decrement(ref UnityEngine.Host.Pending);
 		}
 
 		static async ValueTask<Stream> Connect(SocketsHttpConnectionContext context, CancellationToken token)

@@ -1,0 +1,83 @@
+// The course app's jobs through the player and the server stand-in: start, sign-in, progress and quiz data to home.
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+public class CoreTests
+{
+    const string SignIn = @"
+        type email ann.lee@example.com
+        tap next
+        type userEnteredPin Ann Lee
+        tap next
+        wait 3";
+
+    static JToken Registration(Server server, string email) =>
+        server.State()["players"][email]["registrations"].First(r => (string)r["mnemonic"] == "amll");
+
+    static int Count(string text, string part) => text.Split(part).Length - 1;
+
+    [Fact]
+    public void StartsOnSignInAndQuitsThroughItsDialog()
+    {
+        using var server = new Server();
+        var (screen, _) = Session.Play(server, Session.TempDir(), "core", "show\nquit\nshow\ntap quit\nshow");
+        Assert.Contains("signInPanel/signIn/email [input \"\"]", screen);
+        Assert.Contains("quitDialog/quit [button]", screen);
+        Assert.Equal(2, Count(screen, "signIn/email"));
+    }
+
+    [Fact]
+    public void SignsInWithEmailAndNameAsTheServersPlayer()
+    {
+        using var server = new Server();
+        string data = Session.TempDir();
+        var (screen, _) = Session.Play(server, data, "core", SignIn + "\nshow\nquit\ntap quit");
+        Assert.Contains("panelContinueWelcome/userName \"Ann Lee\"", screen);
+        var prefs = JObject.Parse(File.ReadAllText(Path.Combine(data, "PlayerPrefs.json")));
+        Assert.Equal((string)Registration(server, "ann.lee@example.com")["public_id"], (string)prefs["public_id"]);
+    }
+
+    [Fact]
+    public void RefusedSignInShowsTheHelpMessageWithContactUs()
+    {
+        using var server = new Server();
+        server.Admin("refuse", "email", "eve@example.com");
+        var (screen, _) = Session.Play(server, Session.TempDir(), "core", "type email eve@example.com\ntap next\ntap next\nwait 1\nshow\ntap optionalButton\nshow");
+        Assert.Contains("serverErrorScreen/errorText", screen);
+        Assert.Contains("eve@example.com has no licence", screen);
+        Assert.Contains("serverErrorScreen/optionalButton [button] \"Contact us\"", screen);
+        Assert.Contains("signInPanel/contact/back", screen);
+    }
+
+    [Fact]
+    public void SignsInFromTheCommandLineWithoutTyping()
+    {
+        using var server = new Server();
+        string[] args = { "--UserName", "ann.lee@example.com", "--CourseMnemonic", "amll" };
+        var (fresh, _) = Session.Play(server, Session.TempDir(), "core", "wait 3\nshow", args);
+        Assert.Contains("panelContinueWelcome/progressRatio", fresh);
+        Assert.NotEqual("", (string)Registration(server, "ann.lee@example.com")["public_id"]);
+
+        // On a device where the player signed in before, the silent sign-in sends the name typed then.
+        string data = Session.TempDir();
+        Session.Play(server, data, "core", SignIn + "\nquit\ntap quit");
+        var (again, _) = Session.Play(server, data, "core", "wait 3\nshow", args);
+        Assert.Contains("panelContinueWelcome/userName \"Ann Lee\"", again);
+    }
+
+    [Fact]
+    public void ReachesHomeWithTheTopicsAndComesBackSignedIn()
+    {
+        using var server = new Server();
+        string data = Session.TempDir();
+        var topics = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "SampleData", "questions.json")))["quiz"]["topic"];
+        var (first, _) = Session.Play(server, data, "core", SignIn + "\ntap scheduleButton\nshow\nquit\ntap quit");
+        foreach (var topic in topics)
+            Assert.Contains("courseName \"" + (string)topic["heading"] + "\"", first);
+        Assert.Contains("progressRatio \"0/" + topics.Count() + "\"", first);
+
+        var (again, _) = Session.Play(server, data, "core", "wait 3\nshow");
+        Assert.Contains("panelContinueWelcome/userName \"Ann Lee\"", again);
+        Assert.DoesNotContain("signIn/email", again);
+    }
+}

@@ -1,0 +1,85 @@
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+public class EditorTests
+{
+    static readonly HttpClient http = new HttpClient();
+
+    // The editor asks for the course with the public_id the course app's sign-in left in the prefs of the same data folder.
+    static string SignedIn(Server server)
+    {
+        var form = new FormUrlEncodedContent(new Dictionary<string, string> { ["email"] = "editor@example.com", ["name"] = "Ed", ["course_mnemonic"] = "amll" });
+        string id = (string)JObject.Parse(http.PostAsync(server.Url + "/player_registrations", form).Result.Content.ReadAsStringAsync().Result)["player_registration"]["public_id"];
+        string data = Session.TempDir();
+        File.WriteAllText(Path.Combine(data, "PlayerPrefs.json"), new JObject { ["public_id"] = id }.ToString());
+        return data;
+    }
+
+    [Fact]
+    public void EditSaveExportAndSendTheQuestions()
+    {
+        using var server = new Server();
+        string data = SignedIn(server);
+        string export = Path.Combine(Directory.GetCurrentDirectory(), "Output", "amll", "questions.json.txt");
+        if (File.Exists(export)) File.Delete(export);
+
+        var (screen, log) = Session.Play(server, data, "editor", @"
+            show
+            tap okButton
+            tap infobox OnClickRound1
+            show
+            tap round1 OnClickNextQuestion
+            show
+            tap round1 OnClickPrevQuestion
+            type questionText Laundering makes dirty money look clean.
+            type button1 Not at all
+            tap infobox OnClickSaveLocal
+            tap okButton
+            tap okButton
+            tap infobox OnClickExportJSON
+            tap okButton
+            tap infobox OnClickSendToServer
+            tap okButton
+            show
+            quit");
+        Assert.Contains("popupText \"Questions retrieved from Server correctly\"", screen);
+        Assert.Contains("round1/questionText [input \"Money laundering makes criminal money look legitimate.\"]", screen);
+        Assert.Contains("round1/questionText [input \"Which of these is a warning sign?\"]", screen);
+        Assert.Contains("popupText \"Completed OK\"", screen);
+        Assert.Contains("Laundering makes dirty money look clean.", (string)JObject.Parse(File.ReadAllText(Path.Combine(data, "PlayerPrefs.json")))["GameDataJSON"]);
+        Assert.Contains("Laundering makes dirty money look clean.", File.ReadAllText(export));
+        Assert.Equal(2, (int)server.State()["questions"]["amll"]["version"]);
+
+        // A restart pulls the course again (the editor starts with no questions): the sent version with the change.
+        (screen, log) = Session.Play(server, data, "editor", "tap okButton\ntap infobox OnClickRound1\nshow");
+        Assert.Contains("round1/questionText [input \"Laundering makes dirty money look clean.\"]", screen);
+        Assert.Contains("round1/button1 [input \"Not at all\"]", screen);
+        Assert.Contains("versionInfo \"Local is V:2(", screen);
+    }
+
+    // Each view reads the selected round when it is shown; switching back must show that round's question.
+    [Fact]
+    public void SwitchingRoundsShowsThatRoundsQuestion()
+    {
+        using var server = new Server();
+        var (screen, log) = Session.Play(server, SignedIn(server), "editor", @"
+            tap okButton
+            tap infobox OnClickRound1
+            tap infobox OnClickRound2
+            tap infobox OnClickRound1
+            show");
+        Assert.Contains("round1/questionText [input \"Money laundering makes criminal money look legitimate.\"]", screen);
+        Assert.DoesNotContain("Exception", log);
+    }
+
+    [Fact]
+    public void NoServerLeavesTheEditorWithoutAnException()
+    {
+        var server = new Server();
+        string data = SignedIn(server);
+        server.Dispose();
+        var (screen, log) = Session.Play(server, data, "editor", "tap infobox GetServerData\nshow");
+        Assert.Contains("popupText \"Getting Data From Server\"", screen);
+        Assert.DoesNotContain("NullReferenceException", log);
+    }
+}

@@ -1,0 +1,75 @@
+// The hub's jobs through the player and the server stand-in: its start, and signing in with e-mail and the PIN the server sends.
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+public class HubTests
+{
+    static int Count(string text, string part) => text.Split(part).Length - 1;
+
+    // The PIN the server has e-mailed (printed) for this address, once it has.
+    static string Pin(Server server, string email)
+    {
+        for (int i = 0; i < 200; i++, Thread.Sleep(100))
+            if (server.State()["players"][email]?["pin"] is JValue { Value: string pin })
+                return pin;
+        throw new TimeoutException("no PIN for " + email);
+    }
+
+    [Fact]
+    public void StartsOnTheHubsSignInAndQuitsThroughItsDialog()
+    {
+        using var server = new Server();
+        var (screen, _) = Session.Play(server, Session.TempDir(), "hub", "show\nquit\nshow\ntap quit\nshow");
+        Assert.Contains("SignIn_Hub/panelSignin/email [input \"\"]", screen);
+        Assert.DoesNotContain("signInPanel/signIn/email", screen);
+        Assert.Contains("quitDialog/quit [button]", screen);
+        Assert.Equal(2, Count(screen, "panelSignin/email"));
+    }
+
+    [Fact]
+    public void SignsInWithEmailAndThePrintedPinAndComesBackToTheHub()
+    {
+        using var server = new Server();
+        string data = Session.TempDir();
+        var (screen, _) = Session.Play(server, data, "hub", @"
+            type email hub.user@example.com
+            tap panelSignin/next", () => @"
+            type userEnteredPin " + Pin(server, "hub.user@example.com") + @"
+            tap panelEnterPin/next
+            wait 3
+            show
+            quit
+            tap quit");
+        var courses = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "SampleData", "courses.json")))["courses"].Where(c => (bool)c["everyone"]);
+        foreach (var course in courses)
+            Assert.Contains("HUB_Main/gridLayout/" + (string)course["mnemonic"] + "/courseNameText", screen);
+        Assert.Equal(courses.Count(), Count(screen, "/courseNameText"));
+        Assert.DoesNotContain("SignIn_Hub", screen);
+
+        var (again, _) = Session.Play(server, data, "hub", "wait 2\nshow");
+        Assert.Contains("HUB_Main/gridLayout/amll/courseNameText \"Anti Money Laundering\"", again);
+        Assert.DoesNotContain("SignIn_Hub", again);
+    }
+
+    [Fact]
+    public void RefusesAnEmptyEmailAndAWrongPinWithTheCodesMessages()
+    {
+        using var server = new Server();
+        var (screen, _) = Session.Play(server, Session.TempDir(), "hub", @"
+            tap panelSignin/next
+            wait 1
+            show
+            tap tryAgain
+            type email hub.user@example.com
+            tap panelSignin/next
+            wait 1
+            type userEnteredPin 000000
+            tap panelEnterPin/next
+            wait 1
+            show");
+        Assert.Contains("serverErrorScreen/errorText \"Please enter your e-mail address.\"", screen);
+        Assert.Contains("serverErrorScreen/errorText \"The pin you entered was incorrect. Please check the email sent to you for the correct pin number and try again.\"", screen);
+        Assert.Contains("panelEnterPin/userEnteredPin", screen);
+        Assert.DoesNotContain("HUB_Main", screen);
+    }
+}
