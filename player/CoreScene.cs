@@ -29,6 +29,7 @@ public static class CoreScene
         var update = Add<UpdateQuestions>(canvas.gameObject, "updateQuestions", false);
         var home = Home(canvas.gameObject, gd);
         Downloads(canvas.gameObject);
+        var videos = Videos(canvas.gameObject, home.gameObject);
 
         canvas.firstPanel = Re(ref gd.signInPanel, signIn.gameObject);
         gd.signInScript = signIn;
@@ -36,11 +37,19 @@ public static class CoreScene
         Re(ref signIn.panelNewPlayer, progress.gameObject);
         Re(ref signIn.AlreadyLoggedInPanel, progress.gameObject);
         Re(ref home.getProgressPanel, progress.gameObject);
-        Re(ref progress.nextObject, home.gameObject);
+        Re(ref progress.nextObject, videos.gameObject);
         gd.updateQuestions = update;
         Re(ref home.getServerQuestions, update.gameObject);
-        Re(ref update.nextObject, home.gameObject);
+        Re(ref update.nextObject, videos.gameObject);
         gd.panelContinueWelcome = home;
+        Event(canvas.gameObject, gd, home, signIn);
+        var results = TopicResults(canvas.gameObject, home.gameObject);
+        home.roundIntros = new[] { Topic(canvas.gameObject, results.gameObject, cards).gameObject };
+        GameEnd(canvas.gameObject, canvas.GetComponentInChildren<TopicOrMinigameHandler>(true));
+        HighScores(canvas.gameObject, gd, home);
+        DebugMenu(canvas.gameObject, home);
+        Re(ref home.avatarSelectPanel, AvatarPanel(canvas.gameObject, gd, home.gameObject));
+        Logout(gd, signIn.gameObject, home.gameObject);
         return root;
     }
 
@@ -50,6 +59,9 @@ public static class CoreScene
         var english = new TranslationData();
         foreach (string text in new[] { "Error Oops...", "Error Please make sure...", "Getting player progress", "Updating Data From Server",
             "Getting latest questions", "Saving Data", "Days Remaining", "Days Overdue", "Please try again.",
+            "Question {0} of {1}", "Select one:", "Select all that apply:", "WRONG", "I Don't Know", "Out Of Time", "Explanation:",
+            "Sorry, you have answered incorrectly", "Sorry, you ran out of timed",
+            "Next", "Back", "Yes", "No Thanks", "Finished", "[select]", "Please select ", "Please select a rating", "Sending Data",
             "The server timed out. You may have a very poor internet connection.", "Please find somewhere with a better WIFI signal and try again.",
             "I can't connect to the internet, so you can't sign in. Please enable the internet or go somewhere where you have internet access and try again." })
             english.data[text] = text;
@@ -64,6 +76,8 @@ public static class CoreScene
         var loader = Add<CourseDataLoader>(root, "CourseDataLoader");
         loader.tag = "CourseData";
         loader.courseData = new CourseData { name = mnemonic, CourseMnemonic = mnemonic, translations = new List<TextAsset>() };
+        // The course's own data files (read offline only; the debug info names them).
+        (loader.courseData.json, loader.courseData.minigameJson) = (new TextAsset("") { name = mnemonic + ".json" }, new TextAsset("") { name = mnemonic + "_minigame.json" });
         loader.min_app_version = Application.version;
     }
 
@@ -80,13 +94,14 @@ public static class CoreScene
             avatars.iconMapping.Add(sprite);
         }
         Add<TopicVideoManagerMP4>(root, "TopicVideoManagerMP4");
+        Add<ErrorReporting>(root, "ErrorReporting");
         gd.buttonAudio = Add<ButtonAudio>(root, "ButtonAudio");
     }
 
     static PanelHeader Header(GameObject root)
     {
         var header = Add<PanelHeader>(root, "header");
-        Host.Add<ScoreSystem>(header.score);
+        Host.Add<ScoreSystem>(header.score).scoreTexts.Add(Leaf<TextMeshProUGUI>(header.score, "scoreText"));
         return header;
     }
 
@@ -175,6 +190,9 @@ public static class CoreScene
         Button(home.updateNowInfo, "Update now", home.GetLatestQuestions);
         Button(home.scheduleButton.gameObject, "Schedule", home.OnShowSchedule).gameObject.AddComponent<Image>();
         Button(home.exhibitorButton.gameObject, "Exhibitors", home.OnShowExhibitor).gameObject.AddComponent<Image>();
+        home.courseFinished = true; // the course app's Continue goes to the topic's intro (the event app's registers a session)
+        Button(Child(go, "continue"), "Continue", home.OnClickContinue);
+        Button(Child(go, "changeAvatar"), "Change avatar", home.OnClickChangeAvatar);
 
         gd.scheduleList = Host.Add<ScheduleList>(home.schedulePanel);
         var day = Add<ScheduleDay>(gd.scheduleList.scrollRect.content.gameObject, "dayPrefab", false);
@@ -187,12 +205,357 @@ public static class CoreScene
         return home;
     }
 
-    // The image/video loader: it sets its instance in Awake and then hides itself.
+    // Log out: the header's button (hidden on sign-in, shown on home) opens the logout dialog.
+    static void Logout(GeneralData gd, GameObject signIn, GameObject home)
+    {
+        Button(gd.header.logoutButton, "Log out", gd.Logout_OnClick);
+        Host.Add<LogoutButtonOff>(signIn);
+        Host.Add<LogoutButtonOff>(home).TurnOff = false;
+        var dialog = Host.Add<LogoutPanel>(gd.logoutDialog);
+        Button(Child(gd.logoutDialog, "yes"), "Yes", dialog.OnClickYes);
+        Button(Child(gd.logoutDialog, "no"), "No", dialog.OnClickNo);
+    }
+
+    // The avatar chooser: a grid of avatarButton copies of itemPrefab, Next back to where it was opened; the header's avatar.
+    static GameObject AvatarPanel(GameObject canvas, GeneralData gd, GameObject home)
+    {
+        var choose = Add<ChooseAvatar>(canvas, "avatarSelectPanel", false);
+        var intro = Host.Add<IntroPanel>(choose.gameObject);
+        Drop(ref intro.SalesVersionNextPanel);
+        Re(ref intro.nextObject, home);
+        choose.gridLayout.constraint = GridLayoutGroup.Constraint.FixedColumnCount;
+        var item = Host.Add<avatarButton>(choose.itemPrefab);
+        choose.itemPrefab.AddComponent<Button>().onClick.AddListener(item.AvatarButton_OnClick);
+        Button(Child(choose.gameObject, "next"), "Next", choose.NextButton).onClick.AddListener(intro.PanelButtonPressed);
+        gd.chooseAvatar = choose;
+        gd.avatarImages = new[] { Leaf<Image>(gd.header.gameObject, "avatar") };
+        return choose.gameObject;
+    }
+
+    // The image/video loader: it sets its instance in Awake and then hides itself until a Load.
     static void Downloads(GameObject canvas)
     {
         var downloads = Add<DownloadManager>(canvas, "DownloadManager");
         Drop(ref downloads.nextObject);
-        downloads.elementPrefab = Add<DownloadElement>(downloads.gameObject, "elementPrefab", false);
+        downloads.elementPrefab = Add<DownloadElement>(downloads.gameObject, "elementPrefab");
+    }
+
+    // The topics' videos and subtitles, fetched between the progress load (or question update) and home; its progress bar.
+    static DownloadVideos Videos(GameObject canvas, GameObject home)
+    {
+        var videos = Add<DownloadVideos>(canvas, "downloadVideos", false);
+        Host.Add<UpdateVideoFiles_panel>(videos.gameObject);
+        Re(ref videos.nextObject, home);
+        return videos;
+    }
+
+    // A topic's play: its intro, the play panel (the question round, or the card quiz) and the round end that routes on to `next`.
+    static IntroPanel Topic(GameObject canvas, GameObject next, bool cards)
+    {
+        var intro = Add<IntroPanel>(canvas, "topicIntro", false);
+        Drop(ref intro.SalesVersionNextPanel);
+        Button(Child(intro.gameObject, "start"), "Start", intro.PanelButtonPressed);
+        var play = Add<PlaceholderPanel>(canvas, "playPanel", false);
+        Re(ref intro.nextObject, play.gameObject);
+        if (cards) Cards(play); else Quiz(play.gameObject);
+
+        var end = Add<TopicOrMinigameHandler>(canvas, "roundEnd", false);
+        Host.Add<EMOpenCloseMotion>(end.gameObject);
+        Button(Child(end.gameObject, "continue"), "Continue", end.PanelButtonPressed);
+        end.thisIsRound2 = end.AdvanceTopic = true;
+        Drop(ref end.nextObjectMinigame);
+        Drop(ref end.nextObjectSkippingMinigame);
+        Re(ref end.nextObjectRound3, play.gameObject);
+        Re(ref end.nextObjectNewTopic, next);
+        Re(ref play.nextObject, end.gameObject);
+        return intro;
+    }
+
+    // The question round: the answer-button sets (multi-answer, true/false, four, three, two answers), the question's texts
+    // with the motions the game drives itself, the timer and the wrong/don't-know dialog.
+    static void Quiz(GameObject panel)
+    {
+        var quiz = Add<QuizQuestionsGame>(panel, "quiz");
+        quiz.thisPanelOpenClose = Host.Add<EMOpenCloseMotion>(quiz.gameObject);
+        quiz.QuestionTitleAnimation = Motion(quiz.QuestionTitle);
+        quiz.QuestionNumberAnimation = Motion(quiz.QuestionNumber);
+        quiz.QuestionTextAnimation = Motion(quiz.QuestionText);
+        quiz.timerGraphic.AddComponent<Image>();
+        Leaf<TextMeshProUGUI>(quiz.timerGraphic, "points");
+        quiz.answerButtonDatas = new[] { Answers(quiz, "multiAnswer", 4), Answers(quiz, "trueFalse", 2), Answers(quiz, "fourAnswers", 4),
+            Answers(quiz, "threeAnswers", 3), Answers(quiz, "twoAnswers", 2) };
+
+        var dialog = quiz.wrongOrDontKnowDialog = Add<WrongOrDontKnowDialog>(quiz.gameObject, "wrongOrDontKnowDialog");
+        dialog.gameObject.AddComponent<Image>();
+        dialog.scrollbar.gameObject.AddComponent<Image>();
+        Object.DestroyImmediate(dialog.explanationTextInput.gameObject);
+        var ok = Child(dialog.gameObject, "ok");
+        ok.AddComponent<Button>();
+        ok.AddComponent<TextMeshProUGUI>().text = "OK";
+        var motion = Host.Add<EMOpenCloseMotion>(dialog.gameObject);
+        motion.triggeredAnimation = true;
+        motion.onOpenEnd.AddListener(quiz.WrongAnswer_MoveInFinished);
+        motion.onCloseEnd.AddListener(dialog.OnClosed);
+    }
+
+    // A text the game opens and closes itself, inside its motion.
+    static EMOpenCloseMotion Motion(Component text)
+    {
+        var motion = Add<EMOpenCloseMotion>(text.transform.parent.gameObject, text.name + "Motion");
+        text.transform.SetParent(motion.transform, false);
+        motion.triggeredAnimation = true;
+        return motion;
+    }
+
+    // One answer-button set: its answers, then "don't know" (OnClickAnswer 4) and "submit" (5) for multi-answer questions.
+    static QuizQuestionsGame.AnswerButtonData Answers(QuizQuestionsGame quiz, string name, int answers)
+    {
+        var buttons = Add<AnswerButtons>(quiz.gameObject, name);
+        buttons.hasDontKnowButton = true;
+        var motion = Shown(Host.Add<EMOpenCloseMotion>(buttons.gameObject));
+        motion.onOpenEnd.AddListener(quiz.MoveIn_AnswerButtons_Done);
+        for (int i = 0; i < answers + 2; i++)
+        {
+            int n = i < answers ? i : i == answers ? 4 : 5;
+            var go = Child(buttons.gameObject, i < answers ? "answer" + i : n == 4 ? "dontKnow" : "submit");
+            go.AddComponent<Image>();
+            Button(go, n == 4 ? "I don't know" : n == 5 ? "Submit" : "", () => quiz.OnClickAnswer(n));
+            go.AddComponent<ColourPingPongImage>();
+        }
+        return new QuizQuestionsGame.AnswerButtonData { answerButtons = buttons, answerButtonsOpenClose = motion };
+    }
+
+    // The card quiz: flash cards (question, answer), then the timed question with its answer selections, the explanation and next.
+    static void Cards(PlaceholderPanel panel)
+    {
+        var game = Add<QuizCardGame>(panel.gameObject, "cards");
+        game.placeholderPanel = panel;
+        game.cardQuestion = Card(game, "cardQuestion", "showAnswer", "Show the answer", game.OnClickCardQuestion);
+        game.cardAnswer = Card(game, "cardAnswer", "showQuestion", "Show the question", game.OnClickCardAnswer);
+        game.question = Card(game, "question", "showHint", "Hint", game.OnClickQuestion);
+        var hint = Child(game.question.gameObject, "hint");
+        game.question.explanation.transform.SetParent(hint.transform, false);
+        game.explain = Card(game, "explain", "explainNext", "Next", game.OnClickExplain);
+        game.selections = Shown(Add<EMOpenCloseMotion>(game.gameObject, "selections"));
+        for (int i = 0; i < 4; i++)
+        {
+            int n = i;
+            var select = Child(game.selections.gameObject, "select" + i);
+            select.AddComponent<Image>();
+            Button(select, "", () => game.OnClickSelect(n));
+            select.AddComponent<ColourPingPongImage>();
+        }
+        game.nextCard = Shown(Add<EMOpenCloseMotion>(game.gameObject, "nextCard"));
+        Button(game.nextCard.gameObject, "Next card", game.OnClickNextCard);
+    }
+
+    // A card and the button that taps it.
+    static QuizCard Card(QuizCardGame game, string name, string button, string label, UnityAction onClick)
+    {
+        var card = Add<QuizCard>(game.gameObject, name);
+        Button(Child(card.gameObject, button), label, onClick);
+        return card;
+    }
+
+    // A motion the game opens itself; it hides once closed.
+    static EMOpenCloseMotion Shown(EMOpenCloseMotion motion)
+    {
+        motion.triggeredAnimation = true;
+        motion.onCloseEnd.AddListener(() => motion.gameObject.SetActive(false));
+        return motion;
+    }
+
+    // The end of a topic: its results, a row per round (the lines of each round's questions) over the round summary and
+    // score bar, and the exit home.
+    static Panel_TopicResults2 TopicResults(GameObject canvas, GameObject home)
+    {
+        var results = Add<Panel_TopicResults2>(canvas, "Panel_TopicResults2", false);
+        Drop(ref results.SalesVersionNextPanel);
+        for (int i = 0; i < results.roundRow.Length; i++)
+        {
+            results.roundRow[i] = Add<EndofTopic_scoreRow>(results.gameObject, "round" + (i + 1));
+            for (int q = 1; q <= 5; q++)
+                Add<EndOfTopicQuestion>(results.roundRow[i].gameObject, "question" + q);
+        }
+        var summary = Add<Panel_TopicResults>(results.gameObject, "summary");
+        summary.round1Row = Row(summary.gameObject, "round1Row");
+        summary.round2Row = Row(summary.gameObject, "round2Row");
+        summary.round3Row = Row(summary.gameObject, "round3Row");
+        var bar = summary.scoreBar = Add<ScoreBar>(summary.gameObject, "scoreBar");
+        foreach (var (marker, name) in new[] { (bar.me, "me"), (bar.previous, "previous"), (bar.next, "next") })
+        {
+            marker.playerName = Leaf<TextMeshProUGUI>(bar.gameObject, name + "Name");
+            marker.score = Leaf<TextMeshProUGUI>(bar.gameObject, name + "Score");
+            marker.image = Leaf<Image>(bar.gameObject, name + "Avatar");
+        }
+        Button(Child(results.gameObject, "exit"), "Continue", results.PanelButtonPressed);
+        Re(ref results.nextObject, home);
+        return results;
+    }
+
+    static RowWithGraphic Row(GameObject parent, string name)
+    {
+        var row = Add<RowWithGraphic>(parent, name);
+        row.row1 = Add<TopicResult_Row>(row.gameObject, "row1");
+        row.row2 = Add<TopicResult_Row>(row.gameObject, "row2");
+        return row;
+    }
+
+    // The pass/fail report, shown while it is sent once the course is complete: the round end checks for it.
+    static void GameEnd(GameObject canvas, TopicOrMinigameHandler roundEnd)
+    {
+        var gameEnd = Add<GameEndSendServerData>(canvas, "gameEndSendServerData", false);
+        Leaf<TextMeshProUGUI>(gameEnd.gameObject, "sending").text = "Sending your results";
+        roundEnd.GameOverCheck = true;
+        roundEnd.nextObjectSkippingMinigame = gameEnd.gameObject;
+    }
+
+    // Home's high scores, also the schedule's Hall of Fame: the overall table, a row per player (rank, name, score, the
+    // player's own row marked), and back.
+    static void HighScores(GameObject canvas, GeneralData gd, Continue_Welcome home)
+    {
+        var panel = Add<IntroPanel>(canvas, "highScorePanel", false);
+        Drop(ref panel.SalesVersionNextPanel);
+        Re(ref panel.nextObject, home.gameObject);
+        Re(ref home.highScorePanel, panel.gameObject);
+        var list = Host.Add<LeaderboardList>(panel.gameObject);
+        list.itemPrefab = Add<leaderboardItem>(Child(panel.gameObject, "scores"), "row", false);
+        list.itemPrefab.me.AddComponent<TextMeshProUGUI>().text = "(you)";
+        Button(Child(panel.gameObject, "back"), "Back", panel.PanelButtonPressed);
+        Button(Child(home.gameObject, "highScoresButton"), "High scores", home.OnClickHighScores);
+        var item = gd.scheduleList.dayPrefab.scheduleItem;
+        Re(ref item.leaderboard, panel.gameObject);
+        Button(item.hallOfFame, "Hall of Fame", item.OnClickHallOfFame);
+    }
+
+    // Home's debug button (debugButtonScript keeps it only after the hub's debug PIN) and the menu it opens: info, options, reset; exit goes home.
+    static void DebugMenu(GameObject canvas, Continue_Welcome home)
+    {
+        var menu = Add<DebugMenu>(canvas, "debugMenu", false);
+        Host.Add<debugInfo1>(menu.DebugInfo1Dialogue);
+        Leaf<InputField>(menu.percentCorrect, "input");
+        Button(Child(menu.gameObject, "info"), "Info", menu.OnClickInfoButton);
+        Button(Child(menu.gameObject, "forceResetProgress"), "Reset progress", menu.OnClickForceResetProgress);
+        Button(Child(menu.gameObject, "exit"), "Exit", menu.ExitButtonPressed).onClick.AddListener(() => home.gameObject.SetActive(true));
+        Button(Add<debugButtonScript>(home.gameObject, "debugButton").gameObject, "Debug", () => home.OnClickDebug(menu.gameObject));
+    }
+
+    // The event's taps: a schedule row (session), its survey button, a speaker's company, an exhibitor row; the survey; the contact form.
+    static void Event(GameObject canvas, GeneralData gd, Continue_Welcome home, SignIn signIn)
+    {
+        var item = gd.scheduleList.dayPrefab.scheduleItem;
+        item.gameObject.AddComponent<Button>().onClick.AddListener(item.OnClickSession);
+        item.survey.AddComponent<Button>().onClick.AddListener(item.OnClickSurvey);
+        item.buttonText.transform.SetParent(item.survey.transform, false);
+        item.surveyCourseName.transform.SetParent(item.survey.transform, false);
+        item.complete.AddComponent<TextMeshProUGUI>().text = "Surveyed";
+        item.speakerPrefab.companyURL.gameObject.AddComponent<Button>().onClick.AddListener(item.speakerPrefab.OnClickCompany);
+        var exhibitor = gd.exhibitorList.dayPrefab;
+        exhibitor.gameObject.AddComponent<Button>().onClick.AddListener(exhibitor.OnClickExhibitor);
+        gd.survey = SurveyPanel(canvas, home.gameObject);
+        ContactForm(signIn.contact.GetComponent<ContactUs>());
+    }
+
+    // The pulse survey over home: each stage opens through its onEnable event; Back/Next; the prefabs its questions are made from.
+    static Survey SurveyPanel(GameObject canvas, GameObject home)
+    {
+        var survey = Add<Survey>(canvas, "survey", false);
+        var go = survey.gameObject;
+        Re(ref survey.nextObject, home);
+        survey.backButtonText.transform.SetParent(survey.buttonBack.transform, false);
+        survey.nextButtonText.transform.SetParent(survey.buttonNext.transform, false);
+        survey.buttonBack.AddComponent<Button>().onClick.AddListener(survey.ClickOnButtonBack);
+        survey.buttonNext.AddComponent<Button>().onClick.AddListener(survey.ClickOnButtonNext);
+
+        var partake = survey.partakeData;
+        partake.partake = Child(go, "partake");
+        partake.text = Leaf<TextMeshProUGUI>(partake.partake, "text");
+        partake.onEnable.AddListener(survey.PartakeOnEnable);
+
+        var select = survey.selectData;
+        select.select = Child(go, "select");
+        select.intro = Leaf<TextMeshProUGUI>(select.select, "intro");
+        select.selectName = Leaf<TextMeshProUGUI>(select.select, "selectName");
+        select.selectorParent = Child(select.select, "selectors").transform;
+        select.dropdownPrefab = Add<SurveyDropDown>(select.select, "dropdownPrefab", false);
+        select.dropdownPrefab.dropdown.captionText = Leaf<TextMeshProUGUI>(select.dropdownPrefab.dropdown.gameObject, "caption");
+        select.spacer = Child(select.select, "spacer");
+        select.onEnable.AddListener(survey.SelectOnEnable);
+
+        var star = survey.starData;
+        star.star = Child(go, "stars");
+        star.question = Leaf<TextMeshProUGUI>(star.star, "question");
+        star.subQuestion = Leaf<TextMeshProUGUI>(star.star, "subQuestion");
+        star.starQuestionParent = Child(star.star, "questions").transform;
+        star.starQuestionPrefab = Add<ButtonList>(star.star, "starQuestionPrefab", false);
+        star.starButtonPrefab = Add<SurveyButton>(star.star, "star", false);
+        star.starButtonPrefab.gameObject.AddComponent<Button>();
+        star.onEnable.AddListener(survey.StarOnEnable);
+
+        var radio = survey.radioData;
+        radio.radio = Child(go, "radios");
+        radio.question = Leaf<TextMeshProUGUI>(radio.radio, "question");
+        radio.unanswered = Leaf<TextMeshProUGUI>(radio.radio, "unanswered");
+        radio.unansweredImage = Leaf<Image>(radio.radio, "unansweredImage");
+        radio.questionParent = Child(radio.radio, "questions").transform;
+        radio.questionPrefab = Add<SurveyRadioQuestion>(radio.radio, "questionPrefab", false);
+        radio.answerPrefab = Radio(radio.radio, "answer", false);
+        radio.onEnable.AddListener(survey.RadioOnEnable);
+
+        var scale = survey.scaleData;
+        scale.scale = Child(go, "scales");
+        scale.scaleObject = Child(scale.scale, "rating");
+        scale.question = Leaf<TextMeshProUGUI>(scale.scaleObject, "question");
+        scale.start = Leaf<TextMeshProUGUI>(scale.scaleObject, "start");
+        scale.end = Leaf<TextMeshProUGUI>(scale.scaleObject, "end");
+        scale.questionParent = Leaf<ToggleGroup>(scale.scaleObject, "points");
+        for (int i = 1; i <= 5; i++) Radio(scale.questionParent.gameObject, "point" + i, true);
+        scale.unanswered = Leaf<TextMeshProUGUI>(scale.scaleObject, "unanswered");
+        scale.unansweredImage = Leaf<Image>(scale.scaleObject, "unansweredImage");
+        scale.textObject = Child(scale.scale, "comment");
+        scale.why = Leaf<TextMeshProUGUI>(scale.textObject, "why");
+        scale.inputField = Leaf<InputField>(scale.textObject, "inputField");
+        scale.explanation = Leaf<Text>(scale.textObject, "explanation");
+        scale.uncommented = Leaf<Text>(scale.textObject, "uncommented");
+        scale.onEnable.AddListener(survey.ScaleOnEnable);
+
+        survey.endingData.ending = Child(go, "ending");
+        survey.endingData.endingText = Leaf<TextMeshProUGUI>(survey.endingData.ending, "text");
+        survey.endingData.onEnable.AddListener(survey.EndingOnEnable);
+        survey.thanksData.thanks = Child(go, "thanks");
+        survey.thanksData.thanksText = Leaf<TextMeshProUGUI>(survey.thanksData.thanks, "text");
+        return survey;
+    }
+
+    // A radio answer (or scale point) that is itself the toggle the player taps.
+    static SurveyRadio Radio(GameObject parent, string name, bool active)
+    {
+        var radio = Add<SurveyRadio>(parent, name, active);
+        Object.DestroyImmediate(radio.toggle.gameObject);
+        radio.toggle = radio.gameObject.AddComponent<Toggle>();
+        return radio;
+    }
+
+    // The contact form's fields, each checked by its own rule; send opens the popup with the server's answer.
+    static void ContactForm(ContactUs contact)
+    {
+        var go = contact.gameObject;
+        Host.Add<SelectableHandler>(go);
+        contact.nameField = Field(go, "nameField", f => f.ValidName);
+        contact.emailField = Field(go, "emailField", f => f.ValidEmail);
+        contact.phoneField = Field(go, "phoneField", f => f.ValidPhone);
+        contact.messageField = Field(go, "messageField", null);
+        Button(Child(go, "send"), "Send", contact.Contact);
+        Leaf<TextMeshProUGUI>(contact.popup, "text");
+        contact.popupButton.transform.SetParent(contact.popup.transform, false);
+        Button(contact.popupButton, "Back", contact.Back);
+    }
+
+    static ContactField Field(GameObject form, string name, System.Func<ContactField, UnityAction> rule)
+    {
+        var field = Add<ContactField>(form, name);
+        if (rule != null) field.onValidate.AddListener(rule(field));
+        return field;
     }
 
     // A child object holding T with the stand-in's leaf UI.

@@ -30,6 +30,7 @@ static class EditorScene
         gd.scheduleList.dayPrefab.scheduleItem.speakerPrefab = Host.Add<SpeakerItem>(Child(gd.scheduleList.dayPrefab.scheduleItem.gameObject, "speakerPrefab"));
         exhibitors.SetActive(false);
         schedule.SetActive(false);
+        gd.serverPanel = Host.Add<ServerPanel>(Child(root, "serverPanel"));  // the image loader shows its progress there
         var downloads = Host.Add<DownloadManager>(Child(root, "downloadManager"));
         downloads.elementPrefab = Host.Add<DownloadElement>(Child(downloads.gameObject, "elementPrefab"));
 

@@ -39,6 +39,53 @@ static class HubScene
     // The card's launch button listener: HUB_Main.OnClickLaunchButton(this card), bound to the card so each copy calls with its own.
     static void Launch(HUB_CoreItemCard card) => HUB_Main.Instance.OnClickLaunchButton(card);
 
+    // The filter and sort toggles above the grid, in one group; each calls its HUB_Main handler with itself.
+    static void Filters(HUB_Main hub)
+    {
+        GameObject filters = Child(hub.gameObject, "filters");
+        ToggleGroup group = filters.AddComponent<ToggleGroup>();
+        foreach (var (name, handler) in new (string, Action<Toggle>)[] { ("all", hub.OnClickAll), ("core", hub.OnClickCore), ("nudges", hub.OnClickNudges),
+            ("primer", hub.OnClickPrimer), ("pulse", hub.OnClickPulse), ("progress", hub.OnClickProgess), ("alphabetical", hub.OnClickAlphabetical) })
+        {
+            Toggle toggle = Put<Toggle>(filters, name);
+            toggle.isOn = name == "progress";
+            toggle.group = group;
+            toggle.onValueChanged.AddListener(_ => handler(toggle));
+        }
+    }
+
+    // The rolling info box: a motion HUB_Main opens itself (triggeredAnimation); its close brings the next tip.
+    static void RollingInfo(HUB_Main hub)
+    {
+        HUB_Main.RollingInfo info = hub.rollingInfo;
+        info.info = Put<EMOpenCloseMotion>(hub.gameObject, "rollingInfo");
+        info.info.triggeredAnimation = true;
+        info.textObject = Child(info.info.gameObject, "textObject");
+        info.title = Put<TextMeshProUGUI>(info.textObject, "title");
+        info.text = Put<TextMeshProUGUI>(info.textObject, "text");
+        (info.red, info.green, info.blue, info.yellow) = ("<color=red>", "<color=green>", "<color=blue>", "<color=yellow>");
+        info.info.onCloseEnd.AddListener(hub.RollingInfoForce);
+        Host.Add<RollingInfoAnimation>(hub.gameObject).hub = hub;
+    }
+
+    // The rolling info's animation: it starts the roll once the hub shows, and closes each tip after five seconds.
+    class RollingInfoAnimation : MonoBehaviour
+    {
+        public HUB_Main hub;
+        float next;
+
+        void Update()
+        {
+            if (Time.time < next)
+                return;
+            next = Time.time + 5f;
+            if (hub.rollingInfo.info.motionState == EMBaseMotion.MotionState.Open)
+                hub.rollingInfo.info.Close();
+            else
+                hub.RollingInfoInit();
+        }
+    }
+
     public static void Build()
     {
         GameObject root = CoreScene.Build(false);
@@ -52,6 +99,8 @@ static class HubScene
         {
             CourseDataLoader loader = Put<CourseDataLoader>(root, mnemonic);
             loader.courseData = new CourseData { CourseMnemonic = mnemonic, translations = new List<TextAsset>() };
+            // The course's own data files (read offline only; the debug info names them).
+            (loader.courseData.json, loader.courseData.minigameJson) = (new TextAsset("") { name = mnemonic + ".json" }, new TextAsset("") { name = mnemonic + "_minigame.json" });
             loader.min_app_version = core.min_app_version;
             loader.tag = mnemonic == HubMnemonic ? "CourseData" : "Untagged";
         }
@@ -68,6 +117,11 @@ static class HubScene
             texts.AddRange(new[] { status.panelText, status.buttonText });
         foreach (string text in texts)
             english.data[text] = text;
+        texts = new List<string> { "Welcome", "LANVITOR Compliance Training", "{0} out of {1}", "PASSED", "INCOMPLETE", "TOTAL SCORE", "COURSE COMPLETE",
+            "COURSE IN PROGRESS", "COURSE NOT STARTED" };
+        foreach (string text in texts)
+            english.data[text] = text;
+        (english.data["Progress: "], english.data["Score: "], english.data["Ranking: "], english.data["You have passed"]) = ("Progress: {0}%", "Score: {0}", "Ranking: {0}", "You have passed {0}");
         root.GetComponent<translate>().translations.Add(new TextAsset(JsonConvert.SerializeObject(english)) { name = "English (hub)" });
         hub.contactingServerPanel = root.GetComponentInChildren<contactingServer>(true);
         HUB_CoreItemCard card = Host.Add<HUB_CoreItemCard>(hub.itemPrefab);
@@ -83,6 +137,8 @@ static class HubScene
         display.score = Put<TextMeshProUGUI>(hub.itemPrefab, "score");
         display.ranking = Put<TextMeshProUGUI>(hub.itemPrefab, "ranking");
         hub.itemPrefab.SetActive(false);
+        Filters(hub);
+        RollingInfo(hub);
         hub.gameObject.SetActive(false);
 
         // The hub's sign-in: e-mail panel, PIN panel, the connecting panel, the error screen and Contact us.
@@ -112,5 +168,7 @@ static class HubScene
         root.GetComponentInChildren<SignIn>(true).gameObject.SetActive(false);
         root.GetComponent<GeneralData>().signInPanel = canvas.GetComponent<CanvasManager>().firstPanel = signIn.gameObject;
         root.GetComponentInChildren<LoggedInCheck>(true).signInPanel = signIn.gameObject;
+        // A launched course's home leads back to the hub.
+        Button(Child(root.GetComponentInChildren<Continue_Welcome>(true).gameObject, "returnToHub"), "Hub", hub.ReturnToHub);
     }
 }

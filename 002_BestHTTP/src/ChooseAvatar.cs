@@ -77,7 +77,7 @@ public class ChooseAvatar : MonoBehaviour, ISelectHandler
             // so it is reset here.
             its.transform.localScale = Vector3.one;
             
-            avatarButton avatarButtonMono = its.GetComponentInChildren<avatarButton>();
+            avatarButton avatarButtonMono = its.GetComponentInChildren<avatarButton>(true);
             avatarButtonMono.avatarImage.sprite = avatarSprite;
             its.SetActive(true);
 

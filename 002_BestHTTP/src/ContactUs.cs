@@ -123,6 +123,7 @@ public class ContactUs : MonoBehaviour
         }
 
         SetData(defaultContactServerData);
+        GetContactServerData(OnGetContactServerData);
 
         if (popup != null)
         {
@@ -465,9 +466,7 @@ public class ContactUs : MonoBehaviour
                     if (response.DataAsText != null)
                     {
                         JsonUtility.FromJsonOverwrite(response.DataAsText, defaultContactServerData);
-                        // Applied through the static instance, which is the most recent ContactUs
-                        // to run Awake.
-                        SetData(instance.defaultContactServerData);
+                        SetData(defaultContactServerData);
                     }
                 }
 

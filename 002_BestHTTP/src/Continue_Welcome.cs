@@ -421,6 +421,7 @@ public class Continue_Welcome : IntroPanel
       default: break;
     }
 
+    hubFeedbackData.mnemonic = GeneralData.CourseMnemonic;
     hubFeedbackData.progress = (int)percentage;
     // The day is sent as the tick count at midnight of the completion date.
     hubFeedbackData.day = GeneralData.serverRegistrationData.completionDate.Date.Ticks;

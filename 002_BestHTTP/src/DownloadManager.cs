@@ -48,6 +48,7 @@ public class DownloadManager : SimplePanel
             bool bNotPermanentResource = false;
             foreach (var element in elements)
             {
+                if (element.permanent) continue;
                 bNotPermanentResource = true;
                 break;
             }
@@ -98,6 +99,7 @@ public class DownloadManager : SimplePanel
         elements.Add(element2);
         element2.transform.SetParent(transform);
         element2.Set(name, obj, type, permanent, onCompleted);
+        gameObject.SetActive(true);
     }
 
     void Update()

@@ -34,13 +34,14 @@ public class DownloadVideos : SimplePanel
             return;
         }
 
+        TopicVideoManagerMP4.Instance.LoadVideoData();
         if (!TopicVideoManagerMP4.Instance.InitialiseDataFromQuizData())
         {
             HandleCloseAnimations();
             return;
         }
 
-        HandleCloseAnimations();
+        GetComponent<UpdateVideoFiles_panel>().StartDownload((bAllOk, bNoNetwork) => HandleCloseAnimations());
     }
 
 }

@@ -1281,7 +1281,7 @@ public class GeneralData : MonoBehaviour {
             GetPlayerDetailsForThisDevice();
         }
 
-        GetDebuggingPersistentGameData();
+        ReadDebuggingPersistentGameData();
     }
 
     public static void SaveNudgeData()
@@ -2246,7 +2246,7 @@ public class GeneralData : MonoBehaviour {
 
             //Try recovering
             numStars = 0;
-            bTopicPassed = true;
+            bTopicPassed = false;
 
             if (bTopicCompleted)
             {
@@ -2299,6 +2299,7 @@ public class GeneralData : MonoBehaviour {
 
                 if (wrongAnswerR1 == 0 && wrongAnswerR2 == 0)
                 {
+                    bTopicPassed = true;
                     numStars = 3;
                 }
                 else if (percentage[0] >= round1PassPercent && percentage[1] >= round2PassPercent)
@@ -4262,9 +4263,11 @@ public class GeneralData : MonoBehaviour {
         {
             loginData = JsonConvert.DeserializeObject<FirstTimeLoginData>(responseString);
             serverRegistrationData.licenseExpiryDate = ConvertStringToDateTime(loginData.licence_expiry);
+            serverRegistrationData.completionDate = ConvertStringToDateTime(loginData.player_registration.target_completed_at);
             serverRegistrationData.licence_code = loginData.player_registration.licence_code;
             serverRegistrationData.rapid_response_code = string.Empty;
             Public_id = loginData.player_registration.public_id;
+            WriteServerResponseData();
             return true;
         }
         catch (Exception e)
@@ -4351,7 +4354,7 @@ public class GeneralData : MonoBehaviour {
             WriteAndSavePlayerPrefs("UpdateLeaderboardsAndScore");
 
             uint topicID = table;
-            ScoreEntry_UpdateToLastIfBetter(topicID, true);
+            ScoreEntry_UpdateToLastIfBetter(QuizQuestionsData.GetCurrentTopic().topicID, true);
             Leaderboards.GetLeaderboardFromTopicID(topicID);
 
             int score = 0;

@@ -126,6 +126,7 @@ public class GetProgressFromServer : SimplePanel
         if (GeneralData.IsServerQuestionDataNewer())
         {
             Debug.Log("IsServerQuestionDataNewer");
+            GeneralData.justSigningIn = false;
             GeneralData.Instance.updateQuestions.gameObject.SetActive(true);
             gameObject.SetActive(false);
         }
@@ -347,6 +348,12 @@ public class GetProgressFromServer : SimplePanel
                 loadingStage++;
                 break;
             case 5:
+                // Steps the reset check that OnEnable restarted until it has finished.
+                if (ResetRequestHandler.checkingReset)
+                {
+                    ResetRequestHandler.CheckForReset();
+                    break;
+                }
                 loadingStage++;
                 break;
             case 6:

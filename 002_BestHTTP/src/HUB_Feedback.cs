@@ -568,8 +568,7 @@ public class HUB_Feedback
 
         /// <summary>
         /// Orders by higher score first. Ties go by more stars in nudge mode, otherwise by lower
-        /// time. It never returns 0, so Sort(a, a) gives 1 and the order of equal entries is
-        /// arbitrary.
+        /// time.
         /// </summary>
         public int Sort(ScoreEntry a, ScoreEntry b)
         {
@@ -585,17 +584,17 @@ public class HUB_Feedback
 
             if (NudgeData.IsNudgeMode())
             {
-                if (a.stars > b.stars)
+                if (a.stars != b.stars)
                 {
-                    return -1;
+                    return a.stars > b.stars ? -1 : 1;
                 }
             }
-            else if (a.time < b.time)
+            else if (a.timeInSeconds != b.timeInSeconds)
             {
-                return -1;
+                return a.timeInSeconds < b.timeInSeconds ? -1 : 1;
             }
 
-            return 1;
+            return 0;
         }
 
         private void OnLeaderboardDataRecieved(HTTPRequest request, HTTPResponse response)

@@ -737,9 +737,7 @@ public class HUB_Main : IntroPanel
                         if (changed)
                         {
                             HUB_CourseList oldCourseList = GeneralData.HubCourseData;
-                            // oldCourseList is read from GeneralData.HubCourseData; if that is
-                            // null, this Encode call throws and the catch below logs it.
-                            Debug.Log("Courses changed \n" + response.DataAsText + "\n" + oldCourseList.Encode());
+                            Debug.Log("Courses changed \n" + response.DataAsText + "\n" + oldCourseList?.Encode());
                             GeneralData.HubCourseData = courseList;
                             updateList = true;
                         }

@@ -206,7 +206,7 @@ public class LeaderboardScores
 			if (entry.score >= scores[index].score)
 			{
 				if (entry.score > scores[index].score ||
-					entry.time <= scores[index].time)
+					entry.timeInSeconds <= scores[index].timeInSeconds)
 				{
 					scores.Insert(index, entry);
 					return index;
@@ -281,7 +281,7 @@ public class LeaderboardScores
 		if ( force ||
 			 entry.score > scores[pos].score ||
 			// if your scores are the same you get bumped to the next differing score.
-			(entry.score == scores[pos].score && entry.time <= scores[pos].time))
+			(entry.score == scores[pos].score && entry.timeInSeconds <= scores[pos].timeInSeconds))
 		{
 			scores.Remove(scores[pos]);
 			AddScoreToTheList(entry);
@@ -305,8 +305,7 @@ public class LeaderboardScores
 	}
 	
 	/// <summary>
-	/// Comparer for List.Sort, giving descending order by score. It never returns 0, so two equal
-	/// entries still come out ordered.
+	/// Comparer for List.Sort, giving descending order by score, then the shorter time first.
 	/// </summary>
 	public int Sort( ScoreEntry a, ScoreEntry b)
 	{
@@ -321,13 +320,13 @@ public class LeaderboardScores
 		//so we sort by stars.
 		if (NudgeData.IsNudgeMode())
 		{
-			if ( a.stars > b.stars ) 
-				return -1;
+			if ( a.stars != b.stars ) 
+				return a.stars > b.stars ? -1 : 1;
 		}
-		else if ( a.time < b.time ) 
-			return -1;
+		else if ( a.timeInSeconds != b.timeInSeconds ) 
+			return a.timeInSeconds < b.timeInSeconds ? -1 : 1;
 				
-		return 1;
+		return 0;
 	}
 	
 	public static string[] givenName = {"Oliver","Noah","Harry","Jack","Charlie","James",

@@ -45,7 +45,7 @@ public class Panel_TopicResults : MonoBehaviour
 	private void SetupRoundScores()
 	{
 		int[] myscores;
-		int topicIndex = QuizQuestionsData.GetTopicIndex();
+		int topicIndex = GeneralData.GetLastCompletedTopicIndex();
 		// The arrays are indexed 0–2, one entry per round.
 		GeneralData.ScoreEntry_GetLastRoundScores(topicIndex, out myscores);
 		string round1ScoreText = leaderboardItem.GetStringFromScore(myscores[0], 0f);
@@ -103,7 +103,7 @@ public class Panel_TopicResults : MonoBehaviour
 		this.scoreBar.me.playerName.text = GeneralData.UserName;
 		this.scoreBar.me.image.sprite = GeneralData.AvatarSprite_global;
 		this.scoreBar.recalculate = true;
-		int topicIndex = QuizQuestionsData.GetTopicIndex();
+		int topicIndex = GeneralData.GetLastCompletedTopicIndex();
 		int myScore = GeneralData.ScoreEntry_GetLastRoundScores(topicIndex);
 		// The larger of the two max-score variants is used, so the bar never goes above 1 from
 		// either mode.

@@ -51,15 +51,14 @@ public class Panel_TopicResults2 : IntroPanel
 	{
 		GeneralData.WriteAndSavePlayerPrefs("Topic_Results2");
 		base.OnEnable();
-		this.title.text = GeneralData.Instance.panelContinueWelcome.scheduleItem.dataWeekItem.name;
+		this.title.text = GeneralData.GetLastCompletedTopic();
 		for (int i = 0; i < this.roundRow.Length; i++)
 		{
 			if (this.roundRow[i] != null)
 			{
 				int maxQuestions = QuizQuestionsData.MaxQuestionsPerRound;
-				// A round index one higher is read while i is within the topic's rounds. This
-				// assumes round[0] is unused.
-				if (i < QuizQuestionsData.GetCurrentTopic().round.Length)
+				// Row i shows round i + 1: round[0] is unused.
+				if (i + 1 < QuizQuestionsData.GetCurrentTopic().round.Length)
 				{
 					if (QuizQuestionsData.GetCurrentTopic().round[i + 1].questionGroup.Count < maxQuestions)
 					{
@@ -96,6 +95,8 @@ public class Panel_TopicResults2 : IntroPanel
 
 	private int GetScoreValue(int round, QuizQuestionsGame.AnswerResultType type)
 	{
+		// Row i shows round i + 1, so its answers are scored with that round's values.
+		round++;
 		switch (type)
 		{
 		case QuizQuestionsGame.AnswerResultType.CORRECT:

@@ -298,10 +298,9 @@ public class QuizCardGame : MonoBehaviour
         QuizQuestionsData.Instance.AdvanceToNextQuestion();
         questionsAsked++;
 
-        // When GetAsked() is 0 after the advance, play stays in or returns to the flash card
-        // phase. Otherwise it goes to the timed questions. The OneQuestion debug mode always takes
-        // the question path.
-        if (QuizQuestionsData.Instance.GetAsked() == 0 && GeneralData.debugInfo.debugQuestionMode != DebugQuestionMode.OneQuestion)
+        // A flash card leads on to the next one, and OnAnswerNext starts the timed questions once
+        // every card has been shown. The OneQuestion debug mode always takes the question path.
+        if (GeneralData.debugInfo.debugQuestionMode != DebugQuestionMode.OneQuestion)
         {
             OnAnswerNext();
         }
@@ -412,7 +411,7 @@ public class QuizCardGame : MonoBehaviour
 
     public void OnClickExplain()
     {
-        explain.Close(OnClickNextCard);
+        OnClickNextCard();
     }
 
     #endregion
@@ -437,7 +436,7 @@ public class QuizCardGame : MonoBehaviour
 
             // Buttons beyond the answer count are hidden, but they stay in selects, so the indices
             // line up with the answer positions.
-            if (i < currentQuestion.answers.Count)
+            if (i < currentQuestion.GetNumberOfAnswers())
             {
                 b.gameObject.SetActive(true);
                 b.gameObject.GetComponentInChildren<TextMeshProUGUI>().text = QuizQuestionsData.Instance.GetAnswerText(i, currentQuestion);

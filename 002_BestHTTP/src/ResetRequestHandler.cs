@@ -192,8 +192,8 @@ public class ResetRequestHandler : MonoBehaviour
 
     private static void OnResetSettingsFinished(HTTPRequest request, HTTPResponse response)
     {
-        // Every outcome leads to Done, so the reset stage runs on whatever resetDataFromServer
-        // holds at that point.
+        // A decoded reset is acknowledged first; every other outcome leads to Done, so the reset
+        // stage runs on whatever resetDataFromServer holds at that point.
         resetStage = Reset_Stages.Done; // defailt stage
 
         switch (request.State)
@@ -211,7 +211,7 @@ public class ResetRequestHandler : MonoBehaviour
                         {
 
                             
-                            resetStage = Reset_Stages.Done; // do a reset
+                            resetStage = Reset_Stages.SendAck; // acknowledge, then do a reset
                         }
                         else
                         {
@@ -295,7 +295,6 @@ public class ResetRequestHandler : MonoBehaviour
 
     static void OnAckResetStates_Finished(HTTPRequest request, HTTPResponse response)
     {
-        // Nothing ever sets SendAck, and this callback also leads to Done.
         resetStage = Reset_Stages.Done; // defailt stage
 
         switch (request.State)

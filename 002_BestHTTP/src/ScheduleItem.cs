@@ -131,6 +131,7 @@ public class ScheduleItem : MonoBehaviour
         speakers.Add(newSpeaker);
 
         newSpeaker.AddSpeaker(speaker, transform);
+        newSpeaker.gameObject.SetActive(true);
     }
 
     /// <summary>
@@ -211,17 +212,16 @@ public class ScheduleItem : MonoBehaviour
     }
 
     /// <summary>
-    /// Returns -1 while "when" is still ahead and 1 otherwise, never 0. Only day-of-month numbers
-    /// are compared, so the day check assumes the whole week falls within one month.
+    /// Returns -1 while "when" is still ahead and 1 otherwise, never 0.
     /// </summary>
     public int CompareTime(DateTime when)
     {
-        if (GeneralData.Instance.Now.Day < day.dateTime.Day)
+        if (GeneralData.Instance.Now.Date < day.dateTime.Date)
             return -1;
 
         // On an earlier day, or the same day before "when", the item is still ahead; any later day
         // counts as past.
-        if (day.dateTime.Day == GeneralData.Instance.Now.Day && GeneralData.Instance.Now < when)
+        if (day.dateTime.Date == GeneralData.Instance.Now.Date && GeneralData.Instance.Now < when)
             return -1;
 
         return 1;

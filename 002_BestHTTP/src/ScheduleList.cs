@@ -175,7 +175,7 @@ public class ScheduleList : MonoBehaviour
         var vlg = scrollRect.content.gameObject.GetComponent<VerticalLayoutGroup>();
         if (vlg)
         {
-            height += vlg.spacing * days.Length - 1;
+            height += vlg.spacing * (days.Length - 1);
         }
         height -= scrollRect.viewport.GetComponent<RectTransform>().sizeDelta.y;
         if (height > 0)

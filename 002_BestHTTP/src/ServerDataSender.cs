@@ -1366,6 +1366,9 @@ public class ServerDataSender : MonoBehaviour
         dataSendQueue = playerPrefsLoadSave.Load<List<DataListObject>>(storedDataName, true);
         if (dataSendQueue == null)
             dataSendQueue = new List<DataListObject>();
+        // The delegate is not saved: a reloaded silent login gets its sender back.
+        foreach (DataListObject item in dataSendQueue.FindAll(item1 => item1 is SendSilentLoginRequest))
+            item.sendFunction = Send_SilentLoginRequest;
     }
 
 	public static void ClearListRetryCounters()

@@ -6,9 +6,6 @@ using RENSANOR;
 
 public class StudentPreferences : MonoBehaviour
 {
-	/// <summary>
-	/// Callbacks are only ever added, so every one registered so far runs on each successful load.
-	/// </summary>
 	static OnGotPreferences onGotPreferences;
 
 	public delegate void OnGotPreferences();
@@ -49,7 +46,7 @@ public class StudentPreferences : MonoBehaviour
             return false;
         }
 
-		onGotPreferences += callback;
+		onGotPreferences = callback;
 		RENSANOR.Url _url = StudentPrefernces_url + "/" + GeneralData.Public_id;
 		HTTPRequest request = new HTTPRequest(new Uri((string)_url), HTTPMethods.Get, OnGetPreferencesFinished);
 		if (request != null)

@@ -997,7 +997,7 @@ public class Survey : PlaceholderPanel
                 ButtonList buttonList = Instantiate(starData.starQuestionPrefab);
                 if (questionIndex == 0)
                 {
-                    starData.sheets.Add(new StarData.StarSheet());
+                    starData.sheets.Add(new StarData.StarSheet { questionIndex = i });
                 }
                 starData.sheets[sheet].questions.Add(buttonList);
                 buttonList.transform.SetParent(starData.starQuestionParent, false); 
@@ -1021,7 +1021,7 @@ public class Survey : PlaceholderPanel
                     ++sheet;
                 }
             }
-            ++sheet;
+            if (questionIndex != 0) ++sheet;
         }
     }
 
@@ -1448,7 +1448,7 @@ public class Survey : PlaceholderPanel
     private void ScaleOnCloseBack()
     {
         scaleData.scale.SetActive(false);
-        StarTry();
+        RadioTry();
     }
 
     public void ScaleCommentOnEnd(InputField inputField)
@@ -1473,8 +1473,8 @@ public class Survey : PlaceholderPanel
         ScaleData.ScaleDataQuestion q = scaleData.questions[scaleData.questionIndex];
         Scale scale = survey.scales[scaleData.questionIndex];
         EMOpenCloseMotion open = scaleData.scale.GetComponentInChildren<EMOpenCloseMotion>(true);
-        // An item with a rating question needs a toggle on, and its comment is not copied in this
-        // branch. An item with only why text advances with any comment, even an empty one.
+        // An item with a rating question needs a toggle on. An item with only why text advances
+        // with any comment, even an empty one.
         if (scale.question!=string.Empty)
         {
             foreach (SurveyRadio radio in q.questions)
@@ -1491,6 +1491,7 @@ public class Survey : PlaceholderPanel
                             break;
                         }
                     }
+                    GeneralData.surveySendData.scale[scaleData.questionIndex].comment = q.comment;
                     // ButtonProgress
                     IncrementProgress();
 

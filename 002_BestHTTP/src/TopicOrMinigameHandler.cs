@@ -87,6 +87,10 @@ public class TopicOrMinigameHandler : MonoBehaviour
 			{
 				ComplianceGame.AdvanceTopic();
 			}
+			if (this.GameOverCheck && GeneralData.NeedToDoPassFailPanel())
+			{
+				this.nextObjectSkippingMinigame.SetActive(true);
+			}
 			this.nextObjectNewTopic.SetActive(true);
 		}
 	}

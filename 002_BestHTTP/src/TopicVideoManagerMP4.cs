@@ -1007,9 +1007,7 @@ public class TopicVideoManagerMP4 : MonoBehaviour
 
             HTTPRequest request = new HTTPRequest(new Uri(topicAnimationsData.topicAnimations[topicAnimationIndex].localMedia[countName].video_url), VideoPartDownloaded);
 
-            // Every file of the topic is deleted here, not just this part, so any parts of the
-            // same topic fetched earlier are lost when a later part restarts.
-            DeleteLocalVideoFilesForTopic(topicAnimationsData.topicAnimations[topicAnimationIndex]);
+            DeleteLocalFile(topicAnimationsData.topicAnimations[topicAnimationIndex].localFilenames[countName]);
             topicAnimationsData.topicAnimations[topicAnimationIndex].progress[countName] = 0f;
             topicAnimationsData.topicAnimations[topicAnimationIndex].videoDownloadState = DownloadState.Downloading;
             topicAnimationsData.topicAnimations[topicAnimationIndex].downloadedBytes = 0;
@@ -1177,10 +1175,8 @@ public class TopicVideoManagerMP4 : MonoBehaviour
                     yield return new WaitForSeconds(0.1f);
                 }
 
-                // A topic whose video or subtitles are FileNotFound never moves the index on, so
-                // the outer while repeats DownloadVideoAsync for it.
-                if (topicAnimationsData.topicAnimations[topicAnimationIndex].videoDownloadState == DownloadState.Downloaded &&
-                    topicAnimationsData.topicAnimations[topicAnimationIndex].subtitleDownloadState == DownloadState.Downloaded)
+                if ((topicAnimationsData.topicAnimations[topicAnimationIndex].videoDownloadState == DownloadState.Downloaded || topicAnimationsData.topicAnimations[topicAnimationIndex].videoDownloadState == DownloadState.FileNotFound) &&
+                    (topicAnimationsData.topicAnimations[topicAnimationIndex].subtitleDownloadState == DownloadState.Downloaded || topicAnimationsData.topicAnimations[topicAnimationIndex].subtitleDownloadState == DownloadState.FileNotFound))
                 {
                     topicAnimationIndex++;
                 }
@@ -1493,8 +1489,8 @@ public class TopicVideoManagerMP4 : MonoBehaviour
                         try
                         {
                             // Fragments are appended, so the part file must be empty before the
-                            // request starts; DownloadVideoPartAsync deletes the topic's video
-                            // files first for that reason. A leftover file would gain duplicated
+                            // request starts; DownloadVideoPartAsync deletes the part's
+                            // file first for that reason. A leftover file would gain duplicated
                             // bytes and then fail the size or MD5 check.
                             using (FileStream fs = new FileStream(TopicAnimation.GetFullPathFromFilename(topicAnimationsData.topicAnimations[tag.topicAnimationIndex].localFilenames[tag.countName]), FileMode.Append))
                             {
@@ -1516,15 +1512,13 @@ public class TopicVideoManagerMP4 : MonoBehaviour
                     }
 
                     // This callback runs once per streamed fragment batch as well as at the end;
-                    // only when streaming has finished is the topic marked Downloaded, but
-                    // partLoaded is set on every batch, so the waiting loop can move on to the
-                    // next part before this one has finished.
+                    // only when streaming has finished is the part loaded and the topic marked Downloaded.
                     if (resp.IsStreamingFinished)
                     {
                         topicAnimationsData.topicAnimations[tag.topicAnimationIndex].videoDownloadState = DownloadState.Downloaded;
                         videoCallbackCount++;
+                        partLoaded = true;
                     }
-                    partLoaded = true;
                 }
                 break;
         }
@@ -1533,8 +1527,8 @@ public class TopicVideoManagerMP4 : MonoBehaviour
 
 
     /// <summary>
-    /// False while the download coroutine runs. A topic in FileNotFound counts as not downloaded
-    /// here, although the verification loop skips it.
+    /// False while the download coroutine runs. A topic in FileNotFound counts as done, as the
+    /// verification loop skips it.
     /// </summary>
     public bool AreAllDownloaded()
     {
@@ -1545,12 +1539,12 @@ public class TopicVideoManagerMP4 : MonoBehaviour
 
         for (int count = 0; count < GameDataJSON_Data.data.quiz.topic.Count; count++)
         {
-            if (topicAnimationsData.topicAnimations[count].videoDownloadState != DownloadState.Downloaded)
+            if (topicAnimationsData.topicAnimations[count].videoDownloadState != DownloadState.Downloaded && topicAnimationsData.topicAnimations[count].videoDownloadState != DownloadState.FileNotFound)
             {
                 return false;
             }
 
-            if (topicAnimationsData.topicAnimations[count].subtitleDownloadState != DownloadState.Downloaded)
+            if (topicAnimationsData.topicAnimations[count].subtitleDownloadState != DownloadState.Downloaded && topicAnimationsData.topicAnimations[count].subtitleDownloadState != DownloadState.FileNotFound)
             {
                 return false;
             }

@@ -78,7 +78,7 @@ public class UpdateQuestions : PlaceholderPanel
 
     public void Load()
     {
-        GameDataJSON_Data.Load();
+        GameDataJSON_Data.Load(false);
         // Newer server data forces a fresh branding load, since the logos may have changed with
         // the questions.
         if (GeneralData.IsServerQuestionDataNewer())

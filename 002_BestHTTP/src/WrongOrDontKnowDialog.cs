@@ -86,7 +86,7 @@ public class WrongOrDontKnowDialog : QG_PopupDialog
             text = button.GetComponentInChildren<TextMeshProUGUI>();
 
         // Tints only the first Image found under the dialog.
-        GetComponentInChildren<Image>().color = colour;
+        GetComponentInChildren<Image>(true).color = colour;
 
         // The scrollbar gets the same hue and saturation at 75% brightness, e.g. V 0.8 becomes
         // 0.6, so it reads as a darker shade of the dialog colour.
@@ -94,7 +94,7 @@ public class WrongOrDontKnowDialog : QG_PopupDialog
         V *= 0.75f;
         Color c = Color.HSVToRGB(H, S, V);
 
-        scrollbar.GetComponentInChildren<Image>().color = c;
+        scrollbar.GetComponentInChildren<Image>(true).color = c;
 
         //do the text
         if (text)

@@ -147,7 +147,10 @@ namespace UnityEngine
             return objects.Where(g => g.transform.m_parent == null).ToArray().SelectMany(Walk);
         }
 
-        static List<GameObject> Named(string spec) => Active().Where(g => { var p = PathOf(g); return p == spec || p.EndsWith("/" + spec); }).ToList();
+        // "NAME#N" is the Nth active object of that name, for rows made from one prefab.
+        static List<GameObject> Named(string spec) => spec.LastIndexOf('#') is int h && h > 0 && int.TryParse(spec.Substring(h + 1), out int n)
+            ? Named(spec.Substring(0, h)).Skip(n - 1).Take(1).ToList()
+            : Active().Where(g => { var p = PathOf(g); return p == spec || p.EndsWith("/" + spec); }).ToList();
 
         public static string Screen()
         {

@@ -151,7 +151,7 @@ namespace UnityEngine
             ContractResolver = new Rules(), NullValueHandling = NullValueHandling.Ignore,
         };
         public static string ToJson(object obj, bool prettyPrint = false) => obj == null ? "" : JsonConvert.SerializeObject(obj, prettyPrint ? Formatting.Indented : Formatting.None, settings);
-        public static T FromJson<T>(string json) => JsonConvert.DeserializeObject<T>(json, settings);
+        public static T FromJson<T>(string json) => json == null ? default : JsonConvert.DeserializeObject<T>(json, settings);
         public static void FromJsonOverwrite(string json, object objectToOverwrite) => JsonConvert.PopulateObject(json, objectToOverwrite, settings);
     }
 

@@ -1,0 +1,127 @@
+// The event's jobs through the player and the server stand-in: the schedule, speakers and exhibitors; the pulse survey; contact us.
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+public class EventTests
+{
+    const string SignIn = @"
+        type email ann.lee@example.com
+        tap next
+        type userEnteredPin Ann Lee
+        tap next
+        wait 3";
+
+    const string Row = "schedulePanel/scrollRect/Viewport/Content/";
+
+    // Each `show` starts with the header's score; the screens in the order they were shown.
+    static string[] Screens(string output) => output.Split("GeneralData/header/score/scoreText").Skip(1).ToArray();
+
+    [Fact]
+    public void ShowsTheScheduleWithSpeakersAndTheExhibitorsAndOpensWhatIsTapped()
+    {
+        using var server = new Server();
+        string data = Session.TempDir();
+        var (screen, log) = Session.Play(server, data, "core", SignIn + @"
+            tap scheduleButton
+            show
+            tap ""Reporting workshop""
+            tap ""companyURL#4""
+            tap exhibitorButton
+            tap ""dayPrefab(Clone)#2""
+            show
+            quit
+            tap quit");
+        Assert.True(screen.IndexOf(Row + "Monday/dayText \"Monday\"") < screen.IndexOf(Row + "Tuesday/dayText \"Tuesday\""));
+        Assert.Contains(Row + "Monday/Spotting money laundering/courseTime \"09:00 - 10:00\"", screen);
+        // The event's days are past, and Monday is the 30th of a month.
+        Assert.Contains(Row + "Monday/Spotting money laundering/courseStatus \"Finished\"", screen);
+        Assert.Contains(Row + "Tuesday/Reporting workshop/speakerPrefab(Clone)/nameText \"Sam Okafor\"", screen);
+        Assert.Equal(new[] { "exhibitor.png", "representative.png", "speaker.png" },
+            Directory.GetFiles(data, "*.png", SearchOption.AllDirectories).Select(Path.GetFileName).Order());
+        Assert.Contains("beaconConnect/courseName \"Reporting workshop\"", screen);
+        Assert.Contains("[url] https://www.example.com/northgate", log);
+        Assert.Contains("exhibitorSelect/company \"TraceWise\"", screen);
+    }
+
+    [Fact]
+    public void AnswersThePulseSurveyOfASessionAndEarnsItsPoints()
+    {
+        using var server = new Server();
+        var (screen, _) = Session.Play(server, Session.TempDir(), "core", SignIn + @"
+            tap scheduleButton
+            tap ""Spotting money laundering/survey""
+            tap buttonNext
+            tap buttonNext
+            show
+            tap Team/dropdown set_value 1
+            tap buttonNext
+            tap ""star(Clone)#3""
+            tap ""star(Clone)#8""
+            tap ""star(Clone)#15""
+            tap buttonNext
+            show
+            tap ""star(Clone)#4""
+            tap buttonNext
+            tap ""answer(Clone)#2""
+            tap buttonNext
+            tap buttonBack
+            show
+            tap buttonNext
+            tap point4
+            type inputField More examples please
+            tap buttonNext
+            tap buttonNext
+            wait 5
+            show
+            quit
+            tap quit");
+        var screens = Screens(screen);
+        Assert.Contains("select/selectors/Team/unanswered \"Please select your team\"", screens[0]);
+        Assert.Contains("stars/question \"How was the venue?\"", screens[1]);
+        Assert.Contains("radios/question \"Would you recommend this session?\"", screens[2]);
+        Assert.Contains(Row + "Monday/Spotting money laundering/complete \"Surveyed\"", screens[3]);
+        Assert.StartsWith(" \"250\"", screens[3]);
+
+        var sent = JObject.Parse((string)server.State()["rows"]["survey"].Single()["survey_data"]);
+        Assert.Equal("Operations", (string)sent["selector"]["selectors"][0]["answer"]);
+        Assert.Equal(new[] { 3, 3, 5, 4 }, sent["stars"].Select(s => (int)s["answer"]));
+        Assert.Equal("Maybe", (string)sent["radio"][0]["answer"]);
+        Assert.Equal(4, (int)sent["scale"][0]["answer"]);
+        Assert.Equal("More examples please", (string)sent["scale"][0]["comment"]);
+    }
+
+    [Fact]
+    public void ContactsUsAfterARefusedSignIn()
+    {
+        using var server = new Server();
+        server.Admin("refuse", "email", "eve@example.com");
+        var (screen, _) = Session.Play(server, Session.TempDir(), "core", @"
+            type email eve@example.com
+            tap next
+            tap next
+            wait 1
+            tap optionalButton
+            wait 1
+            tap send
+            show
+            type nameField/inputField Eve Stone
+            type phoneField/inputField +44 1234 5678
+            type messageField/inputField Please give me a trial.
+            tap send
+            wait 2
+            show
+            tap popupButton
+            show
+            quit
+            tap quit");
+        var screens = Screens(screen);
+        // The form's texts are the server's (GET /contact).
+        Assert.Contains("contact/nameField/intructionText \"Please enter your name\"", screens[0]);
+        Assert.Contains("contact/popup/text \"Thank you Eve Stone. We have your trial request and will answer at eve@example.com.\"", screens[1]);
+        var message = server.State()["rows"]["user_messages"].Single();
+        Assert.Equal("trial_request", (string)message["subject"]);
+        Assert.Equal("Please give me a trial.", (string)message["content"]);
+        Assert.DoesNotContain("contact/", screens[2]);
+        Assert.Contains("signInPanel/enterPin/next", screens[2]);
+    }
+}

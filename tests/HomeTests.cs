@@ -1,0 +1,120 @@
+// The course app's home screen jobs through the player and the server stand-in: home, choosing an avatar, quit/sign out/log out and the server's reset.
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+public class HomeTests
+{
+    const string SignIn = @"
+        type email ann.lee@example.com
+        tap next
+        type userEnteredPin Ann Lee
+        tap next
+        wait 8";
+
+    static JToken Registration(Server server) =>
+        server.State()["players"]["ann.lee@example.com"]?["registrations"]?.FirstOrDefault(r => (string)r["mnemonic"] == "amll");
+
+    // Waits until the player has reached home once (its first visit saves the session on the server).
+    static JToken AtHome(Server server)
+    {
+        for (int i = 0; i < 300; i++, Thread.Sleep(100))
+            if (Registration(server)?["session"] is JValue { Value: string })
+                return Registration(server);
+        throw new TimeoutException("never reached home");
+    }
+
+    static JObject Prefs(string data) => JObject.Parse(File.ReadAllText(Path.Combine(data, "PlayerPrefs.json")));
+
+    [Fact]
+    public void HomeShowsProgressTabsAndTheUpdateThenContinuesToTheIntro()
+    {
+        using var server = new Server();
+        var (screen, _) = Session.Play(server, Session.TempDir(), "core", SignIn + "\nshow", () =>
+        {
+            // The question editor publishes a newer quiz that keeps only the first topic.
+            var quiz = (JObject)JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "SampleData", "questions.json")))["quiz"];
+            ((JArray)quiz["topic"]).RemoveAt(1);
+            var form = new FormUrlEncodedContent(new Dictionary<string, string> { ["question[id]"] = "101", ["question[quiz]"] = quiz.ToString(), ["question[active]"] = "false", ["question[description]"] = "v2" });
+            new HttpClient().PutAsync(server.Url + "/questions/101/" + (string)AtHome(server)["public_id"], form).Result.EnsureSuccessStatusCode();
+            return "wait 6\nshow\ntap updateNowInfo\nwait 10\nshow\ntap scheduleButton\nshow\ntap exhibitorButton\nshow\ntap continue\nwait 2\nshow";
+        });
+        string[] shows = screen.Split("GeneralData/header/score/scoreText \"0\"");
+        Assert.Contains("panelContinueWelcome/userName \"Ann Lee\"", shows[1]);
+        Assert.Contains("panelContinueWelcome/daysRemainingText \"Days Remaining : ", shows[1]);
+        Assert.Contains("progressRatio \"0/2\"", shows[1]);
+        Assert.Contains("[button] \"Schedule\"", shows[1]);
+        Assert.DoesNotContain("updateNowInfo", shows[1]);
+        Assert.Contains("updateNowInfo [button] \"Update now\"", shows[2]);
+        Assert.Contains("progressRatio \"0/1\"", shows[3]);
+        Assert.DoesNotContain("updateNowInfo", shows[3]);
+        Assert.Contains("schedulePanel/scrollRect/Viewport/Content/Monday/Spotting money laundering/courseName", shows[4]);
+        Assert.DoesNotContain("exhibitorPanel", shows[4]);
+        Assert.Contains("exhibitorPanel/", shows[5]);
+        Assert.DoesNotContain("schedulePanel", shows[5]);
+        Assert.Contains("topicIntro/start [button]", shows[6]);
+        Assert.DoesNotContain("panelContinueWelcome", shows[6]);
+    }
+
+    [Fact]
+    public void ChoosesAnAvatarThatComesBackFromTheServerOnANewDevice()
+    {
+        using var server = new Server();
+        string data = Session.TempDir();
+        var (screen, _) = Session.Play(server, data, "core", SignIn + @"
+            tap changeAvatar
+            wait 1
+            show
+            tap ""Item 2""
+            tap ""Item 3""
+            tap avatarSelectPanel/next
+            wait 2
+            show
+            quit
+            tap quit");
+        Assert.Contains("avatarSelectPanel/gridLayout/Item 4 [button]", screen);
+        Assert.Contains("panelContinueWelcome/changeAvatar", screen.Split("avatarSelectPanel/next")[1]);
+        Assert.Equal("avatar3", (string)JObject.Parse((string)Registration(server)["preferences"])["avatarName"]);
+        Assert.Equal("avatar3", (string)Registration(server)["avatar"]);
+        Assert.Equal("avatar3", (string)JObject.Parse((string)Prefs(data)["GeneralData_SavedData"])["avatarSprite"]);
+
+        string device = Session.TempDir();
+        Session.Play(server, device, "core", SignIn + "\nquit\ntap quit");
+        Assert.Equal("avatar3", (string)JObject.Parse((string)Prefs(device)["GeneralData_SavedData"])["avatarSprite"]);
+    }
+
+    [Fact]
+    public void QuitsSignsOutLogsOutAndFollowsTheServersReset()
+    {
+        using var server = new Server();
+        string data = Session.TempDir();
+        var (first, _) = Session.Play(server, data, "core", SignIn + "\nkey Escape\nshow\ntap quitDialog/continue\nshow\nkey Escape\ntap quitDialog/quit");
+        Assert.Contains("quitDialog/signOut [button]", first.Split("quitDialog/continue [button]")[0]);
+        Assert.DoesNotContain("quitDialog", first.Split("quitDialog/continue [button]")[1]);
+
+        var (kept, _) = Session.Play(server, data, "core", "wait 8\nshow\nkey Escape\ntap quitDialog/signOut");
+        Assert.Contains("panelContinueWelcome/userName \"Ann Lee\"", kept);
+
+        var (signedOut, _) = Session.Play(server, data, "core", "wait 2\nshow" + SignIn + "\nwait 4\ntap logoutButton\ntap logoutDialog/yes\nwait 1\nshow");
+        string[] parts = signedOut.Split("signInPanel/signIn/email [input \"\"]");
+        Assert.Equal(3, parts.Length);
+        Assert.DoesNotContain("panelContinueWelcome", parts[2]);
+
+        // The admin orders a logout that deletes the saved questions: home's poll signs the player out; the next
+        // sign-in deletes them, acknowledges the order (POST /clearReset) and confirms what it did (PUT /device_reset).
+        using var fresh = new Server();
+        var (reset, log) = Session.Play(fresh, Session.TempDir(), "core", SignIn, () =>
+        {
+            fresh.Admin("reset", "public_id", (string)AtHome(fresh)["public_id"], "types", "logout questions");
+            return "wait 12\nshow" + SignIn + "\nshow";
+        });
+        Assert.Contains("signInPanel/signIn/email", reset.Split("panelContinueWelcome/userName")[0]);
+        Assert.Contains("panelContinueWelcome/userName \"Ann Lee\"", reset.Split("signInPanel/signIn/email")[1]);
+        Assert.Contains("Performing delete questions", log);
+        var rows = fresh.State()["rows"];
+        string confirmed = string.Join(" ", rows["reset_confirmations"].Select(r => (string)r["data"]));
+        Assert.Contains("\"logout\"", confirmed);
+        Assert.Contains("\"questions\"", confirmed);
+        Assert.Single(rows["clear_reset"]);
+        Assert.Empty((JObject)fresh.State()["resets"]);
+    }
+}
