@@ -45,7 +45,7 @@ public static class CoreScene
         Event(canvas.gameObject, gd, home, signIn);
         var results = TopicResults(canvas.gameObject, home.gameObject);
         home.roundIntros = new[] { Topic(canvas.gameObject, results.gameObject, cards).gameObject };
-        GameEnd(canvas.gameObject, canvas.GetComponentInChildren<TopicOrMinigameHandler>(true));
+        GameEnd(canvas.gameObject, canvas.GetComponentsInChildren<TopicOrMinigameHandler>(true));
         HighScores(canvas.gameObject, gd, home);
         DebugMenu(canvas.gameObject, home);
         Re(ref home.avatarSelectPanel, AvatarPanel(canvas.gameObject, gd, home.gameObject));
@@ -265,10 +265,27 @@ public static class CoreScene
         end.thisIsRound2 = end.AdvanceTopic = true;
         Drop(ref end.nextObjectMinigame);
         Drop(ref end.nextObjectSkippingMinigame);
-        Re(ref end.nextObjectRound3, play.gameObject);
+        Re(ref end.nextObjectRound3, cards ? play.gameObject : Practice(canvas, next));
         Re(ref end.nextObjectNewTopic, next);
         Re(ref play.nextObject, end.gameObject);
         return intro;
+    }
+
+    // The practice round (round 3): the questions answered wrongly in the graded round, then its end, which routes on to `next`.
+    static GameObject Practice(GameObject canvas, GameObject next)
+    {
+        var practice = Add<PlaceholderPanel>(canvas, "practicePanel", false);
+        Quiz(practice.gameObject);
+        var end = Add<TopicOrMinigameHandler>(canvas, "practiceEnd", false);
+        Host.Add<EMOpenCloseMotion>(end.gameObject);
+        Button(Child(end.gameObject, "continue"), "Continue", end.PanelButtonPressed);
+        end.AdvanceTopic = true;
+        Drop(ref end.nextObjectMinigame);
+        Drop(ref end.nextObjectSkippingMinigame);
+        Drop(ref end.nextObjectRound3);
+        Re(ref end.nextObjectNewTopic, next);
+        Re(ref practice.nextObject, end.gameObject);
+        return practice.gameObject;
     }
 
     // The question round: the answer-button sets (multi-answer, true/false, four, three, two answers), the question's texts
@@ -401,13 +418,16 @@ public static class CoreScene
         return row;
     }
 
-    // The pass/fail report, shown while it is sent once the course is complete: the round end checks for it.
-    static void GameEnd(GameObject canvas, TopicOrMinigameHandler roundEnd)
+    // The pass/fail report, shown while it is sent once the course is complete: the round ends check for it.
+    static void GameEnd(GameObject canvas, TopicOrMinigameHandler[] roundEnds)
     {
         var gameEnd = Add<GameEndSendServerData>(canvas, "gameEndSendServerData", false);
         Leaf<TextMeshProUGUI>(gameEnd.gameObject, "sending").text = "Sending your results";
-        roundEnd.GameOverCheck = true;
-        roundEnd.nextObjectSkippingMinigame = gameEnd.gameObject;
+        foreach (var roundEnd in roundEnds)
+        {
+            roundEnd.GameOverCheck = true;
+            roundEnd.nextObjectSkippingMinigame = gameEnd.gameObject;
+        }
     }
 
     // Home's high scores, also the schedule's Hall of Fame: the overall table, a row per player (rank, name, score, the

@@ -4,18 +4,6 @@ using Xunit;
 
 public class CoreTests
 {
-    const string SignIn = @"
-        type email ann.lee@example.com
-        tap next
-        type userEnteredPin Ann Lee
-        tap next
-        wait 3";
-
-    static JToken Registration(Server server, string email) =>
-        server.State()["players"][email]["registrations"].First(r => (string)r["mnemonic"] == "amll");
-
-    static int Count(string text, string part) => text.Split(part).Length - 1;
-
     [Fact]
     public void StartsOnSignInAndQuitsThroughItsDialog()
     {
@@ -23,7 +11,7 @@ public class CoreTests
         var (screen, _) = Session.Play(server, Session.TempDir(), "core", "show\nquit\nshow\ntap quit\nshow");
         Assert.Contains("signInPanel/signIn/email [input \"\"]", screen);
         Assert.Contains("quitDialog/quit [button]", screen);
-        Assert.Equal(2, Count(screen, "signIn/email"));
+        Assert.Equal(2, Session.Count(screen, "signIn/email"));
     }
 
     [Fact]
@@ -31,10 +19,10 @@ public class CoreTests
     {
         using var server = new Server();
         string data = Session.TempDir();
-        var (screen, _) = Session.Play(server, data, "core", SignIn + "\nshow\nquit\ntap quit");
+        var (screen, _) = Session.Play(server, data, "core", Session.SignIn() + "\nshow\nquit\ntap quit");
         Assert.Contains("panelContinueWelcome/userName \"Ann Lee\"", screen);
-        var prefs = JObject.Parse(File.ReadAllText(Path.Combine(data, "PlayerPrefs.json")));
-        Assert.Equal((string)Registration(server, "ann.lee@example.com")["public_id"], (string)prefs["public_id"]);
+        var prefs = Session.Prefs(data);
+        Assert.Equal((string)Session.Registration(server)["public_id"], (string)prefs["public_id"]);
     }
 
     [Fact]
@@ -56,11 +44,11 @@ public class CoreTests
         string[] args = { "--UserName", "ann.lee@example.com", "--CourseMnemonic", "amll" };
         var (fresh, _) = Session.Play(server, Session.TempDir(), "core", "wait 3\nshow", args);
         Assert.Contains("panelContinueWelcome/progressRatio", fresh);
-        Assert.NotEqual("", (string)Registration(server, "ann.lee@example.com")["public_id"]);
+        Assert.NotEqual("", (string)Session.Registration(server)["public_id"]);
 
         // On a device where the player signed in before, the silent sign-in sends the name typed then.
         string data = Session.TempDir();
-        Session.Play(server, data, "core", SignIn + "\nquit\ntap quit");
+        Session.Play(server, data, "core", Session.SignIn() + "\nquit\ntap quit");
         var (again, _) = Session.Play(server, data, "core", "wait 3\nshow", args);
         Assert.Contains("panelContinueWelcome/userName \"Ann Lee\"", again);
     }
@@ -70,8 +58,8 @@ public class CoreTests
     {
         using var server = new Server();
         string data = Session.TempDir();
-        var topics = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "SampleData", "questions.json")))["quiz"]["topic"];
-        var (first, _) = Session.Play(server, data, "core", SignIn + "\ntap scheduleButton\nshow\nquit\ntap quit");
+        var topics = Session.Sample("questions.json")["quiz"]["topic"];
+        var (first, _) = Session.Play(server, data, "core", Session.SignIn() + "\ntap scheduleButton\nshow\nquit\ntap quit");
         foreach (var topic in topics)
             Assert.Contains("courseName \"" + (string)topic["heading"] + "\"", first);
         Assert.Contains("progressRatio \"0/" + topics.Count() + "\"", first);

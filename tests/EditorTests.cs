@@ -3,13 +3,10 @@ using Xunit;
 
 public class EditorTests
 {
-    static readonly HttpClient http = new HttpClient();
-
     // The editor asks for the course with the public_id the course app's sign-in left in the prefs of the same data folder.
     static string SignedIn(Server server)
     {
-        var form = new FormUrlEncodedContent(new Dictionary<string, string> { ["email"] = "editor@example.com", ["name"] = "Ed", ["course_mnemonic"] = "amll" });
-        string id = (string)JObject.Parse(http.PostAsync(server.Url + "/player_registrations", form).Result.Content.ReadAsStringAsync().Result)["player_registration"]["public_id"];
+        string id = (string)JObject.Parse(server.Send(HttpMethod.Post, "/player_registrations", "email", "editor@example.com", "name", "Ed", "course_mnemonic", "amll"))["player_registration"]["public_id"];
         string data = Session.TempDir();
         File.WriteAllText(Path.Combine(data, "PlayerPrefs.json"), new JObject { ["public_id"] = id }.ToString());
         return data;
@@ -46,7 +43,7 @@ public class EditorTests
         Assert.Contains("round1/questionText [input \"Money laundering makes criminal money look legitimate.\"]", screen);
         Assert.Contains("round1/questionText [input \"Which of these is a warning sign?\"]", screen);
         Assert.Contains("popupText \"Completed OK\"", screen);
-        Assert.Contains("Laundering makes dirty money look clean.", (string)JObject.Parse(File.ReadAllText(Path.Combine(data, "PlayerPrefs.json")))["GameDataJSON"]);
+        Assert.Contains("Laundering makes dirty money look clean.", (string)Session.Prefs(data)["GameDataJSON"]);
         Assert.Contains("Laundering makes dirty money look clean.", File.ReadAllText(export));
         Assert.Equal(2, (int)server.State()["questions"]["amll"]["version"]);
 

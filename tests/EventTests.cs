@@ -4,24 +4,14 @@ using Xunit;
 
 public class EventTests
 {
-    const string SignIn = @"
-        type email ann.lee@example.com
-        tap next
-        type userEnteredPin Ann Lee
-        tap next
-        wait 3";
-
     const string Row = "schedulePanel/scrollRect/Viewport/Content/";
-
-    // Each `show` starts with the header's score; the screens in the order they were shown.
-    static string[] Screens(string output) => output.Split("GeneralData/header/score/scoreText").Skip(1).ToArray();
 
     [Fact]
     public void ShowsTheScheduleWithSpeakersAndTheExhibitorsAndOpensWhatIsTapped()
     {
         using var server = new Server();
         string data = Session.TempDir();
-        var (screen, log) = Session.Play(server, data, "core", SignIn + @"
+        var (screen, log) = Session.Play(server, data, "core", Session.SignIn() + @"
             tap scheduleButton
             show
             tap ""Reporting workshop""
@@ -47,7 +37,7 @@ public class EventTests
     public void AnswersThePulseSurveyOfASessionAndEarnsItsPoints()
     {
         using var server = new Server();
-        var (screen, _) = Session.Play(server, Session.TempDir(), "core", SignIn + @"
+        var (screen, _) = Session.Play(server, Session.TempDir(), "core", Session.SignIn() + @"
             tap scheduleButton
             tap ""Spotting money laundering/survey""
             tap buttonNext
@@ -75,12 +65,12 @@ public class EventTests
             show
             quit
             tap quit");
-        var screens = Screens(screen);
-        Assert.Contains("select/selectors/Team/unanswered \"Please select your team\"", screens[0]);
-        Assert.Contains("stars/question \"How was the venue?\"", screens[1]);
-        Assert.Contains("radios/question \"Would you recommend this session?\"", screens[2]);
-        Assert.Contains(Row + "Monday/Spotting money laundering/complete \"Surveyed\"", screens[3]);
-        Assert.StartsWith(" \"250\"", screens[3]);
+        var screens = Session.Screens(screen);
+        Assert.Contains("select/selectors/Team/unanswered \"Please select your team\"", screens[1]);
+        Assert.Contains("stars/question \"How was the venue?\"", screens[2]);
+        Assert.Contains("radios/question \"Would you recommend this session?\"", screens[3]);
+        Assert.Contains(Row + "Monday/Spotting money laundering/complete \"Surveyed\"", screens[4]);
+        Assert.StartsWith(" \"250\"", screens[4]);
 
         var sent = JObject.Parse((string)server.State()["rows"]["survey"].Single()["survey_data"]);
         Assert.Equal("Operations", (string)sent["selector"]["selectors"][0]["answer"]);
@@ -114,14 +104,14 @@ public class EventTests
             show
             quit
             tap quit");
-        var screens = Screens(screen);
+        var screens = Session.Screens(screen);
         // The form's texts are the server's (GET /contact).
-        Assert.Contains("contact/nameField/intructionText \"Please enter your name\"", screens[0]);
-        Assert.Contains("contact/popup/text \"Thank you Eve Stone. We have your trial request and will answer at eve@example.com.\"", screens[1]);
+        Assert.Contains("contact/nameField/intructionText \"Please enter your name\"", screens[1]);
+        Assert.Contains("contact/popup/text \"Thank you Eve Stone. We have your trial request and will answer at eve@example.com.\"", screens[2]);
         var message = server.State()["rows"]["user_messages"].Single();
         Assert.Equal("trial_request", (string)message["subject"]);
         Assert.Equal("Please give me a trial.", (string)message["content"]);
-        Assert.DoesNotContain("contact/", screens[2]);
-        Assert.Contains("signInPanel/enterPin/next", screens[2]);
+        Assert.DoesNotContain("contact/", screens[3]);
+        Assert.Contains("signInPanel/enterPin/next", screens[3]);
     }
 }

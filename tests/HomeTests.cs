@@ -4,26 +4,16 @@ using Xunit;
 
 public class HomeTests
 {
-    const string SignIn = @"
-        type email ann.lee@example.com
-        tap next
-        type userEnteredPin Ann Lee
-        tap next
-        wait 8";
-
-    static JToken Registration(Server server) =>
-        server.State()["players"]["ann.lee@example.com"]?["registrations"]?.FirstOrDefault(r => (string)r["mnemonic"] == "amll");
+    static readonly string SignIn = Session.SignIn() + "\nwait 5";
 
     // Waits until the player has reached home once (its first visit saves the session on the server).
     static JToken AtHome(Server server)
     {
         for (int i = 0; i < 300; i++, Thread.Sleep(100))
-            if (Registration(server)?["session"] is JValue { Value: string })
-                return Registration(server);
+            if (Session.Registration(server)?["session"] is JValue { Value: string })
+                return Session.Registration(server);
         throw new TimeoutException("never reached home");
     }
-
-    static JObject Prefs(string data) => JObject.Parse(File.ReadAllText(Path.Combine(data, "PlayerPrefs.json")));
 
     [Fact]
     public void HomeShowsProgressTabsAndTheUpdateThenContinuesToTheIntro()
@@ -32,10 +22,9 @@ public class HomeTests
         var (screen, _) = Session.Play(server, Session.TempDir(), "core", SignIn + "\nshow", () =>
         {
             // The question editor publishes a newer quiz that keeps only the first topic.
-            var quiz = (JObject)JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "SampleData", "questions.json")))["quiz"];
+            var quiz = (JObject)Session.Sample("questions.json")["quiz"];
             ((JArray)quiz["topic"]).RemoveAt(1);
-            var form = new FormUrlEncodedContent(new Dictionary<string, string> { ["question[id]"] = "101", ["question[quiz]"] = quiz.ToString(), ["question[active]"] = "false", ["question[description]"] = "v2" });
-            new HttpClient().PutAsync(server.Url + "/questions/101/" + (string)AtHome(server)["public_id"], form).Result.EnsureSuccessStatusCode();
+            server.Send(HttpMethod.Put, "/questions/101/" + (string)AtHome(server)["public_id"], "question[id]", "101", "question[quiz]", quiz.ToString(), "question[active]", "false", "question[description]", "v2");
             return "wait 6\nshow\ntap updateNowInfo\nwait 10\nshow\ntap scheduleButton\nshow\ntap exhibitorButton\nshow\ntap continue\nwait 2\nshow";
         });
         string[] shows = screen.Split("GeneralData/header/score/scoreText \"0\"");
@@ -73,13 +62,13 @@ public class HomeTests
             tap quit");
         Assert.Contains("avatarSelectPanel/gridLayout/Item 4 [button]", screen);
         Assert.Contains("panelContinueWelcome/changeAvatar", screen.Split("avatarSelectPanel/next")[1]);
-        Assert.Equal("avatar3", (string)JObject.Parse((string)Registration(server)["preferences"])["avatarName"]);
-        Assert.Equal("avatar3", (string)Registration(server)["avatar"]);
-        Assert.Equal("avatar3", (string)JObject.Parse((string)Prefs(data)["GeneralData_SavedData"])["avatarSprite"]);
+        Assert.Equal("avatar3", (string)JObject.Parse((string)Session.Registration(server)["preferences"])["avatarName"]);
+        Assert.Equal("avatar3", (string)Session.Registration(server)["avatar"]);
+        Assert.Equal("avatar3", (string)JObject.Parse((string)Session.Prefs(data)["GeneralData_SavedData"])["avatarSprite"]);
 
         string device = Session.TempDir();
         Session.Play(server, device, "core", SignIn + "\nquit\ntap quit");
-        Assert.Equal("avatar3", (string)JObject.Parse((string)Prefs(device)["GeneralData_SavedData"])["avatarSprite"]);
+        Assert.Equal("avatar3", (string)JObject.Parse((string)Session.Prefs(device)["GeneralData_SavedData"])["avatarSprite"]);
     }
 
     [Fact]
@@ -94,7 +83,7 @@ public class HomeTests
         var (kept, _) = Session.Play(server, data, "core", "wait 8\nshow\nkey Escape\ntap quitDialog/signOut");
         Assert.Contains("panelContinueWelcome/userName \"Ann Lee\"", kept);
 
-        var (signedOut, _) = Session.Play(server, data, "core", "wait 2\nshow" + SignIn + "\nwait 4\ntap logoutButton\ntap logoutDialog/yes\nwait 1\nshow");
+        var (signedOut, _) = Session.Play(server, data, "core", "wait 2\nshow\n" + SignIn + "\nwait 4\ntap logoutButton\ntap logoutDialog/yes\nwait 1\nshow");
         string[] parts = signedOut.Split("signInPanel/signIn/email [input \"\"]");
         Assert.Equal(3, parts.Length);
         Assert.DoesNotContain("panelContinueWelcome", parts[2]);
@@ -105,7 +94,7 @@ public class HomeTests
         var (reset, log) = Session.Play(fresh, Session.TempDir(), "core", SignIn, () =>
         {
             fresh.Admin("reset", "public_id", (string)AtHome(fresh)["public_id"], "types", "logout questions");
-            return "wait 12\nshow" + SignIn + "\nshow";
+            return "wait 12\nshow\n" + SignIn + "\nshow";
         });
         Assert.Contains("signInPanel/signIn/email", reset.Split("panelContinueWelcome/userName")[0]);
         Assert.Contains("panelContinueWelcome/userName \"Ann Lee\"", reset.Split("signInPanel/signIn/email")[1]);

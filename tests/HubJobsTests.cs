@@ -1,65 +1,17 @@
 // The hub's jobs after sign-in, through the player and the server stand-in: the course list, the cards' progress,
 // launching courses and coming back, and the debug menu that the debug PIN turns on.
-using System.Diagnostics;
-using System.Text;
 using System.Text.RegularExpressions;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
 public class HubJobsTests
 {
-    static int Count(string text, string part) => text.Split(part).Length - 1;
-
-    // Each `show` starts with the header's score, so a run's output splits into its screens (index 1 is the first).
-    static string[] Screens(string output) => output.Split("GeneralData/header/score/scoreText");
-
-    // The PIN the server has e-mailed (printed) for this address, once it has.
-    static string Pin(Server server, string email)
-    {
-        for (int i = 0; i < 200; i++, Thread.Sleep(100))
-            if (server.State()["players"][email]?["pin"] is JValue { Value: string pin })
-                return pin;
-        throw new TimeoutException("no PIN for " + email);
-    }
-
-    static string SignIn(Server server, string email) => "type userEnteredPin " + Pin(server, email) + "\ntap panelEnterPin/next\nwait 3\n";
-
-    static JToken Registration(Server server, string email, string mnemonic) =>
-        server.State()["players"][email]["registrations"].First(r => (string)r["mnemonic"] == mnemonic);
-
-    // The hub run a command at a time, reading each screen back as the commands' `show` prints it.
-    sealed class Hub : IDisposable
-    {
-        readonly Process player;
-
-        public Hub(Server server, string data)
-        {
-            player = Session.Start("player.dll", "--app", "hub", "--server", server.Url, "--data", data, "--step", "0.1");
-            player.StandardError.ReadToEndAsync();
-        }
-
-        public string Show(string commands)
-        {
-            player.StandardInput.Write(commands.Replace("\n    ", "\n").Trim() + "\nshow\nend-of-screen\n");
-            player.StandardInput.Flush();
-            var screen = new StringBuilder();
-            for (string line; (line = player.StandardOutput.ReadLine()) != null && !line.Contains("'end-of-screen'");)
-                screen.AppendLine(line);
-            return screen.ToString();
-        }
-
-        public void Dispose()
-        {
-            player.StandardInput.Write("quit\ntap quit\n");
-            player.StandardInput.Close();
-            if (!player.WaitForExit(60000)) player.Kill(true);
-        }
-    }
+    static string SignIn(Server server, string email) => "type userEnteredPin " + Session.Pin(server, email) + "\ntap panelEnterPin/next\nwait 3\n";
 
     // The button of the question on screen whose answer the sample data calls wrong, e.g. "trueFalse/answer1".
     static string WrongAnswer(string screen)
     {
-        var quiz = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "SampleData", "questions.json")));
+        var quiz = Session.Sample("questions.json");
         var wrong = quiz.SelectTokens("$..wrong[*].answer").Select(a => (string)a).ToHashSet();
         return Regex.Matches(screen, @"quiz/(\w+/answer\d) \[button\] ""(.*)""").First(m => wrong.Contains(m.Groups[2].Value)).Groups[1].Value;
     }
@@ -74,21 +26,21 @@ public class HubJobsTests
             server.Admin("register", "email", "list@example.com", "mnemonic", "cyber_security");
             return signIn + "show\ntap core\nshow\ntap alphabetical\nwait 6\nshow\nwait 60\nshow\nquit\ntap quit";
         });
-        string[] screens = Screens(output);
+        string[] screens = Session.Screens(output);
 
-        Assert.Equal(3, Count(screens[1], "/courseNameText"));
+        Assert.Equal(3, Session.Count(screens[1], "/courseNameText"));
         Assert.Contains("HUB_Main/filters/progress [x]", screens[1]);
         Assert.Contains("rollingInfo/textObject/title \"Welcome\"", screens[1]);
-        Assert.Equal(1, Count(screens[2], "/courseNameText"));
+        Assert.Equal(1, Session.Count(screens[2], "/courseNameText"));
         Assert.Contains("gridLayout/amll/courseNameText", screens[2]);
         Assert.Contains("HUB_Main/filters/core [x]", screens[2]);
-        Assert.Equal(3, Count(screens[3], "/courseNameText"));
+        Assert.Equal(3, Session.Count(screens[3], "/courseNameText"));
         Assert.True(screens[3].IndexOf("gridLayout/amll/") < screens[3].IndexOf("gridLayout/gdpr_primer/"));
         Assert.True(screens[3].IndexOf("gridLayout/gdpr_primer/") < screens[3].IndexOf("gridLayout/pulse/"));
         Assert.DoesNotContain("title \"Welcome\"", screens[3]);
         Assert.Contains("rollingInfo/textObject/title", screens[3]);
         Assert.Contains("gridLayout/cyber_security/courseNameText \"Cyber Security\"", screens[4]);
-        Assert.NotEqual("", (string)Registration(server, "list@example.com", "cyber_security")["public_id"]);
+        Assert.NotEqual("", (string)Session.Registration(server, "list@example.com", "cyber_security")["public_id"]);
     }
 
     [Fact]
@@ -98,7 +50,7 @@ public class HubJobsTests
         string data = Session.TempDir();
         var (output, _) = Session.Play(server, data, "hub", "type email cards@example.com\ntap panelSignin/next", () =>
             SignIn(server, "cards@example.com") + "show\ntap amll/launchButton\nwait 8\ntap returnToHub\nwait 3\nshow\nquit\ntap quit");
-        string[] screens = Screens(output);
+        string[] screens = Session.Screens(output);
         Assert.DoesNotContain("gridLayout/amll/score", screens[1]);
         Assert.Contains("gridLayout/amll/score \"0\"", screens[2]);
         Assert.Contains("gridLayout/amll/daysRemaining \"Days Remaining", screens[2]);
@@ -106,9 +58,7 @@ public class HubJobsTests
         Assert.DoesNotContain("gridLayout/gdpr_primer/score", screens[2]);
 
         // More played elsewhere (the course app on a phone sends its progress as the home does).
-        using var http = new HttpClient();
-        void Progress(string mnemonic, string json) => http.PostAsync(server.Url + "/progress/" + (string)Registration(server, "cards@example.com", mnemonic)["public_id"],
-            new FormUrlEncodedContent(new Dictionary<string, string> { ["progress"] = json })).Result.EnsureSuccessStatusCode();
+        void Progress(string mnemonic, string json) => server.Send(HttpMethod.Post, "/progress/" + (string)Session.Registration(server, "cards@example.com", mnemonic)["public_id"], "progress", json);
         Progress("amll", "{\"mnemonic\":\"amll\",\"appType\":0,\"progress\":50,\"score\":1200,\"ranking\":2,\"status\":1,\"day\":" + DateTime.Now.AddDays(10.5).Ticks + "}");
         Progress("gdpr_primer", "{\"mnemonic\":\"gdpr_primer\",\"appType\":1,\"progress\":100,\"score\":900,\"ranking\":1,\"status\":2,\"day\":0}");
         var (again, _) = Session.Play(server, data, "hub", "wait 2\nshow");
@@ -145,7 +95,7 @@ public class HubJobsTests
             show
             quit
             tap quit");
-        string[] screens = Screens(output);
+        string[] screens = Session.Screens(output);
         foreach (int home in new[] { 1, 3 })
         {
             Assert.Contains("panelContinueWelcome/progressRatio \"0/2\"", screens[home]);
@@ -158,10 +108,10 @@ public class HubJobsTests
         Assert.Contains("QuestionNumber \"Question 1 of 3\"", screens[4]);
         Assert.True(screens[5].Contains("QuestionNumber \"Question 2 of 3\"") || screens[5].Contains("wrongOrDontKnowDialog/ok"));
 
-        JToken gdpr = Registration(server, "launch@example.com", "gdpr_primer");
+        JToken gdpr = Session.Registration(server, "launch@example.com", "gdpr_primer");
         Assert.NotNull((string)gdpr["session"]);
         Assert.Equal("gdpr_primer", (string)JObject.Parse((string)gdpr["progress"])["mnemonic"]);
-        Assert.Equal("amll", (string)JObject.Parse((string)Registration(server, "launch@example.com", "amll")["progress"])["mnemonic"]);
+        Assert.Equal("amll", (string)JObject.Parse((string)Session.Registration(server, "launch@example.com", "amll")["progress"])["mnemonic"]);
     }
 
     [Fact]
@@ -170,37 +120,37 @@ public class HubJobsTests
         using var server = new Server();
         string data = Session.TempDir();
         string id;
-        using (var hub = new Hub(server, data))
+        using (var hub = new Live(server, "hub", data))
         {
-            Assert.Contains("serverErrorScreen/errorText", hub.Show("type email debug@example.com\ntap panelSignin/next\nwait 2\ntype userEnteredPin 67933\ntap panelEnterPin/next\nwait 3"));
-            hub.Show("tap tryAgain\n" + SignIn(server, "debug@example.com"));
-            Assert.Contains("panelContinueWelcome/debugButton [button] \"Debug\"", hub.Show("tap amll/launchButton\nwait 8"));
-            id = (string)Registration(server, "debug@example.com", "amll")["public_id"];
+            Assert.Contains("serverErrorScreen/errorText", hub.Do("type email debug@example.com\ntap panelSignin/next\nwait 2\ntype userEnteredPin 67933\ntap panelEnterPin/next\nwait 3"));
+            hub.Do("tap tryAgain\n" + SignIn(server, "debug@example.com"));
+            Assert.Contains("panelContinueWelcome/debugButton [button] \"Debug\"", hub.Do("tap amll/launchButton\nwait 8"));
+            id = (string)Session.Registration(server, "debug@example.com", "amll")["public_id"];
 
-            string menu = hub.Show("tap debugButton\nwait 1\ntap debugMenu/info\nwait 1");
+            string menu = hub.Do("tap debugButton\nwait 1\ntap debugMenu/info\nwait 1");
             Assert.Contains("debugMenu/AlwaysCorrect [ ]", menu);
             Assert.Contains("DebugInfo1Dialogue/Email \"debug@example.com\"", menu);
             Assert.Contains("DebugInfo1Dialogue/PublicID \"" + id + "\"", menu);
             Assert.Contains("DebugInfo1Dialogue/QuestionsJSONFile \"amll.json\"", menu);
 
-            string home = hub.Show("tap AlwaysCorrect\ntap forceResetProgress\nwait 1\ntap debugMenu/exit\nwait 3");
+            string home = hub.Do("tap AlwaysCorrect\ntap forceResetProgress\nwait 1\ntap debugMenu/exit\nwait 3");
             Assert.Contains("panelContinueWelcome/progressRatio \"0/2\"", home);
             Assert.Contains("scoreText \"0\"", home);
             Assert.Contains(server.State()["rows"]["scores"], row => (string)row["public_id"] == id && (string)row["score"] == "0");
 
-            string question = hub.Show("tap panelContinueWelcome/continue\nwait 2\ntap topicIntro/start\nwait 3");
-            string next = hub.Show("tap " + WrongAnswer(question) + "\nwait 3");
+            string question = hub.Do("tap panelContinueWelcome/continue\nwait 2\ntap topicIntro/start\nwait 3");
+            string next = hub.Do("tap " + WrongAnswer(question) + "\nwait 3");
             Assert.Contains("scoreText \"50\"", next);
             Assert.Contains("QuestionNumber \"Question 2 of 3\"", next);
         }
 
         // Started again (no debug PIN this time): the saved debug settings still count a wrong answer correct.
-        using (var hub = new Hub(server, data))
+        using (var hub = new Live(server, "hub", data))
         {
-            hub.Show("wait 2\ntap amll/launchButton\nwait 8");
-            string question = hub.Show("tap panelContinueWelcome/continue\nwait 2\ntap topicIntro/start\nwait 3");
+            hub.Do("wait 2\ntap amll/launchButton\nwait 8");
+            string question = hub.Do("tap panelContinueWelcome/continue\nwait 2\ntap topicIntro/start\nwait 3");
             Assert.Contains("QuestionNumber \"Question 1 of 3\"", question);
-            string next = hub.Show("tap " + WrongAnswer(question) + "\nwait 3");
+            string next = hub.Do("tap " + WrongAnswer(question) + "\nwait 3");
             Assert.Contains("scoreText \"50\"", next);
             Assert.Contains("QuestionNumber \"Question 2 of 3\"", next);
             Assert.DoesNotContain("wrongOrDontKnowDialog/ok", next);

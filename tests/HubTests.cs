@@ -4,17 +4,6 @@ using Xunit;
 
 public class HubTests
 {
-    static int Count(string text, string part) => text.Split(part).Length - 1;
-
-    // The PIN the server has e-mailed (printed) for this address, once it has.
-    static string Pin(Server server, string email)
-    {
-        for (int i = 0; i < 200; i++, Thread.Sleep(100))
-            if (server.State()["players"][email]?["pin"] is JValue { Value: string pin })
-                return pin;
-        throw new TimeoutException("no PIN for " + email);
-    }
-
     [Fact]
     public void StartsOnTheHubsSignInAndQuitsThroughItsDialog()
     {
@@ -23,7 +12,7 @@ public class HubTests
         Assert.Contains("SignIn_Hub/panelSignin/email [input \"\"]", screen);
         Assert.DoesNotContain("signInPanel/signIn/email", screen);
         Assert.Contains("quitDialog/quit [button]", screen);
-        Assert.Equal(2, Count(screen, "panelSignin/email"));
+        Assert.Equal(2, Session.Count(screen, "panelSignin/email"));
     }
 
     [Fact]
@@ -34,16 +23,16 @@ public class HubTests
         var (screen, _) = Session.Play(server, data, "hub", @"
             type email hub.user@example.com
             tap panelSignin/next", () => @"
-            type userEnteredPin " + Pin(server, "hub.user@example.com") + @"
+            type userEnteredPin " + Session.Pin(server, "hub.user@example.com") + @"
             tap panelEnterPin/next
             wait 3
             show
             quit
             tap quit");
-        var courses = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "SampleData", "courses.json")))["courses"].Where(c => (bool)c["everyone"]);
+        var courses = Session.Sample("courses.json")["courses"].Where(c => (bool)c["everyone"]);
         foreach (var course in courses)
             Assert.Contains("HUB_Main/gridLayout/" + (string)course["mnemonic"] + "/courseNameText", screen);
-        Assert.Equal(courses.Count(), Count(screen, "/courseNameText"));
+        Assert.Equal(courses.Count(), Session.Count(screen, "/courseNameText"));
         Assert.DoesNotContain("SignIn_Hub", screen);
 
         var (again, _) = Session.Play(server, data, "hub", "wait 2\nshow");

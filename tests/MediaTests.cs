@@ -5,15 +5,7 @@ using Xunit;
 
 public class MediaTests
 {
-    const string SignIn = @"
-        type email ann.lee@example.com
-        tap next
-        type userEnteredPin Ann Lee
-        tap next
-        wait 3
-        show
-        quit
-        tap quit";
+    static readonly string SignIn = Session.SignIn() + "\nshow\nquit\ntap quit";
 
     const string Restart = "wait 3\nshow\nquit\ntap quit";
 
@@ -30,7 +22,7 @@ public class MediaTests
         Assert.Contains("panelContinueWelcome/userName \"Ann Lee\"", screen);
         foreach (string name in new[] { "topic1.mp4", "topic1.srt", "topic2.mp4" })
             Assert.Equal(Md5(Served(name)), Md5(Path.Combine(data, name)));
-        Assert.NotNull(JObject.Parse(File.ReadAllText(Path.Combine(data, "PlayerPrefs.json")))["TopicAnimationsData_bin"]);
+        Assert.NotNull(Session.Prefs(data)["TopicAnimationsData_bin"]);
 
         string topic1 = Path.Combine(data, "topic1.mp4"), topic2 = Path.Combine(data, "topic2.mp4");
         DateTime kept = File.GetLastWriteTimeUtc(topic1);
@@ -47,12 +39,10 @@ public class MediaTests
     {
         using var server = new Server();
         Session.Play(server, Session.TempDir(), "core", SignIn);
-        string id = (string)server.State()["players"]["ann.lee@example.com"]["registrations"].First(r => (string)r["mnemonic"] == "amll")["public_id"];
-        using var http = new HttpClient();
-        var quiz = JObject.Parse(http.GetStringAsync(server.Url + "/questions/" + id + "?public_id=" + id).Result);
+        string id = (string)Session.Registration(server)["public_id"];
+        var quiz = JObject.Parse(server.Send(HttpMethod.Get, "/questions/" + id + "?public_id=" + id));
         quiz["quiz"]["topic"][1]["mediaAssets"][0]["video_download_url"] = server.Url + "/files/missing.mp4";
-        var form = new FormUrlEncodedContent(new Dictionary<string, string> { ["question[quiz]"] = quiz["quiz"].ToString() });
-        http.PutAsync(server.Url + "/questions/" + quiz["id"] + "/" + id, form).Result.EnsureSuccessStatusCode();
+        server.Send(HttpMethod.Put, "/questions/" + quiz["id"] + "/" + id, "question[quiz]", quiz["quiz"].ToString());
 
         string data = Session.TempDir();
         var (screen, _) = Session.Play(server, data, "core", SignIn);

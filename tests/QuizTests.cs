@@ -1,49 +1,12 @@
 // Playing a topic through the player and the server stand-in: the question rounds, and the card quiz (--app cards).
-using System.Diagnostics;
-using System.Text;
 using System.Text.RegularExpressions;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
 public class QuizTests
 {
-    const string SignIn = @"
-        type email ann.lee@example.com
-        tap next
-        type userEnteredPin Ann Lee
-        tap next
-        wait 3";
-
-    static readonly JToken[] Questions = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "SampleData", "questions.json")))
-        ["quiz"]["topic"].SelectMany(t => t["round"]).SelectMany(r => r["questionGroup"]).SelectMany(g => g["question"]).ToArray();
-
-    // The player run a step at a time, so that the test reads the screen before it picks an answer.
-    sealed class Live : IDisposable
-    {
-        readonly Process p;
-
-        public Live(Server server, string app)
-        {
-            p = Session.Start("player.dll", "--app", app, "--server", server.Url, "--data", Session.TempDir(), "--step", "0.1");
-            p.StandardError.ReadToEndAsync();
-        }
-
-        // Runs the commands and `show`; the unknown command after them marks the end of what they printed.
-        public string Do(string commands)
-        {
-            p.StandardInput.Write(commands.Replace("\n    ", "\n").Trim() + "\nshow\nend\n");
-            p.StandardInput.Flush();
-            var screen = new StringBuilder();
-            for (string line; (line = p.StandardOutput.ReadLine()) != null && line != "error: unknown command 'end'";) screen.AppendLine(line);
-            return screen.ToString();
-        }
-
-        public void Dispose()
-        {
-            p.StandardInput.Close();
-            if (!p.WaitForExit(30000)) p.Kill(true);
-        }
-    }
+    static readonly JToken[] Questions = Session.Sample("questions.json")["quiz"]["topic"]
+        .SelectMany(t => t["round"]).SelectMany(r => r["questionGroup"]).SelectMany(g => g["question"]).ToArray();
 
     // The shown button (its name in the pattern's group) that is, or is not, the correct answer of the question shown as `label "…"`.
     static string Pick(string screen, string label, string button, bool right)
@@ -63,7 +26,7 @@ public class QuizTests
         using var server = new Server();
         using (var app = new Live(server, "core"))
         {
-            app.Do(SignIn);
+            app.Do(Session.SignIn());
             string first = app.Do("tap continue\nwait 1\ntap start\nwait 1");
             Assert.Contains("QuestionNumber \"Question 1 of 3\"", first);
             Assert.Contains("dontKnow [button] \"I don't know\"", first);
@@ -81,18 +44,17 @@ public class QuizTests
             Assert.Contains("wrongOrDontKnowDialog/explanationText", dontKnow);
             Assert.Contains("scoreText \"25\"", dontKnow);
             Assert.Contains("roundEnd/continue [button]", app.Do("tap ok\nwait 1"));
-            Assert.Contains("Panel_TopicResults2/", app.Do("tap roundEnd/continue\nwait 1"));
 
-            // One right answer of three fails the topic, so Continue plays it again: one question runs out of time.
-            string late = app.Do("tap exit\nwait 1\ntap continue\nwait 1\ntap start\nwait 21");
+            // The wrong and the don't-know questions come again in the practice round: one runs out of time.
+            string late = app.Do("tap roundEnd/continue\nwait 21");
             Assert.Contains("wrongOrDontKnowDialog/headingText \"Out Of Time\"", late);
             string next = app.Do("tap ok\nwait 1");
-            next = app.Do("tap " + Answer(next, true) + "\nwait 4");
-            Assert.Contains("roundEnd/continue [button]", app.Do("tap " + Answer(next, true) + "\nwait 5"));
+            Assert.Contains("practiceEnd/continue [button]", app.Do("tap " + Answer(next, true) + "\nwait 5"));
+            Assert.Contains("Panel_TopicResults2/", app.Do("tap practiceEnd/continue\nwait 1"));
         }
         var rows = server.State()["rows"];
-        Assert.Equal(new[] { "1", "0", "3", "2", "1", "1" }, rows["stats"].Select(r => (string)r["result"]));
-        Assert.Equal(new[] { "25", "75" }, rows["scores"].Select(r => (string)r["score"]).Distinct());
+        Assert.Equal(new[] { "1", "0", "3", "2", "1" }, rows["stats"].Select(r => (string)r["result"]));
+        Assert.Equal(new[] { "30" }, rows["scores"].Select(r => (string)r["score"]).Distinct());
     }
 
     [Fact]
@@ -102,7 +64,7 @@ public class QuizTests
         string score;
         using (var app = new Live(server, "cards"))
         {
-            app.Do(SignIn);
+            app.Do(Session.SignIn());
             Assert.Contains("cards/cardQuestion/showAnswer [button]", app.Do("tap continue\nwait 1\ntap start\nwait 1"));
             Assert.Contains("cards/cardAnswer/question", app.Do("tap showAnswer\nwait 1"));
             string question = app.Do("tap nextCard\nwait 1\ntap showAnswer\nwait 1\ntap nextCard\nwait 1\ntap showAnswer\nwait 1\ntap nextCard\nwait 1");

@@ -236,7 +236,8 @@ public class QuizQuestionsGame : MonoBehaviour
 		wrongOrDontKnowDialog.gameObject.SetActive(false);
 		GeneralData.ValidateShuffledQuestionData();
  
- 		GeneralData.Round = (int)GeneralData.RoundNumber.GRADED;
+		if(GeneralData.Round != (int)GeneralData.RoundNumber.PRACTICE)
+ 			GeneralData.Round = (int)GeneralData.RoundNumber.GRADED;
 		// SetRound can change the requested graded round, so the value it returns is the one kept.
 		GeneralData.Round = QuizQuestionsData.SetRound(GeneralData.Round);
 		NudgeData.repeatQuestionIndex = 0;      // reset that we're watching the repeats for this particular quesiton
@@ -540,6 +541,8 @@ public class QuizQuestionsGame : MonoBehaviour
 
 	public void SelectivelyAddQuesitonToRound3()
 	{
+		if(GeneralData.Round == (int)GeneralData.RoundNumber.GRADED)
+			QuizQuestionsData.Instance.AddCurrentQuestionToRound3();
 	}
 
 
