@@ -70,6 +70,7 @@ public class ResultsTests
         JToken report = Rows(server, "results", id).Single();
         Assert.Equal("True", (string)report["passed"]);
         Assert.Equal("True", (string)report["completed_normal"]);
+        Assert.Equal("300", (string)report["score"]);  // both topics' rounds, also across the restart
     }
 
     [Fact]

@@ -2062,7 +2062,7 @@ public class GeneralData : MonoBehaviour {
         public int GetTotalScore()
         {
             int totalScore = 0;
-            totalScore = roundScores[0];
+            totalScore = roundScores[0] + roundScores[1] + roundScores[2];
             return totalScore;
         }
 
