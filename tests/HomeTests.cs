@@ -19,29 +19,27 @@ public class HomeTests
     public void HomeShowsProgressTabsAndTheUpdateThenContinuesToTheIntro()
     {
         using var server = new Server();
-        var (screen, _) = Session.Play(server, Session.TempDir(), "core", SignIn + "\nshow", () =>
-        {
-            // The question editor publishes a newer quiz that keeps only the first topic.
-            var quiz = (JObject)Session.Sample("questions.json")["quiz"];
-            ((JArray)quiz["topic"]).RemoveAt(1);
-            server.Send(HttpMethod.Put, "/questions/101/" + (string)AtHome(server)["public_id"], "question[id]", "101", "question[quiz]", quiz.ToString(), "question[active]", "false", "question[description]", "v2");
-            return "wait 6\nshow\ntap updateNowInfo\nwait 10\nshow\ntap scheduleButton\nshow\ntap exhibitorButton\nshow\ntap continue\nwait 2\nshow";
-        });
-        string[] shows = screen.Split("GeneralData/header/score/scoreText \"0\"");
-        Assert.Contains("panelContinueWelcome/userName \"Ann Lee\"", shows[1]);
-        Assert.Contains("panelContinueWelcome/daysRemainingText \"Days Remaining : ", shows[1]);
-        Assert.Contains("progressRatio \"0/2\"", shows[1]);
-        Assert.Contains("[button] \"Schedule\"", shows[1]);
-        Assert.DoesNotContain("updateNowInfo", shows[1]);
-        Assert.Contains("updateNowInfo [button] \"Update now\"", shows[2]);
-        Assert.Contains("progressRatio \"0/1\"", shows[3]);
-        Assert.DoesNotContain("updateNowInfo", shows[3]);
-        Assert.Contains("schedulePanel/scrollRect/Viewport/Content/Monday/Spotting money laundering/courseName", shows[4]);
-        Assert.DoesNotContain("exhibitorPanel", shows[4]);
-        Assert.Contains("exhibitorPanel/", shows[5]);
-        Assert.DoesNotContain("schedulePanel", shows[5]);
-        Assert.Contains("topicIntro/start [button]", shows[6]);
-        Assert.DoesNotContain("panelContinueWelcome", shows[6]);
+        using var app = new Live(server, "core");
+        string home = app.Do(SignIn);
+        // The question editor publishes a newer quiz that keeps only the first topic.
+        var quiz = (JObject)Session.Sample("questions.json")["quiz"];
+        ((JArray)quiz["topic"]).RemoveAt(1);
+        server.Send(HttpMethod.Put, "/questions/101/" + (string)AtHome(server)["public_id"], "question[id]", "101", "question[quiz]", quiz.ToString(), "question[active]", "false", "question[description]", "v2");
+        string[] shows = { home, app.Do("wait 6"), app.Do("tap updateNowInfo\nwait 10"), app.Do("tap scheduleButton"), app.Do("tap exhibitorButton"), app.Do("tap continue\nwait 2") };
+        Assert.Contains("panelContinueWelcome/userName \"Ann Lee\"", shows[0]);
+        Assert.Contains("panelContinueWelcome/daysRemainingText \"Days Remaining : ", shows[0]);
+        Assert.Contains("progressRatio \"0/2\"", shows[0]);
+        Assert.Contains("[button] \"Schedule\"", shows[0]);
+        Assert.DoesNotContain("updateNowInfo", shows[0]);
+        Assert.Contains("updateNowInfo [button] \"Update now\"", shows[1]);
+        Assert.Contains("progressRatio \"0/1\"", shows[2]);
+        Assert.DoesNotContain("updateNowInfo", shows[2]);
+        Assert.Contains("schedulePanel/scrollRect/Viewport/Content/Monday/Spotting money laundering/courseName", shows[3]);
+        Assert.DoesNotContain("exhibitorPanel", shows[3]);
+        Assert.Contains("exhibitorPanel/", shows[4]);
+        Assert.DoesNotContain("schedulePanel", shows[4]);
+        Assert.Contains("topicIntro/start [button]", shows[5]);
+        Assert.DoesNotContain("panelContinueWelcome", shows[5]);
     }
 
     [Fact]
