@@ -67,5 +67,16 @@ public class CoreTests
         var (again, _) = Session.Play(server, data, "core", "wait 3\nshow");
         Assert.Contains("panelContinueWelcome/userName \"Ann Lee\"", again);
         Assert.DoesNotContain("signIn/email", again);
+
+        // With the server down at start the progress load offers Retry; once the server is back, Retry reaches home.
+        server.Dispose();
+        using var app = new Live(server, "core", data);
+        string down = app.Do("wait 3");
+        server.Start();
+        string back = app.Do("tap retry\nwait 3");
+        Assert.Contains("errorScreen/retry [button]", down);
+        Assert.DoesNotContain("panelContinueWelcome", down);
+        Assert.Contains("panelContinueWelcome/userName \"Ann Lee\"", back);
+        Assert.DoesNotContain("errorScreen", back);
     }
 }

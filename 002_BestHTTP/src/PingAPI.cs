@@ -4,12 +4,14 @@ using UnityEngine;
 
 /// <summary>
 /// Pings GeneralData.PingAPIURL now and then and remembers whether the server answered. Until the
-/// first answer the server counts as reachable; a failed request elsewhere (NetworkError) makes
-/// the next ping go out at once.
+/// first answer the server counts as reachable. The first ping waits one interval and a failed
+/// request elsewhere (NetworkError) brings the next one forward to errorPingDelay, so a request that
+/// fails at start reports its own error before the app turns to its saved data.
 /// </summary>
 public class PingAPI : MonoBehaviour
 {
     public float pingInterval = 30f;
+    private const float errorPingDelay = 5f;
 
     private static bool cannotReach = false;
     private static float nextPing = 0f;
@@ -22,7 +24,12 @@ public class PingAPI : MonoBehaviour
 
     public static void NetworkError()
     {
-        nextPing = 0f;
+        nextPing = Math.Min(nextPing, Time.realtimeSinceStartup + errorPingDelay);
+    }
+
+    private void Start()
+    {
+        nextPing = Time.realtimeSinceStartup + pingInterval;
     }
 
     private void Update()
