@@ -77,7 +77,9 @@ public class QuizTests
             Assert.Contains("explain/intruction \"Sorry, you ran out of timed\"", app.Do("tap explainNext\nwait 62"));
             string end = app.Do("tap nextCard\nwait 3");
             score = Regex.Match(end, "scoreText \"(-?\\d+)\"").Groups[1].Value;
-            Assert.Contains("Panel_TopicResults2/", app.Do("tap roundEnd/continue\nwait 3"));
+            string results = app.Do("tap roundEnd/continue\nwait 3");
+            Assert.Contains("summary/round2Row/score \"" + score + "\"", results);  // the round the cards play
+            Assert.Contains("round1/question3/correct", results);
         }
         Assert.Equal(score, (string)server.State()["rows"]["scores"].Last()["score"]);
     }

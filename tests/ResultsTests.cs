@@ -6,17 +6,6 @@ public class ResultsTests
 {
     static readonly JObject Questions = Session.Sample("questions.json");
 
-    // The course as the question editor sends it with round one off, as the course server's courses have it (a topic is then
-    // complete once its graded round is played; the stand-in's sample keeps round one's questions, which the quiz never asks).
-    static void RoundOneOff(Server server)
-    {
-        var login = JObject.Parse(server.Send(HttpMethod.Post, "/player_registrations", "email", "editor@example.com", "name", "Editor", "course_mnemonic", "amll"));
-        string id = (string)login["player_registration"]["public_id"];
-        var data = JObject.Parse(server.Send(HttpMethod.Get, "/questions/" + id));
-        data["quiz"]["extraSettings"] = new JObject { ["noRoundOne"] = true };
-        server.Send(HttpMethod.Put, "/questions/" + data["id"] + "/" + id, "question[quiz]", data["quiz"].ToString());
-    }
-
     static List<JToken> Rows(Server server, string kind, string publicId) =>
         (server.State()["rows"][kind] ?? new JArray()).Where(r => (string)r["public_id"] == publicId).ToList();
 
@@ -42,7 +31,6 @@ public class ResultsTests
     public void FinishesEachTopicToItsResultsAndTheUploadsArriveOnceAfterAStopAndARestart()
     {
         using var server = new Server();
-        RoundOneOff(server);
         string data = Session.TempDir();
         string results;
         using (var ann = new Live(server, "core", data))
@@ -77,7 +65,6 @@ public class ResultsTests
     public void HighScoresListBothPlayersBestFirstWithThePlayersOwnRowMarked()
     {
         using var server = new Server();
-        RoundOneOff(server);
         string annData = Session.TempDir(), bobData = Session.TempDir();
         foreach (var (data, email, name, right) in new[] { (annData, "ann.lee@example.com", "Ann Lee", true), (bobData, "bob.roe@example.com", "Bob Roe", false) })
         {
@@ -101,7 +88,6 @@ public class ResultsTests
     public void FinishingTheCourseWithWrongAnswersStoresPassedFalse()
     {
         using var server = new Server();
-        RoundOneOff(server);
         using (var ann = new Live(server, "core"))
         {
             string commands = Session.SignIn() + "\ntap continue\ntap start\nwait 2";

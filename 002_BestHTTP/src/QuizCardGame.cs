@@ -77,6 +77,7 @@ public class QuizCardGame : MonoBehaviour
 
         QuizQuestionsData.SetQuestionGroupIndex(0);
         QuizQuestionsData.SetRound(1);
+        GeneralData.Round = (int)GeneralData.RoundNumber.GRADED;
 
         QuizQuestionsData.Instance.ClearAsked();
 
