@@ -34,7 +34,6 @@ public static class CoreScene
         canvas.firstPanel = Re(ref gd.signInPanel, signIn.gameObject);
         gd.signInScript = signIn;
         Re(ref loggedInCheck.signInPanel, signIn.gameObject);
-        Re(ref signIn.panelNewPlayer, progress.gameObject);
         Re(ref signIn.AlreadyLoggedInPanel, progress.gameObject);
         Re(ref home.getProgressPanel, progress.gameObject);
         Re(ref progress.nextObject, videos.gameObject);
@@ -48,7 +47,7 @@ public static class CoreScene
         GameEnd(canvas.gameObject, canvas.GetComponentsInChildren<TopicOrMinigameHandler>(true));
         HighScores(canvas.gameObject, gd, home);
         DebugMenu(canvas.gameObject, home);
-        Re(ref home.avatarSelectPanel, AvatarPanel(canvas.gameObject, gd, home.gameObject));
+        Re(ref home.avatarSelectPanel, Re(ref signIn.panelNewPlayer, AvatarPanel(canvas.gameObject, gd, progress.gameObject)));
         Logout(gd, signIn.gameObject, home.gameObject);
         return root;
     }
@@ -216,13 +215,14 @@ public static class CoreScene
         Button(Child(gd.logoutDialog, "no"), "No", dialog.OnClickNo);
     }
 
-    // The avatar chooser: a grid of avatarButton copies of itemPrefab, Next back to where it was opened; the header's avatar.
-    static GameObject AvatarPanel(GameObject canvas, GeneralData gd, GameObject home)
+    // The avatar chooser: a grid of avatarButton copies of itemPrefab, the header's avatar; a new player's first panel, Next
+    // on to the progress load, or back to where it was opened (home).
+    static GameObject AvatarPanel(GameObject canvas, GeneralData gd, GameObject progress)
     {
         var choose = Add<ChooseAvatar>(canvas, "avatarSelectPanel", false);
         var intro = Host.Add<IntroPanel>(choose.gameObject);
         Drop(ref intro.SalesVersionNextPanel);
-        Re(ref intro.nextObject, home);
+        Re(ref intro.nextObject, progress);
         choose.gridLayout.constraint = GridLayoutGroup.Constraint.FixedColumnCount;
         var item = Host.Add<avatarButton>(choose.itemPrefab);
         choose.itemPrefab.AddComponent<Button>().onClick.AddListener(item.AvatarButton_OnClick);

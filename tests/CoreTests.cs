@@ -41,16 +41,16 @@ public class CoreTests
     public void SignsInFromTheCommandLineWithoutTyping()
     {
         using var server = new Server();
-        string[] args = { "--UserName", "ann.lee@example.com", "--CourseMnemonic", "amll" };
-        var (fresh, _) = Session.Play(server, Session.TempDir(), "core", "wait 3\nshow", args);
-        Assert.Contains("panelContinueWelcome/progressRatio", fresh);
-        Assert.NotEqual("", (string)Session.Registration(server)["public_id"]);
+        string[] args = { "--UserName", "carl.berg@example.com", "--CourseMnemonic", "amll" };
+        var (fresh, _) = Session.Play(server, Session.TempDir(), "core", "wait 3\ntap avatarSelectPanel/next\nwait 3\nshow", args);
+        Assert.Contains("panelContinueWelcome/userName \"Carl Berg\"", fresh);  // the name made from the e-mail
+        Assert.Equal("Carl Berg", (string)server.State()["players"]["carl.berg@example.com"]["name"]);
 
         // On a device where the player signed in before, the silent sign-in sends the name typed then.
         string data = Session.TempDir();
-        Session.Play(server, data, "core", Session.SignIn() + "\nquit\ntap quit");
-        var (again, _) = Session.Play(server, data, "core", "wait 3\nshow", args);
-        Assert.Contains("panelContinueWelcome/userName \"Ann Lee\"", again);
+        Session.Play(server, data, "core", Session.SignIn("carl.berg@example.com", "Carl B") + "\nquit\ntap quit");
+        var (again, _) = Session.Play(server, data, "core", "wait 3\ntap avatarSelectPanel/next\nwait 3\nshow", args);
+        Assert.Contains("panelContinueWelcome/userName \"Carl B\"", again);
     }
 
     [Fact]

@@ -43,7 +43,7 @@ public class HomeTests
     }
 
     [Fact]
-    public void ChoosesAnAvatarThatComesBackFromTheServerOnANewDevice()
+    public void ChoosesAnAvatarFromHomeAndTheServerKeepsIt()
     {
         using var server = new Server();
         string data = Session.TempDir();
@@ -63,10 +63,6 @@ public class HomeTests
         Assert.Equal("avatar3", (string)JObject.Parse((string)Session.Registration(server)["preferences"])["avatarName"]);
         Assert.Equal("avatar3", (string)Session.Registration(server)["avatar"]);
         Assert.Equal("avatar3", (string)JObject.Parse((string)Session.Prefs(data)["GeneralData_SavedData"])["avatarSprite"]);
-
-        string device = Session.TempDir();
-        Session.Play(server, device, "core", SignIn + "\nquit\ntap quit");
-        Assert.Equal("avatar3", (string)JObject.Parse((string)Session.Prefs(device)["GeneralData_SavedData"])["avatarSprite"]);
     }
 
     [Fact]

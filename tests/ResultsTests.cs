@@ -69,7 +69,7 @@ public class ResultsTests
         foreach (var (data, email, name, right) in new[] { (annData, "ann.lee@example.com", "Ann Lee", true), (bobData, "bob.roe@example.com", "Bob Roe", false) })
         {
             using var player = new Live(server, "core", data);
-            Play(player, Session.SignIn(email, name) + "\ntap changeAvatar\ntap next\nwait 1\ntap continue\ntap start\nwait 2", right);
+            Play(player, Session.SignIn(email, name) + "\ntap continue\ntap start\nwait 2", right);
             if (!right) Play(player, "tap continue\nwait 2", false);  // the practice round
             player.Do("tap continue\nwait 1\ntap exit\nwait 3");
         }

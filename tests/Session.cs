@@ -54,9 +54,9 @@ public sealed class Server : IDisposable
 
 public static class Session
 {
-    /// <summary>The course app's sign-in with e-mail and name, and the wait for home.</summary>
+    /// <summary>The course app's sign-in with e-mail and name, the new player's avatar choice, and the wait for home.</summary>
     public static string SignIn(string email = "ann.lee@example.com", string name = "Ann Lee") =>
-        "type email " + email + "\ntap next\ntype userEnteredPin " + name + "\ntap next\nwait 3";
+        "type email " + email + "\ntap next\ntype userEnteredPin " + name + "\ntap next\nwait 3\ntap avatarSelectPanel/next\nwait 3";
 
     /// <summary>The player's registration on a course as the server holds it; null before there is one.</summary>
     public static JToken Registration(Server server, string email = "ann.lee@example.com", string mnemonic = "amll") =>

@@ -465,14 +465,14 @@ public class SignIn : MonoBehaviour
     }
 
     /// <summary>
-    /// During a silent login the stored name is filled in and sent straight on. Otherwise the
+    /// During a silent login the stored name, if there is one, is filled in and sent straight on. Otherwise the
     /// stay-logged-in toggle is offered only on desktop.
     /// </summary>
     public void ShowEnterPinScreen()
     {   
         if (GeneralData.SilentLogin == true)
         {
-            if (userEnteredPin)
+            if (userEnteredPin && GeneralData.UserName != string.Empty)
             {
                 userEnteredPin.text = GeneralData.UserName;
             }
