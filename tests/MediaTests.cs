@@ -31,6 +31,21 @@ public class MediaTests
         Assert.Contains("panelContinueWelcome/userName \"Ann Lee\"", screen);
         Assert.Equal(kept, File.GetLastWriteTimeUtc(topic1));
         Assert.Equal(Md5(Served("topic2.mp4")), Md5(topic2));
+
+        // Topic 2 now uses topic 1's video and a third topic has none: both count as done and home opens.
+        string id = (string)Session.Registration(server)["public_id"];
+        var quiz = JObject.Parse(server.Send(HttpMethod.Get, "/questions/" + id + "?public_id=" + id));
+        var topics = (JArray)quiz["quiz"]["topic"];
+        topics[1]["mediaAssets"] = topics[0]["mediaAssets"].DeepClone();
+        topics.Add(topics[1].DeepClone());
+        topics[2]["topicID"] = 3;
+        topics[2]["mediaAssets"] = new JArray();
+        server.Send(HttpMethod.Put, "/questions/" + quiz["id"] + "/" + id, "question[quiz]", quiz["quiz"].ToString());
+        data = Session.TempDir();
+        (screen, _) = Session.Play(server, data, "core", SignIn);
+        Assert.Contains("panelContinueWelcome/userName \"Ann Lee\"", screen);
+        Assert.Equal(Md5(Served("topic1.mp4")), Md5(Path.Combine(data, "topic1.mp4")));
+        Assert.False(File.Exists(Path.Combine(data, "topic2.mp4")));
     }
 
     // A video the server does not have (404) is skipped; the download ends and home opens.

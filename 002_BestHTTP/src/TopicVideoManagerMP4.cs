@@ -1082,9 +1082,9 @@ public class TopicVideoManagerMP4 : MonoBehaviour
 
                     StartCoroutine(DownloadVideoPartAsync(topicAnimationIndex, countPart));
 
-                    // Waiting ends on partLoaded, FileNotFound or Error. FileNotFound moves the
-                    // counter on inside the loop and again after it, since the state is not Error,
-                    // so the following part is skipped.
+                    // Waiting ends on partLoaded, FileNotFound, Error or Downloaded (a duplicate part,
+                    // which is not requested). FileNotFound moves the counter on inside the loop and
+                    // again after it, since the state is not Error, so the following part is skipped.
                     while (partLoaded == false)
                     {
                         if (topicAnimationsData.topicAnimations[topicAnimationIndex].videoDownloadState == DownloadState.FileNotFound)
@@ -1093,7 +1093,7 @@ public class TopicVideoManagerMP4 : MonoBehaviour
                             break;
                         }
 
-                        if (topicAnimationsData.topicAnimations[topicAnimationIndex].videoDownloadState == DownloadState.Error)
+                        if (topicAnimationsData.topicAnimations[topicAnimationIndex].videoDownloadState == DownloadState.Error || topicAnimationsData.topicAnimations[topicAnimationIndex].videoDownloadState == DownloadState.Downloaded)
                         {
                             break;
                         }
@@ -1191,9 +1191,9 @@ public class TopicVideoManagerMP4 : MonoBehaviour
             {
                 TopicAnimation topic = topicAnimationsData.topicAnimations[topicIndex];
 
-                // A FileNotFound video skips the whole topic, including its subtitle and MD5
-                // checks.
-                if (topic.videoDownloadState == DownloadState.FileNotFound)
+                // A FileNotFound video, or a topic with no media, skips the whole topic, including
+                // its subtitle and MD5 checks.
+                if (topic.videoDownloadState == DownloadState.FileNotFound || topic.localMedia.Length == 0)
                 {
                     continue;
                 }
