@@ -45,6 +45,7 @@ public static class CoreScene
         Event(canvas.gameObject, gd, home, signIn);
         var results = TopicResults(canvas.gameObject, home.gameObject);
         home.roundIntros = new[] { Topic(canvas.gameObject, results.gameObject, cards).gameObject };
+        Re(ref gd.scheduleList.dayPrefab.scheduleItem.quiz, home.roundIntros[0]);
         GameEnd(canvas.gameObject, canvas.GetComponentsInChildren<TopicOrMinigameHandler>(true));
         HighScores(canvas.gameObject, gd, home);
         DebugMenu(canvas.gameObject, home);

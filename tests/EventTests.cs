@@ -37,7 +37,8 @@ public class EventTests
     public void AnswersThePulseSurveyOfASessionAndEarnsItsPoints()
     {
         using var server = new Server();
-        var (screen, _) = Session.Play(server, Session.TempDir(), "core", Session.SignIn() + @"
+        string data = Session.TempDir();
+        var (screen, _) = Session.Play(server, data, "core", Session.SignIn() + @"
             tap scheduleButton
             tap ""Spotting money laundering/survey""
             tap buttonNext
@@ -78,6 +79,20 @@ public class EventTests
         Assert.Equal("Maybe", (string)sent["radio"][0]["answer"]);
         Assert.Equal(4, (int)sent["scale"][0]["answer"]);
         Assert.Equal("More examples please", (string)sent["scale"][0]["comment"]);
+
+        // After a restart the row still shows it surveyed, and the ended validated session offers its quiz.
+        var (again, _) = Session.Play(server, data, "core", @"wait 3
+            tap scheduleButton
+            show
+            tap ""Reporting suspicions/survey""
+            tap start
+            show
+            quit
+            tap quit");
+        Assert.Contains(Row + "Monday/Spotting money laundering/complete \"Surveyed\"", again);
+        Assert.DoesNotContain("Take Survey", again);
+        Assert.Contains(Row + "Monday/Reporting suspicions/survey/buttonText \"Play Quiz\"", again);
+        Assert.Contains("playPanel/quiz/QuestionTitleMotion/QuestionTitle \"Reporting suspicions\"", again);
     }
 
     [Fact]

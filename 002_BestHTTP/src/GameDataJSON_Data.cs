@@ -239,6 +239,10 @@ public class GameDataJSON_Data : playerPrefsLoadSave
         {
             GeneralData.Instance.exhibitorList.InitializeList();
             GeneralData.Instance.scheduleList.InitializeList();
+            // The saved status arrays are sized once the sessions are known; the rows, just set from
+            // them, write their statuses back so a new array keeps the data's.
+            DataWeekly(GeneralData.savedData);
+            GeneralData.Instance.scheduleList.scheduleItems.ForEach(item => item.SetStatus(item.dataWeekItem.status));
 
             CompareQuizes();
             GeneralData.Instance.SetVariantNames(GetVariantName());
