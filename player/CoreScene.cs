@@ -473,7 +473,8 @@ public static class CoreScene
         var exhibitor = gd.exhibitorList.dayPrefab;
         exhibitor.gameObject.AddComponent<Button>().onClick.AddListener(exhibitor.OnClickExhibitor);
         gd.survey = SurveyPanel(canvas, home.gameObject);
-        ContactForm(signIn.contact.GetComponent<ContactUs>());
+        var contact = signIn.contact.GetComponent<ContactUs>();
+        ContactForm(contact, contact.Back);
     }
 
     // The pulse survey over home: each stage opens through its onEnable event; Back/Next; the prefabs its questions are made from.
@@ -556,8 +557,8 @@ public static class CoreScene
         return radio;
     }
 
-    // The contact form's fields, each checked by its own rule; send opens the popup with the server's answer.
-    static void ContactForm(ContactUs contact)
+    // The contact form's fields, each checked by its own rule; send opens the popup with the server's answer, whose button goes back (the hub's form too).
+    internal static void ContactForm(ContactUs contact, UnityAction back)
     {
         var go = contact.gameObject;
         Host.Add<SelectableHandler>(go);
@@ -568,7 +569,7 @@ public static class CoreScene
         Button(Child(go, "send"), "Send", contact.Contact);
         Leaf<TextMeshProUGUI>(contact.popup, "text");
         contact.popupButton.transform.SetParent(contact.popup.transform, false);
-        Button(contact.popupButton, "Back", contact.Back);
+        Button(contact.popupButton, "Back", back);
     }
 
     static ContactField Field(GameObject form, string name, System.Func<ContactField, UnityAction> rule)

@@ -159,7 +159,12 @@ static class HubScene
         ContactUs contact = Host.Add<ContactUs>(signIn.contactPanel);
         contact.signInScript_HUB = signIn;
         contact.defaultContactServerData = coreContact.defaultContactServerData;
-        Button(Child(contact.gameObject, "back"), "Back", contact.Back_HUB);
+        // Back_HUB reopens the sign-in; the panel's own motion closes the form.
+        EMOpenCloseMotion contactMotion = Host.Add<EMOpenCloseMotion>(signIn.contactPanel);
+        UnityAction back = contact.Back_HUB;
+        back += () => contactMotion.Close();
+        Button(Child(contact.gameObject, "back"), "Back", back);
+        CoreScene.ContactForm(contact, back);
         UnityEngine.Object.DestroyImmediate(signIn.AlreadyLoggedInPanel);
         UnityEngine.Object.DestroyImmediate(signIn.panelNewPlayer);
         signIn.AlreadyLoggedInPanel = signIn.panelNewPlayer = hub.gameObject;

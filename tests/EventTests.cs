@@ -80,6 +80,14 @@ public class EventTests
         Assert.Equal("More examples please", (string)sent["scale"][0]["comment"]);
     }
 
+    // From the refusal to the contact form, and a Send with no name.
+    const string RefusedContact = @"
+            wait 1
+            tap optionalButton
+            wait 1
+            tap send
+            show";
+
     [Fact]
     public void ContactsUsAfterARefusedSignIn()
     {
@@ -88,12 +96,7 @@ public class EventTests
         var (screen, _) = Session.Play(server, Session.TempDir(), "core", @"
             type email eve@example.com
             tap next
-            tap next
-            wait 1
-            tap optionalButton
-            wait 1
-            tap send
-            show
+            tap next" + RefusedContact + @"
             type nameField/inputField Eve Stone
             type phoneField/inputField +44 1234 5678
             type messageField/inputField Please give me a trial.
@@ -113,5 +116,26 @@ public class EventTests
         Assert.Equal("Please give me a trial.", (string)message["content"]);
         Assert.DoesNotContain("contact/", screens[3]);
         Assert.Contains("signInPanel/enterPin/next", screens[3]);
+
+        // The hub's form is the same; its Back reopens the hub's sign-in and closes the form.
+        server.Admin("refuse", "email", "bob@example.com");
+        (screen, _) = Session.Play(server, Session.TempDir(), "hub", @"
+            type email bob@example.com
+            tap next" + RefusedContact + @"
+            type nameField/inputField Bob Ray
+            type messageField/inputField Help me.
+            tap send
+            wait 2
+            show
+            tap contactPanel/back
+            show
+            quit
+            tap quit");
+        screens = Session.Screens(screen);
+        Assert.Contains("contactPanel/nameField/intructionText \"Please enter your name\"", screens[1]);
+        Assert.Contains("contactPanel/popup/text \"Thank you Bob Ray. We have your trial request and will answer at bob@example.com.\"", screens[2]);
+        Assert.Equal(new[] { "Please give me a trial.", "Help me." }, server.State()["rows"]["user_messages"].Select(m => (string)m["content"]));
+        Assert.DoesNotContain("contactPanel/", screens[3]);
+        Assert.Contains("SignIn_Hub/panelSignin/next", screens[3]);
     }
 }
