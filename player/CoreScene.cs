@@ -47,6 +47,7 @@ public static class CoreScene
         Re(ref gd.scheduleList.dayPrefab.scheduleItem.quiz, home.roundIntros[0]);
         GameEnd(canvas.gameObject, canvas.GetComponentsInChildren<TopicOrMinigameHandler>(true));
         HighScores(canvas.gameObject, gd, home);
+        ReplayLevel(canvas.gameObject, home);
         DebugMenu(canvas.gameObject, home);
         Re(ref home.avatarSelectPanel, Re(ref signIn.panelNewPlayer, AvatarPanel(canvas.gameObject, gd, progress.gameObject)));
         Logout(gd, signIn.gameObject, home.gameObject);
@@ -171,7 +172,7 @@ public static class CoreScene
         return signIn;
     }
 
-    // Home: the player's name, days left and progress, and the schedule and exhibitor tabs the quiz data fills.
+    // Home: the player's name, days left and progress, the award images (one a completed session), and the schedule and exhibitor tabs the quiz data fills.
     static Continue_Welcome Home(GameObject canvas, GeneralData gd)
     {
         var home = Add<Continue_Welcome>(canvas, "panelContinueWelcome", false);
@@ -193,6 +194,10 @@ public static class CoreScene
         home.courseFinished = true; // the course app's Continue goes to the topic's intro (the event app's registers a session)
         Button(Child(go, "continue"), "Continue", home.OnClickContinue);
         Button(Child(go, "changeAvatar"), "Change avatar", home.OnClickChangeAvatar);
+        var awards = Add<Awards>(go, "awards");
+        awards.images = home.awards = new Image[3];
+        for (int i = 0; i < awards.images.Length; i++)
+            (awards.images[i] = Leaf<Image>(awards.gameObject, "award" + (i + 1))).sprite = Sprite.Create(Texture2D.whiteTexture, new Rect(0, 0, 4, 4), Vector2.zero);
 
         gd.scheduleList = Host.Add<ScheduleList>(home.schedulePanel);
         var day = Add<ScheduleDay>(gd.scheduleList.scrollRect.content.gameObject, "dayPrefab", false);
@@ -447,6 +452,27 @@ public static class CoreScene
         var item = gd.scheduleList.dayPrefab.scheduleItem;
         Re(ref item.leaderboard, panel.gameObject);
         Button(item.hallOfFame, "Hall of Fame", item.OnClickHallOfFame);
+    }
+
+    // Home's replay list: the pass/fail message and a row per valid topic (name, stars, score) made from itemPrefab in the
+    // scroll content, which is its grid; a row's tap does nothing; the continue button goes back home.
+    static void ReplayLevel(GameObject canvas, Continue_Welcome home)
+    {
+        var panel = Add<Panel_ReplayLevel>(canvas, "Panel_ReplayLevel", false);
+        var intro = Host.Add<IntroPanel>(panel.gameObject);
+        Drop(ref intro.SalesVersionNextPanel);
+        Re(ref intro.nextObject, home.gameObject);
+        Re(ref home.replayLevelPanel, panel.gameObject);
+        Button(Child(home.gameObject, "replay"), "Replay", home.OnClickReplayLevel);
+        var list = Add<ProgressItemList>(panel.gameObject, "ProgressItemList");
+        Object.DestroyImmediate(list.gridLayout.gameObject);
+        list.gridLayout = list.scrollRect.content.gameObject.AddComponent<GridLayoutGroup>();
+        Host.Add<ProgressItem>(list.itemPrefab);
+        (list.SucessText.text, list.FailedText.text) = ("You have passed every topic.", "You have not passed every topic yet.");
+        (list.ButtonSucessText.text, list.ButtonFailedText.text) = ("Finished", "Back");
+        list.ButtonSucessText.transform.SetParent(list.continueButton.transform, false);
+        list.ButtonFailedText.transform.SetParent(list.continueButton.transform, false);
+        list.continueButton.AddComponent<Button>().onClick.AddListener(intro.PanelButtonPressed);
     }
 
     // Home's debug button (debugButtonScript keeps it only after the hub's debug PIN) and the menu it opens: info, options, reset; exit goes home.

@@ -31,6 +31,7 @@ public class HomeTests
         Assert.Contains("progressRatio \"0/2\"", shows[0]);
         Assert.Contains("[button] \"Schedule\"", shows[0]);
         Assert.DoesNotContain("updateNowInfo", shows[0]);
+        Assert.Equal(1, Session.Count(shows[0], "/awards/award"));  // the sample's one completed session
         Assert.Contains("updateNowInfo [button] \"Update now\"", shows[1]);
         Assert.Contains("progressRatio \"0/1\"", shows[2]);
         Assert.DoesNotContain("updateNowInfo", shows[2]);

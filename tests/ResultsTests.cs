@@ -1,4 +1,4 @@
-// End-of-topic results, the uploads and the pass/fail report, and the high scores, through the player and the server stand-in.
+// End-of-topic results, the uploads and the pass/fail report, the high scores and the replay list, through the player and the server stand-in.
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -46,13 +46,17 @@ public class ResultsTests
         string id = (string)Session.Registration(server)["public_id"];
         using (var ann = new Live(server, "core", data))
         {
-            ann.Do("wait 5");
+            string replay = ann.Do("wait 5\ntap replay\nwait 1");  // home's replay list: topic 1 played, topic 2 not
             Assert.Equal(3, Rows(server, "stats", id).Count);
             Assert.All(Rows(server, "scores", id), row => Assert.Equal("150", (string)row["score"]));
             Assert.NotEmpty(Rows(server, "scores", id));
             Assert.Contains("\"scoresList\"", (string)Session.Registration(server)["session"]);
 
-            Play(ann, "tap continue\ntap start\nwait 2", true);
+            foreach (string row in new[] { "1/topicName \"Spotting money laundering\"", "1/stars \"3\"", "1/score \"150\"", "2/topicName \"Reporting suspicions\"", "2/score \"0\"" })
+                Assert.Contains("Panel_ReplayLevel/ProgressItemList/scrollRect/Viewport/Content/Item " + row, replay);
+            Assert.Contains("ProgressItemList/FailedText \"You have not passed every topic yet.\"", replay);
+
+            Play(ann, "tap continueButton\nwait 1\ntap continue\ntap start\nwait 2", true);
             Assert.Contains("Panel_TopicResults2/title \"Reporting suspicions\"", ann.Do("tap continue\nwait 3"));
         }
         JToken report = Rows(server, "results", id).Single();
@@ -78,8 +82,8 @@ public class ResultsTests
             using var player = new Live(server, "core", data);
             return string.Join("\n", player.Do("wait 3\ntap highScoresButton\nwait 2").Split('\n').Where(l => l.Contains("highScorePanel/scores/")).Select(l => l.Split("/row(Clone)/")[1]));
         }
-        Assert.Equal("rank \"1\"\nplayerName \"Ann Lee\"\nscore \"150\"\nme \"(you)\"\nrank \"2\"\nplayerName \"Bob Roe\"\nscore \"-135\"", Board(annData));
-        Assert.Equal("rank \"1\"\nplayerName \"Ann Lee\"\nscore \"150\"\nrank \"2\"\nplayerName \"Bob Roe\"\nscore \"-135\"\nme \"(you)\"", Board(bobData));
+        Assert.Equal("rank \"1\"\nplayerName \"Ann Lee\"\nscore \"150\"\navatar [image]\nme \"(you)\"\nrank \"2\"\nplayerName \"Bob Roe\"\nscore \"-135\"\navatar [image]", Board(annData));
+        Assert.Equal("rank \"1\"\nplayerName \"Ann Lee\"\nscore \"150\"\navatar [image]\nrank \"2\"\nplayerName \"Bob Roe\"\nscore \"-135\"\navatar [image]\nme \"(you)\"", Board(bobData));
     }
 
     // A wrong answer brings the practice round (round 3), after which the topic is complete; with every topic so, the report

@@ -314,7 +314,7 @@ public class ProgressItemList : MonoBehaviour
         obj.transform.SetParent(scrollRect.content.transform, false);
         obj.transform.localScale = Vector3.one;
 
-        ProgressItem prog = obj.GetComponentInChildren<ProgressItem>();
+        ProgressItem prog = obj.GetComponentInChildren<ProgressItem>(true);
 
         // set its values
         prog.SetEntryProgress(topicID, topicName, numStars, nScore, fTime, bPassed, bStarted);

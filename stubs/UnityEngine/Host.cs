@@ -170,6 +170,7 @@ namespace UnityEngine
                         case Dropdown d: parts.Add("[dropdown " + d.value + "]"); break;
                         case TMPro.TMP_Dropdown d: parts.Add("[dropdown " + (d.value < d.options.Count ? Quote(d.options[d.value].text) : d.value.ToString()) + "]"); break;
                         case Button bt: parts.Add(bt.interactable ? "[button]" : "[button, not interactable]"); break;
+                        case Image i when i.sprite != null: parts.Add("[image]"); break;
                     }
                 }
                 if (parts.Count > 0) sb.Append(PathOf(g)).Append(' ').AppendLine(string.Join(" ", parts));
