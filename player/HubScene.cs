@@ -95,7 +95,7 @@ static class HubScene
 
         // The hub's own course data is the one GeneralData starts with; the courses are switched to by mnemonic.
         core.tag = "Untagged";
-        foreach (string mnemonic in new[] { HubMnemonic, "gdpr_primer", "pulse" })
+        foreach (string mnemonic in new[] { HubMnemonic, "gdpr_primer", "pulse", "cyber_security" })
         {
             CourseDataLoader loader = Put<CourseDataLoader>(root, mnemonic);
             loader.courseData = new CourseData { CourseMnemonic = mnemonic, translations = new List<TextAsset>() };
@@ -169,8 +169,11 @@ static class HubScene
         UnityEngine.Object.DestroyImmediate(signIn.panelNewPlayer);
         signIn.AlreadyLoggedInPanel = signIn.panelNewPlayer = hub.gameObject;
 
-        // The hub starts on its own sign-in; the course app's sign-in opens only when a course is launched.
-        root.GetComponentInChildren<SignIn>(true).gameObject.SetActive(false);
+        // The hub starts on its own sign-in; the course app's sign-in opens only when a course is launched, and goes on to the
+        // progress load (the avatar is chosen in the hub).
+        SignIn courseSignIn = root.GetComponentInChildren<SignIn>(true);
+        courseSignIn.gameObject.SetActive(false);
+        courseSignIn.panelNewPlayer = courseSignIn.AlreadyLoggedInPanel;
         root.GetComponent<GeneralData>().signInPanel = canvas.GetComponent<CanvasManager>().firstPanel = signIn.gameObject;
         root.GetComponentInChildren<LoggedInCheck>(true).signInPanel = signIn.gameObject;
         // A launched course's home leads back to the hub.

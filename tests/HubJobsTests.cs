@@ -44,7 +44,7 @@ public class HubJobsTests
     }
 
     [Fact]
-    public void CardsShowEachCoursesProgressScoreRankAndStatusFromTheServer()
+    public void CardsShowEachCoursesProgressDaysAndStatusFromTheServer()
     {
         using var server = new Server();
         string data = Session.TempDir();
@@ -59,58 +59,55 @@ public class HubJobsTests
 
         // More played elsewhere (the course app on a phone sends its progress as the home does).
         void Progress(string mnemonic, string json) => server.Send(HttpMethod.Post, "/progress/" + (string)Session.Registration(server, "cards@example.com", mnemonic)["public_id"], "progress", json);
-        Progress("amll", "{\"mnemonic\":\"amll\",\"appType\":0,\"progress\":50,\"score\":1200,\"ranking\":2,\"status\":1,\"day\":" + DateTime.Now.AddDays(10.5).Ticks + "}");
-        Progress("gdpr_primer", "{\"mnemonic\":\"gdpr_primer\",\"appType\":1,\"progress\":100,\"score\":900,\"ranking\":1,\"status\":2,\"day\":0}");
+        Progress("amll", "{\"mnemonic\":\"amll\",\"appType\":0,\"progress\":50,\"score\":0,\"ranking\":0,\"status\":1,\"day\":" + DateTime.Now.AddDays(10.5).Ticks + "}");
+        Progress("gdpr_primer", "{\"mnemonic\":\"gdpr_primer\",\"appType\":1,\"progress\":100,\"score\":0,\"ranking\":0,\"status\":2,\"day\":0}");
         var (again, _) = Session.Play(server, data, "hub", "wait 2\nshow");
         Assert.Contains("gridLayout/amll/progress \"Progress: 50%\"", again);
-        Assert.Contains("gridLayout/amll/score \"1200\"", again);
-        Assert.Contains("gridLayout/amll/ranking \"2nd\"", again);
         Assert.Contains("gridLayout/amll/daysRemaining \"Days Remaining 10\"", again);
         Assert.Contains("gridLayout/gdpr_primer/status \"PASSED\"", again);
         Assert.Contains("gridLayout/gdpr_primer/launchButton/buttonText \"Play More\"", again);
-        Assert.Contains("gridLayout/gdpr_primer/ranking \"1st\"", again);
     }
 
     [Fact]
     public void LaunchesACourseWithoutSignInReturnsToTheHubAndLaunchesASecondWithItsOwnData()
     {
         using var server = new Server();
-        var (output, _) = Session.Play(server, Session.TempDir(), "hub", "type email launch@example.com\ntap panelSignin/next", () =>
-            SignIn(server, "launch@example.com") + @"tap amll/launchButton
-            wait 8
-            show
-            tap returnToHub
-            wait 3
-            show
-            tap gdpr_primer/launchButton
-            wait 8
-            show
-            tap panelContinueWelcome/continue
-            wait 2
-            tap topicIntro/start
-            wait 3
-            show
-            tap answer0
-            wait 3
-            show
-            quit
-            tap quit");
-        string[] screens = Session.Screens(output);
-        foreach (int home in new[] { 1, 3 })
+        using (var hub = new Live(server, "hub"))
         {
-            Assert.Contains("panelContinueWelcome/progressRatio \"0/2\"", screens[home]);
-            Assert.DoesNotContain("SignIn_Hub", screens[home]);
-            Assert.DoesNotContain("signInPanel/", screens[home]);
-            Assert.DoesNotContain("HUB_Main", screens[home]);
+            hub.Do("type email launch@example.com\ntap panelSignin/next\nwait 2");
+            hub.Do(SignIn(server, "launch@example.com"));
+            string first = hub.Do("tap amll/launchButton\nwait 8");
+            ResultsTests.Play(hub, "tap panelContinueWelcome/continue\nwait 2\ntap topicIntro/start\nwait 3", true);
+            Assert.Contains("panelContinueWelcome/progressRatio \"1/2\"", hub.Do("tap continue\nwait 2\ntap exit\nwait 3"));
+
+            // Another player of the course scores more: the card's score and rank are the server's, from its board.
+            var other = JObject.Parse(server.Send(HttpMethod.Post, "/player_registrations", "email", "zoe@example.com", "name", "Zoe", "course_mnemonic", "amll"));
+            server.Send(HttpMethod.Put, "/scores", "public_id", (string)other["player_registration"]["public_id"], "score", "400");
+            string cards = hub.Do("tap returnToHub\nwait 3");
+            string second = hub.Do("tap gdpr_primer/launchButton\nwait 8");
+            string question = hub.Do("tap panelContinueWelcome/continue\nwait 2\ntap topicIntro/start\nwait 3");
+            string wrong = hub.Do("tap " + WrongAnswer(question) + "\nwait 3");
+            foreach (string home in new[] { first, second })
+            {
+                Assert.DoesNotContain("SignIn_Hub", home);
+                Assert.DoesNotContain("signInPanel/", home);
+                Assert.DoesNotContain("HUB_Main", home);
+                Assert.DoesNotContain("avatarSelectPanel", home);
+            }
+            Assert.Contains("panelContinueWelcome/progressRatio \"0/2\"", first);
+            Assert.Contains("gridLayout/amll/progress \"Progress: 50%\"", cards);
+            Assert.Contains("gridLayout/amll/score \"150\"", cards);
+            Assert.Contains("gridLayout/amll/ranking \"2nd\"", cards);
+            Assert.Contains("panelContinueWelcome/progressRatio \"0/2\"", second);  // its own registration's data, not amll's
+            Assert.Contains("scoreText \"0\"", second);
+            Assert.Contains("QuestionNumber \"Question 1 of 3\"", question);
+            Assert.Contains("wrongOrDontKnowDialog/ok", wrong);
         }
-        Assert.Contains("gridLayout/amll/score \"0\"", screens[2]);
-        Assert.Contains("gridLayout/gdpr_primer/launchButton/buttonText \"Continue\"", screens[2]);
-        Assert.Contains("QuestionNumber \"Question 1 of 3\"", screens[4]);
-        Assert.True(screens[5].Contains("QuestionNumber \"Question 2 of 3\"") || screens[5].Contains("wrongOrDontKnowDialog/ok"));
 
         JToken gdpr = Session.Registration(server, "launch@example.com", "gdpr_primer");
         Assert.NotNull((string)gdpr["session"]);
         Assert.Equal("gdpr_primer", (string)JObject.Parse((string)gdpr["progress"])["mnemonic"]);
+        Assert.Equal(0, (int)JObject.Parse((string)gdpr["progress"])["progress"]);
         Assert.Equal("amll", (string)JObject.Parse((string)Session.Registration(server, "launch@example.com", "amll")["progress"])["mnemonic"]);
     }
 

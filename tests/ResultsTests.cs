@@ -11,7 +11,7 @@ public class ResultsTests
 
     // Runs the commands, then answers the round's questions, each rightly or wrongly, until its end, picking each answer
     // from the screen as a user would; `beforeLast` runs before the last answer.
-    static void Play(Live player, string commands, bool right, Action beforeLast = null)
+    internal static void Play(Live player, string commands, bool right, Action beforeLast = null)
     {
         string screen = player.Do(commands);
         while (screen.Contains("/QuestionText \""))

@@ -457,6 +457,7 @@ public class GeneralData : MonoBehaviour {
             {
                 publicID = value;
                 savedData = new GeneralData.GeneralData_SavedData("publicID - Resetting GeneralData_SavedData");
+                Delete_Save_SavedData();
             }
             else
             {

@@ -157,7 +157,18 @@ Route("POST", "/preferences/{id}", (r, f) => ForReg(Id(r), (reg, player) =>
     return Ok();
 }));
 
-Route("GET", "/progress/{id}", (r, f) => ForReg(Id(r), (reg, player) => reg.progress == null ? Results.StatusCode(404) : Json(200, reg.progress), 404));
+Route("GET", "/progress/{id}", (r, f) => ForReg(Id(r), (reg, player) =>
+{
+    if (reg.progress == null)
+        return Results.StatusCode(404);
+    // The score and the rank are the server's, from the course's board, not what the app posted.
+    JsonObject progress = JsonNode.Parse(reg.progress).AsObject();
+    var board = Ranked("scores", "0", reg.mnemonic);
+    int rank = board.FindIndex(x => x.reg == reg);
+    progress["score"] = rank < 0 ? 0 : Int(board[rank].row, "score");
+    progress["ranking"] = rank + 1;
+    return Json(200, progress.ToJsonString(Store.Options));
+}, 404));
 Route("POST", "/progress/{id}", (r, f) => ForReg(Id(r), (reg, player) =>
 {
     if (ParseObject(f.GetValueOrDefault("progress")) == null)
@@ -383,20 +394,27 @@ IResult Board(string board, Store.Registration me, Dictionary<string, string> f)
     string topic = board == "scores" ? "0" : f.GetValueOrDefault("topic_id");
     if (!uint.TryParse(topic, out uint topicId))
         return Json(400, new { status = "bad_request", error = "topic_id is needed." });
+    var scores = Ranked(board, topic, me.mnemonic)
+        .Select(x => new { i = x.reg.public_id, p = x.player.name, a = x.reg.avatar ?? "", s = Int(x.row, "score"), n = Bool(x.row, "ninja"), t = (uint)Math.Max(0, Int(x.row, "app_duration")) })
+        .Skip(int.TryParse(f.GetValueOrDefault("offset"), out int offset) ? offset : 0)
+        .Take(int.TryParse(f.GetValueOrDefault("results"), out int results) ? results : 100);
+    return Json(200, new { topic_id = topicId, scores });
+}
+
+// Each player's latest row of the course's table, best score first, then quickest.
+List<(Dictionary<string, string> row, Store.Registration reg, Store.Player player)> Ranked(string board, string topic, string mnemonic)
+{
     Dictionary<string, Dictionary<string, string>> latest = new Dictionary<string, Dictionary<string, string>>();
     foreach (Dictionary<string, string> row in store.Rows(board))
     {
         if (row.GetValueOrDefault("topic_id") == topic)
             latest[row["public_id"]] = row;
     }
-    var scores = latest.Values
+    return latest.Values
         .Select(row => (row, reg: store.Find(row["public_id"], out Store.Player player), player))
-        .Where(x => x.reg != null && x.reg.mnemonic == me.mnemonic)
-        .Select(x => new { i = x.reg.public_id, p = x.player.name, a = x.reg.avatar ?? "", s = Int(x.row, "score"), n = Bool(x.row, "ninja"), t = (uint)Math.Max(0, Int(x.row, "app_duration")) })
-        .OrderByDescending(x => x.s).ThenBy(x => x.t)
-        .Skip(int.TryParse(f.GetValueOrDefault("offset"), out int offset) ? offset : 0)
-        .Take(int.TryParse(f.GetValueOrDefault("results"), out int results) ? results : 100);
-    return Json(200, new { topic_id = topicId, scores });
+        .Where(x => x.reg != null && x.reg.mnemonic == mnemonic)
+        .OrderByDescending(x => Int(x.row, "score")).ThenBy(x => Math.Max(0, Int(x.row, "app_duration")))
+        .ToList();
 }
 
 IResult ForReg(string publicId, Func<Store.Registration, Store.Player, IResult> then, int unknown = 401)
