@@ -479,7 +479,8 @@ public static class CoreScene
     static void DebugMenu(GameObject canvas, Continue_Welcome home)
     {
         var menu = Add<DebugMenu>(canvas, "debugMenu", false);
-        Host.Add<debugInfo1>(menu.DebugInfo1Dialogue);
+        var info = Host.Add<debugInfo1>(menu.DebugInfo1Dialogue);
+        Button(Child(info.gameObject, "exit"), "Exit", info.OnClickExit);
         Leaf<InputField>(menu.percentCorrect, "input");
         Button(Child(menu.gameObject, "info"), "Info", menu.OnClickInfoButton);
         Button(Child(menu.gameObject, "forceResetProgress"), "Reset progress", menu.OnClickForceResetProgress);

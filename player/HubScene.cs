@@ -141,9 +141,10 @@ static class HubScene
         RollingInfo(hub);
         hub.gameObject.SetActive(false);
 
-        // The hub's sign-in: e-mail panel, PIN panel, the connecting panel, the error screen and Contact us.
+        // The hub's sign-in (no Log out in the header): e-mail panel, PIN panel, the connecting panel, the error screen and Contact us.
         SignIn_Hub signIn = Put<SignIn_Hub>(canvas, "SignIn_Hub");
         Host.Add<EMOpenCloseMotion>(signIn.gameObject);
+        Host.Add<LogoutButtonOff>(signIn.gameObject);
         signIn.email.transform.SetParent(signIn.panelSignin.transform, false);
         Button(Child(signIn.panelSignin, "next"), "Next", signIn.OnClickSignin);
         signIn.userEnteredPin.transform.SetParent(signIn.panelEnterPin.transform, false);

@@ -15,29 +15,6 @@ public class CoreTests
     }
 
     [Fact]
-    public void SignsInWithEmailAndNameAsTheServersPlayer()
-    {
-        using var server = new Server();
-        string data = Session.TempDir();
-        var (screen, _) = Session.Play(server, data, "core", Session.SignIn() + "\nshow\nquit\ntap quit");
-        Assert.Contains("panelContinueWelcome/userName \"Ann Lee\"", screen);
-        var prefs = Session.Prefs(data);
-        Assert.Equal((string)Session.Registration(server)["public_id"], (string)prefs["public_id"]);
-    }
-
-    [Fact]
-    public void RefusedSignInShowsTheHelpMessageWithContactUs()
-    {
-        using var server = new Server();
-        server.Admin("refuse", "email", "eve@example.com");
-        var (screen, _) = Session.Play(server, Session.TempDir(), "core", "type email eve@example.com\ntap next\ntap next\nwait 1\nshow\ntap optionalButton\nshow");
-        Assert.Contains("serverErrorScreen/errorText", screen);
-        Assert.Contains("eve@example.com has no licence", screen);
-        Assert.Contains("serverErrorScreen/optionalButton [button] \"Contact us\"", screen);
-        Assert.Contains("signInPanel/contact/back", screen);
-    }
-
-    [Fact]
     public void SignsInFromTheCommandLineWithoutTyping()
     {
         using var server = new Server();
@@ -63,6 +40,8 @@ public class CoreTests
         foreach (var topic in topics)
             Assert.Contains("courseName \"" + (string)topic["heading"] + "\"", first);
         Assert.Contains("progressRatio \"0/" + topics.Count() + "\"", first);
+        Assert.Contains("panelContinueWelcome/userName \"Ann Lee\"", first);
+        Assert.Equal((string)Session.Registration(server)["public_id"], (string)Session.Prefs(data)["public_id"]);
 
         var (again, _) = Session.Play(server, data, "core", "wait 3\nshow");
         Assert.Contains("panelContinueWelcome/userName \"Ann Lee\"", again);

@@ -6,9 +6,8 @@ public class EditorTests
     // The editor asks for the course with the public_id the course app's sign-in left in the prefs of the same data folder.
     static string SignedIn(Server server)
     {
-        string id = (string)JObject.Parse(server.Send(HttpMethod.Post, "/player_registrations", "email", "editor@example.com", "name", "Ed", "course_mnemonic", "amll"))["player_registration"]["public_id"];
         string data = Session.TempDir();
-        File.WriteAllText(Path.Combine(data, "PlayerPrefs.json"), new JObject { ["public_id"] = id }.ToString());
+        Session.Play(server, data, "core", Session.SignIn("editor@example.com", "Ed Itor") + "\nquit\ntap quit");
         return data;
     }
 

@@ -95,9 +95,10 @@ public class EventTests
         Assert.Contains("playPanel/quiz/QuestionTitleMotion/QuestionTitle \"Reporting suspicions\"", again);
     }
 
-    // From the refusal to the contact form, and a Send with no name.
+    // The refusal, the contact form, and a Send with no name.
     const string RefusedContact = @"
             wait 1
+            show
             tap optionalButton
             wait 1
             tap send
@@ -123,14 +124,16 @@ public class EventTests
             quit
             tap quit");
         var screens = Session.Screens(screen);
+        Assert.Contains("eve@example.com has no licence", screens[1]);
+        Assert.Contains("serverErrorScreen/optionalButton [button] \"Contact us\"", screens[1]);
         // The form's texts are the server's (GET /contact).
-        Assert.Contains("contact/nameField/intructionText \"Please enter your name\"", screens[1]);
-        Assert.Contains("contact/popup/text \"Thank you Eve Stone. We have your trial request and will answer at eve@example.com.\"", screens[2]);
+        Assert.Contains("contact/nameField/intructionText \"Please enter your name\"", screens[2]);
+        Assert.Contains("contact/popup/text \"Thank you Eve Stone. We have your trial request and will answer at eve@example.com.\"", screens[3]);
         var message = server.State()["rows"]["user_messages"].Single();
         Assert.Equal("trial_request", (string)message["subject"]);
         Assert.Equal("Please give me a trial.", (string)message["content"]);
-        Assert.DoesNotContain("contact/", screens[3]);
-        Assert.Contains("signInPanel/enterPin/next", screens[3]);
+        Assert.DoesNotContain("contact/", screens[4]);
+        Assert.Contains("signInPanel/enterPin/next", screens[4]);
 
         // The hub's form is the same; its Back reopens the hub's sign-in and closes the form.
         server.Admin("refuse", "email", "bob@example.com");
@@ -147,10 +150,10 @@ public class EventTests
             quit
             tap quit");
         screens = Session.Screens(screen);
-        Assert.Contains("contactPanel/nameField/intructionText \"Please enter your name\"", screens[1]);
-        Assert.Contains("contactPanel/popup/text \"Thank you Bob Ray. We have your trial request and will answer at bob@example.com.\"", screens[2]);
+        Assert.Contains("contactPanel/nameField/intructionText \"Please enter your name\"", screens[2]);
+        Assert.Contains("contactPanel/popup/text \"Thank you Bob Ray. We have your trial request and will answer at bob@example.com.\"", screens[3]);
         Assert.Equal(new[] { "Please give me a trial.", "Help me." }, server.State()["rows"]["user_messages"].Select(m => (string)m["content"]));
-        Assert.DoesNotContain("contactPanel/", screens[3]);
-        Assert.Contains("SignIn_Hub/panelSignin/next", screens[3]);
+        Assert.DoesNotContain("contactPanel/", screens[4]);
+        Assert.Contains("SignIn_Hub/panelSignin/next", screens[4]);
     }
 }

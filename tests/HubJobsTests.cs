@@ -129,6 +129,7 @@ public class HubJobsTests
             Assert.Contains("DebugInfo1Dialogue/Email \"debug@example.com\"", menu);
             Assert.Contains("DebugInfo1Dialogue/PublicID \"" + id + "\"", menu);
             Assert.Contains("DebugInfo1Dialogue/QuestionsJSONFile \"amll.json\"", menu);
+            Assert.DoesNotContain("DebugInfo1Dialogue", hub.Do("tap DebugInfo1Dialogue/exit"));
 
             string home = hub.Do("tap AlwaysCorrect\ntap forceResetProgress\nwait 1\ntap debugMenu/exit\nwait 3");
             Assert.Contains("panelContinueWelcome/progressRatio \"0/2\"", home);

@@ -1,26 +1,16 @@
-// The hub's jobs through the player and the server stand-in: its start, and signing in with e-mail and the PIN the server sends.
+// The hub's jobs through the player and the server stand-in: signing in with e-mail and the PIN the server sends.
 using Newtonsoft.Json.Linq;
 using Xunit;
 
 public class HubTests
 {
     [Fact]
-    public void StartsOnTheHubsSignInAndQuitsThroughItsDialog()
-    {
-        using var server = new Server();
-        var (screen, _) = Session.Play(server, Session.TempDir(), "hub", "show\nquit\nshow\ntap quit\nshow");
-        Assert.Contains("SignIn_Hub/panelSignin/email [input \"\"]", screen);
-        Assert.DoesNotContain("signInPanel/signIn/email", screen);
-        Assert.Contains("quitDialog/quit [button]", screen);
-        Assert.Equal(2, Session.Count(screen, "panelSignin/email"));
-    }
-
-    [Fact]
     public void SignsInWithEmailAndThePrintedPinAndComesBackToTheHub()
     {
         using var server = new Server();
         string data = Session.TempDir();
         var (screen, _) = Session.Play(server, data, "hub", @"
+            show
             type email hub.user@example.com
             tap panelSignin/next", () => @"
             type userEnteredPin " + Session.Pin(server, "hub.user@example.com") + @"
@@ -29,6 +19,11 @@ public class HubTests
             show
             quit
             tap quit");
+        string start = Session.Screens(screen)[1];
+        Assert.Contains("SignIn_Hub/panelSignin/email [input \"\"]", start);
+        Assert.DoesNotContain("signInPanel/signIn/email", start);
+        Assert.DoesNotContain("logoutButton", start);
+        screen = Session.Screens(screen)[2];
         var courses = Session.Sample("courses.json")["courses"].Where(c => (bool)c["everyone"]);
         foreach (var course in courses)
             Assert.Contains("HUB_Main/gridLayout/" + (string)course["mnemonic"] + "/courseNameText", screen);

@@ -75,7 +75,7 @@ public class MediaTests
         var entries = server.State()["rows"]["log"].Select(r => JObject.Parse((string)r["json"])).Where(e => (string)e["user"] == "eve@example.com").ToList();
         Assert.True(entries.Count >= 2);
         Assert.All(entries, e => Assert.Equal("amll", (string)e["mnemonic"]));
-        var numbers = entries.Select(e => (int)e["messageNumber"]).OrderBy(n => n).ToList();
-        Assert.Equal(numbers.Count, numbers.Distinct().Count());
+        var numbers = entries.Select(e => (int)e["messageNumber"]).ToList();
+        Assert.Equal(numbers.Distinct().Order(), numbers);  // each one new, rising in the order sent
     }
 }

@@ -10,12 +10,8 @@ public class ProgressItem : MonoBehaviour
     public TextMeshProUGUI stars;
     public TextMeshProUGUI score;
 
-    uint topicID;
-    Panel_ReplayLevel parentPanel;
-
     public void SetEntryProgress(uint topicID, string name, int stars, int score, float time, bool passed, bool started)
     {
-        this.topicID = topicID;
         topicName.text = name;
         this.stars.text = stars.ToString();
         this.score.text = leaderboardItem.GetStringFromScore(score);
@@ -23,6 +19,5 @@ public class ProgressItem : MonoBehaviour
 
     public void SetParentPanel(Panel_ReplayLevel parentPanel)
     {
-        this.parentPanel = parentPanel;
     }
 }

@@ -6,11 +6,8 @@ namespace AssetBundles
 {
 	public static class AssetBundleManager
 	{
-		static string sourceURL;
-
 		public static void SetSourceAssetBundleURL(string url)
 		{
-			sourceURL = url;
 		}
 
 		public static AssetBundleLoadOperation Initialize()
