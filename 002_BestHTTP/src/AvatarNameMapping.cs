@@ -68,9 +68,8 @@ public class AvatarNameMapping : MonoBehaviour
                     Debug.LogError(re.from + " has no associated sprite.");
                 }
 
-                // Remap keys are added as written, but lookups use lower case, so only lower-case
-                // keys will match.
-                mappingTable.Add(re.from, re.to);
+                // Remap keys are added in lower case, as lookups use lower case.
+                mappingTable.Add(re.from.ToLower(), re.to);
             }
         }
 
@@ -132,7 +131,7 @@ public class AvatarNameMapping : MonoBehaviour
     {
         for (int i=0; i<Instance.iconMapping.Count; ++i )
         {
-            if (iconMapping[i].name == name)
+            if (iconMapping[i] != null && iconMapping[i].name == name)
             {
                 scrollIndex = i;
                 return true;

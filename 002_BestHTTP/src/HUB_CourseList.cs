@@ -9,7 +9,7 @@ public class HUB_Course
 
     public override int GetHashCode()
     {
-        int hash = base.GetHashCode();
+        int hash = 17;
         hash *= 17;
         if (name != null)
             hash += name.GetHashCode();
@@ -68,7 +68,7 @@ public class HUB_CourseWrapper
 
     public override int GetHashCode()
     {
-        int hash = base.GetHashCode();
+        int hash = 17;
         hash *= 17;
         if (public_id != null)
             hash += public_id.GetHashCode();
@@ -119,9 +119,9 @@ public class HUB_CourseList
 
     public override int GetHashCode()
     {
-        int hash = base.GetHashCode();
+        int hash = 17;
         hash *= 17;
-        for (int i = 0; i < player_registrations.Length; i++)
+        for (int i = 0; player_registrations != null && i < player_registrations.Length; i++)
         {
             hash += player_registrations[i].GetHashCode();
             hash *= 17;

@@ -527,9 +527,8 @@ public class HUB_Feedback
 
                 // The request finished with an unexpected error. The request's Exception property may contain more info about the error.
                 default:
-                    // In this branch the code assumes request.Exception is set for every
-                    // non-Finished state.
-                    ErrorMessage(request.Exception.Message);
+                    // Timeouts and aborts may leave request.Exception unset; the state is named then.
+                    ErrorMessage(request.Exception != null ? request.Exception.Message : request.State.ToString());
                     OnGotData(data);
                     break;
             }

@@ -187,7 +187,7 @@ public class contactingServer_Hub : MonoBehaviour
 		case HTTPRequestStates.TimedOut:
 			if (emoc != null)
 				emoc.Close();
-			ErrorMessage(request.Exception.Message, null);
+			ErrorMessage(request.Exception != null ? request.Exception.Message : request.State.ToString(), null);
 			break;
 		}
 	}
