@@ -206,6 +206,7 @@ public class GetProgressFromServer : SimplePanel
                 GeneralData.ReportFail(request, response);
                 // Here the request is retried after the delay without showing the server panel
                 // again.
+                timeToGetData = Time.time + 0.75f;
                 triedToGetData = false;
                 break;
         }

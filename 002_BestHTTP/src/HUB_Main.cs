@@ -514,14 +514,14 @@ public class HUB_Main : IntroPanel
         string key = process.StartInfo.FileName + process.StartInfo.Arguments;
         UnityEngine.Debug.Log("Trying to find process " + process.StartInfo.FileName + process.StartInfo.Arguments);
 
-        if (disabledButtonList.TryGetValue(key, out ButtonChangeInfo bci))
+        UnityMainThreadDispatcher.Instance.Enqueue(() => 
         {
-            UnityMainThreadDispatcher.Instance.Enqueue(() => 
+            if (disabledButtonList.TryGetValue(key, out ButtonChangeInfo bci))
             {
                 bci.remove = true;
                 UnityEngine.Debug.Log("Set button intractable");
-            });
-        }
+            }
+        });
 
         UnityEngine.Debug.Log("Done!");
     }
@@ -828,7 +828,7 @@ public class HUB_Main : IntroPanel
             else if (nextSleeptime > UnityEngine.Time.realtimeSinceStartup)
             {
                 if (Application.targetFrameRate > 30)
-                    Application.runInBackground = false;
+                    Application.runInBackground = true;
             }
         }
     }
