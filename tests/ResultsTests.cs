@@ -102,6 +102,9 @@ public class ResultsTests
                 Assert.Contains("Panel_TopicResults2/title \"" + topic + "\"", ann.Do("tap continue\nwait 3"));
                 commands = "tap exit\nwait 2\ntap continue\ntap start\nwait 2";
             }
+            string replay = ann.Do("tap exit\nwait 2\ntap replay\nwait 1");  // home recalculates the topics' results
+            Assert.Contains("ProgressItemList/FailedText \"You have not passed every topic yet.\"", replay);
+            Assert.Contains("Content/Item 1/stars \"0\"", replay);
         }
         Assert.Equal("False", (string)Rows(server, "results", (string)Session.Registration(server)["public_id"]).Single()["passed"]);
     }

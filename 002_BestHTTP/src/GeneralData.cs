@@ -2967,9 +2967,9 @@ public class GeneralData : MonoBehaviour {
             {
                 s.RecalculateNudgeScores();
             }
-            else
+            else if (QuizQuestionsData.GetTopicFromTopicID(topic) != null)
             {
-                s.CalculateData(0, 0);
+                s.RecalculateRoundData(QuizQuestionsData.GetTopicFromTopicID(topic));
             }
         }
     }
