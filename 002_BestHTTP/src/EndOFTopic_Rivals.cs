@@ -20,6 +20,7 @@ public class EndOFTopic_Rivals : MonoBehaviour
         HideBest();
         HideNearest();
         HideOnly();
+        HideMe();
 
         if (openCloseMotion)
         {

@@ -8,7 +8,8 @@ using UnityEngine.UI;
 /// </summary>
 public class GameEndSendServerData : MonoBehaviour {
     /// <summary>
-    /// While true, Update does nothing, giving sending 2 seconds before any error check.
+    /// While true, Update does nothing, giving sending 2 seconds before any error check, and the
+    /// offline or retries dialog its answer before the next.
     /// </summary>
     public bool delay = true;
 
@@ -79,11 +80,13 @@ public class GameEndSendServerData : MonoBehaviour {
                 if (reach == NetworkReachability.NotReachable)
                 {
                     GeneralData.Instance.serverPanelLight.errorScreen.SetupDialogue("An error occured sending the data to our servers.  Please check your internet connection or WIFI is turned on and try again.", OnClickTryAgain);
+                    delay = true;
                 }
                 else 
                 if (ServerDataSender.TotalRetryAttempts() > 10)
                 {
                     GeneralData.Instance.serverPanelLight.errorScreen.SetupDialogue("An error occured sending the data to our servers.  Please check your internet connection and try again.", OnClickTryAgain);
+                    delay = true;
                 }
             }
         }

@@ -4053,7 +4053,7 @@ public class GeneralData : MonoBehaviour {
 
         if (PingAPI.CannotReachE3Servers())
         {
-            UpdateHandler_GotResult(topicID);
+            sentScores[topicID].bRetried = true;
             return;
         }
 
@@ -4126,7 +4126,7 @@ public class GeneralData : MonoBehaviour {
 
         if (request.Tag != null)
         {
-            UpdateHandler_GotResult((uint)request.Tag);
+            sentScores[(uint)request.Tag].bRetried = true;
         }
 
         if (response != null)

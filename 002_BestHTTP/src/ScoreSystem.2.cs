@@ -49,6 +49,13 @@ public class ScoreSystem : MonoBehaviour
 		instance = this;
 	}
 
+	// Disabling or destroying the owner stops its count-ups without their decrement, so the count
+	// starts again from none.
+	private void OnDisable()
+	{
+		runningCor = 0;
+	}
+
 	// Start is called before the first frame update
 	void Start()
 	{
@@ -304,16 +311,16 @@ public class ScoreSystem : MonoBehaviour
 	{
 		if (scoreObject != null)
 		{
-			Color prevColor = scoreObject.GetComponentInChildren<Image>().color;
+			Color prevColor = scoreObject.GetComponentInChildren<Image>(true).color;
 			if (score >= 0)
 			{
-				scoreObject.GetComponentInChildren<TextMeshProUGUI>().text = score.ToString();
-				scoreObject.GetComponentInChildren<Image>().color = instance.colorPositive;
+				scoreObject.GetComponentInChildren<TextMeshProUGUI>(true).text = score.ToString();
+				scoreObject.GetComponentInChildren<Image>(true).color = instance.colorPositive;
 			}
 			else
 			{
-				scoreObject.GetComponentInChildren<TextMeshProUGUI>().text = score.ToString();
-				scoreObject.GetComponentInChildren<Image>().color = instance.colorNegative;
+				scoreObject.GetComponentInChildren<TextMeshProUGUI>(true).text = score.ToString();
+				scoreObject.GetComponentInChildren<Image>(true).color = instance.colorNegative;
 			}
 
 			var version = GameDataJSON_Data.data.score_version;

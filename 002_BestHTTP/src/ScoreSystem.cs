@@ -89,6 +89,7 @@ public class ScoreDisplay : MonoBehaviour
 	{
 		displayedScore = 0;
 		actualScore = 0;
+		runningCor = 0;
 	}
 
 	/// <summary>
@@ -190,7 +191,7 @@ public class ScoreDisplay : MonoBehaviour
 		{
 			if (starScore)
 			{
-				scoreText.color = colorTextPositive;
+				scoreText.color = colorTextStar;
 			}
 			else
 			{
