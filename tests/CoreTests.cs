@@ -28,6 +28,13 @@ public class CoreTests
         Session.Play(server, data, "core", Session.SignIn("carl.berg@example.com", "Carl B") + "\nquit\ntap quit");
         var (again, _) = Session.Play(server, data, "core", "wait 3\ntap avatarSelectPanel/next\nwait 3\nshow", args);
         Assert.Contains("panelContinueWelcome/userName \"Carl B\"", again);
+
+        // Two dots in a row in the e-mail still make a name; a course the server doesn't have shows its failure, no trial request.
+        var (dots, _) = Session.Play(server, Session.TempDir(), "core", "wait 3\nshow", "--UserName", "ann..lee@example.com", "--CourseMnemonic", "amll");
+        Assert.Contains("avatarSelectPanel/userName \"Ann Lee\"", dots);
+        var (unknown, _) = Session.Play(server, Session.TempDir(), "core", "wait 3\nshow", "--UserName", "carl.berg@example.com", "--CourseMnemonic", "zzz");
+        Assert.Contains("serverErrorScreen/errorText \"There is no course zzz.\\n(not_found/404/carl.berg@example.com)\"", unknown);
+        Assert.DoesNotContain("optionalButton", unknown);
     }
 
     [Fact]
@@ -49,6 +56,8 @@ public class CoreTests
 
         // With the server down at start the progress load offers Retry; once the server is back, Retry reaches home.
         server.Dispose();
+        var (_, downLog) = Session.Play(server, data, "core", "wait 3");
+        Assert.DoesNotContain("NullReferenceException", downLog);  // the reset check's request failed with no response
         using var app = new Live(server, "core", data);
         string down = app.Do("wait 3");
         server.Start();

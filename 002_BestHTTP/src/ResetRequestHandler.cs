@@ -172,8 +172,8 @@ public class ResetRequestHandler : MonoBehaviour
         try
         {
             // On success the target is replaced by a whole new object, so fields missing from the
-            // JSON fall back to their defaults.
-            obj= JsonConvert.DeserializeObject<ResetDataRootObject>(jsonString);
+            // JSON fall back to their defaults; an empty body or a JSON null gives all defaults.
+            obj= JsonConvert.DeserializeObject<ResetDataRootObject>(jsonString) ?? new ResetDataRootObject();
             return true;
         }
         catch (Exception e)
@@ -249,7 +249,7 @@ public class ResetRequestHandler : MonoBehaviour
                     // There was an error with the request.
                     // Most probably caused by a communication error.
                      resetStage = Reset_Stages.Done; // go to next state          
-                     Debug.LogError("Reset error " + response.StatusCode);
+                     Debug.LogError("Reset error " + request.State);
                       break;
              } 
     }

@@ -429,9 +429,9 @@ public class SignIn : MonoBehaviour
         }
 
         // Each dot-separated part is capitalised and the parts are joined with spaces, so
-        // "jane.doe" becomes "Jane Doe". An empty part, as from "a..b" or a trailing dot, throws
-        // on part[0].
-        string[] parts = userEnteredPin.text.Split(new[] { '.' });
+        // "jane.doe" becomes "Jane Doe". Empty parts, as from "a..b" or a trailing dot, are
+        // skipped.
+        string[] parts = userEnteredPin.text.Split(new[] { '.' }, System.StringSplitOptions.RemoveEmptyEntries);
         userEnteredPin.text = string.Empty;
         foreach (string part in parts)
         {

@@ -265,15 +265,15 @@ public class contactingServer : MonoBehaviour
 					break;
 				case HTTPRequestStates.Aborted:
 					signInScript.panelConnecting.Close();
-					ErrorMessage(request.Exception.Message);
+					ErrorMessage(request.Exception?.Message ?? request.State.ToString());
 					break;
 				case HTTPRequestStates.ConnectionTimedOut:
 					signInScript.panelConnecting.Close();
-					ErrorMessage(request.Exception.Message);
+					ErrorMessage(request.Exception?.Message ?? request.State.ToString());
 					break;
 				case HTTPRequestStates.TimedOut:
 					signInScript.panelConnecting.Close();
-					ErrorMessage(request.Exception.Message);
+					ErrorMessage(request.Exception?.Message ?? request.State.ToString());
 					break;
 			}
         }
@@ -443,13 +443,15 @@ public class contactingServer : MonoBehaviour
 							default:
 								{
 									// First try the session-token shape. JsonUtility leaves fields
-									// it doesn't find as they are, so this object stays non-null
-									// unless parsing throws, and the FailData branch runs only on
-									// malformed JSON.
+									// it doesn't find as they are, so a body without a session
+									// token (or malformed JSON) leaves no token results and the
+									// FailData branch runs.
 									failSessionTokenResults = new FailSessionTokenData();
 									try
 									{
 										JsonUtility.FromJsonOverwrite(response.DataAsText, failSessionTokenResults);
+										if (failSessionTokenResults.session_token == null)
+											failSessionTokenResults = null;
 									}
 									catch (Exception ex)
 									{
@@ -535,17 +537,17 @@ public class contactingServer : MonoBehaviour
 					GAWrapper.Fail("Login", " HTTPRequestStates.Aborted");
 					signInScript.panelConnecting.Close();
 					HelpMessage(translate.instance.ConvertString("The login attempt has failed (Aborted). Please try again. Thank you. (Code:470)"));
-					ErrorMessage(request.Exception.Message);
+					ErrorMessage(request.Exception?.Message ?? request.State.ToString());
 					break;
 				case HTTPRequestStates.ConnectionTimedOut:
 					GAWrapper.Fail("Login", " HTTPRequestStates.ConnectionTimedOut");
 					signInScript.panelConnecting.Close();
-					ErrorMessage(request.Exception.Message);
+					ErrorMessage(request.Exception?.Message ?? request.State.ToString());
 					break;
 				case HTTPRequestStates.TimedOut:
 					GAWrapper.Fail("Login", " HTTPRequestStates.TimedOut");
 					signInScript.panelConnecting.Close();
-					ErrorMessage(request.Exception.Message);
+					ErrorMessage(request.Exception?.Message ?? request.State.ToString());
 					break;
 			}
 		}
