@@ -74,8 +74,15 @@ public class EditorTests
         var server = new Server();
         string data = SignedIn(server);
         server.Dispose();
-        var (screen, log) = Session.Play(server, data, "editor", "tap infobox GetServerData\nshow");
-        Assert.Contains("popupText \"Getting Data From Server\"", screen);
+        var (screen, log) = Session.Play(server, data, "editor", "tap infobox GetServerData\nshow\ntap okButton\ntap infobox OnClickSendToServer\ntap okButton\nshow");
+        Assert.Contains("popupText \"Failed to get data from the server (Error)\"", screen);
+        Assert.Contains("popupText \"Failed to send data to the server (Error)\"", screen);
         Assert.DoesNotContain("NullReferenceException", log);
+
+        // A server that doesn't know the player refuses the pull; the popup says so and can be closed.
+        using var other = new Server();
+        (screen, log) = Session.Play(other, data, "editor", "show");
+        Assert.Contains("popupText \"Failed to get data from the server (error code 401)\"", screen);
+        Assert.Contains("popupDialog/okButton [button]", screen);
     }
 }

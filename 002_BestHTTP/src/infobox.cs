@@ -133,7 +133,7 @@ public class infobox : MonoBehaviour
     /// <summary>
     /// Both the automatic pull in Awake and the Get button use this handler. 204 means nothing
     /// newer, while 200 and 304 both carry a body to decode. Any other status or request state
-    /// leaves the popup as it was.
+    /// shows the failure with OK.
     /// </summary>
     public void OnGetLatestQuestions_Finished(BestHTTP.HTTPRequest request, BestHTTP.HTTPResponse response){
         Debug.Log("DecodeServerJsonToQuestions " + response?.StatusCode);
@@ -172,9 +172,14 @@ public class infobox : MonoBehaviour
                     popupDialog.SetOK("Failed to get data from the server");
                 }
             }
+            else
+            {
+                popupDialog.SetOK("Failed to get data from the server (error code " + response.StatusCode + ")");
+            }
             
 			break;
 		default:
+			popupDialog.SetOK("Failed to get data from the server (" + request.State + ")");
 			break;
 		}
     }
@@ -202,8 +207,7 @@ public class infobox : MonoBehaviour
         GeneralData.SendServerQuestionsData(OnSendLatestQuestions_Finished);
     }
     /// <summary>
-    /// Maps send results to messages. Only the Finished state reaches the user; every other state
-    /// is just logged.
+    /// Maps send results to messages. Every other request state is logged and shown with OK.
     /// </summary>
     public void OnSendLatestQuestions_Finished(BestHTTP.HTTPRequest request, BestHTTP.HTTPResponse response){
 		switch (request.State)
@@ -261,6 +265,7 @@ public class infobox : MonoBehaviour
 			break;
 		default:
             Debug.LogError("OnSendLatestQuestions_Finished " + request.State.ToString());
+            popupDialog.SetOK("Failed to send data to the server (" + request.State + ")");
 			break;
 		}
     }
