@@ -77,5 +77,15 @@ public class MediaTests
         Assert.All(entries, e => Assert.Equal("amll", (string)e["mnemonic"]));
         var numbers = entries.Select(e => (int)e["messageNumber"]).ToList();
         Assert.Equal(numbers.Distinct().Order(), numbers);  // each one new, rising in the order sent
+
+        // What is logged while the server is down reaches it once it is back.
+        server.Dispose();
+        using (var app = new Live(server, "core"))
+        {
+            app.Do("type email ann.lee@example.com\ntap next\ntype userEnteredPin Ann Lee\ntap next\nwait 2");
+            server.Start();
+            app.Do("wait 3");
+        }
+        Assert.Contains(server.State()["rows"]["log"], r => ((string)r["json"]).Contains("ann.lee@example.com") && ((string)r["json"]).Contains("Connection refused"));
     }
 }

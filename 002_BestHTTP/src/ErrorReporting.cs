@@ -118,6 +118,12 @@ public class ErrorReporting : MonoBehaviour
                 }
             }
         }
+        // No reply at all (a timeout or no connection): the entry leaves the sent list and is
+        // queued again.
+        else if (sentList.Remove(request.Tag as LogEntry))
+        {
+            toSendList.Add(request.Tag as LogEntry);
+        }
     }
 
 
@@ -165,7 +171,7 @@ public class ErrorReporting : MonoBehaviour
                         logEntry.user = GeneralData.UserEmailAddress;
                         // Static counter gives entries a running order across instances, so the
                         // server can spot gaps.
-                        logEntry.messageNumber = messageNumber++;
+                        logEntry.messageNumber = System.Threading.Interlocked.Increment(ref messageNumber) - 1;
 
                         toSendList.Add(logEntry);
                     }
