@@ -340,13 +340,17 @@ public class ContactUs : MonoBehaviour
     }
 
     /// <summary>
-    /// Error statuses are only reported and logged, with no dialogue. Everything else goes to
-    /// OnDataSent.
+    /// Error statuses are only reported and logged, with no dialogue; the sending panel is hidden.
+    /// Everything else goes to OnDataSent.
     /// </summary>
     public void OnDataSent_NoError(HTTPRequest request, HTTPResponse response)
     {
         if ((request.State == HTTPRequestStates.Finished) && GeneralData.IsStatusAnError(response.StatusCode))
         {
+            if (GeneralData.Instance.serverPanelLight)
+            {
+                GeneralData.Instance.serverPanelLight.Hide(true);
+            }
             GeneralData.ReportFail(request, response);
             Debug.LogError("Failed SendContactSendServerData " + request.Uri + " StatusCode " + response.StatusCode.ToString() + " " + response.DataAsText);
         }

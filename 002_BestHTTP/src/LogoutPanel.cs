@@ -5,10 +5,10 @@ public class LogoutPanel : MonoBehaviour {
 	
 	private EMOpenCloseMotion emocm;
 	
-	void Start()
+	void Awake()
 	{
-		// emocm is set in Start, which runs after the first OnEnable, so the first opening skips
-		// the animation.
+		// emocm is set in Awake, which runs before the first OnEnable, so the first opening also
+		// plays the animation.
 		emocm = GetComponent<EMOpenCloseMotion>();
 	}
 
@@ -29,8 +29,7 @@ public class LogoutPanel : MonoBehaviour {
 	
 	public void OnClickYes()
 	{
-		// Any exception during logout is swallowed, so the steps after the failing one are skipped
-		// without any notice.
+		// An exception during logout skips the steps after the failing one; it is logged.
 		try
 		{
 			GeneralData.Instance.ResetLogin();
@@ -38,7 +37,8 @@ public class LogoutPanel : MonoBehaviour {
 			OnClickNo();
 			CanvasManager.Instance.Reset();
 		}
-		catch (Exception) {
+		catch (Exception ex) {
+			Debug.LogException(ex);
 		}
 	}
 }

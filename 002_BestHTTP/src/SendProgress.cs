@@ -7,8 +7,8 @@ public class SendProgress : MonoBehaviour
 	EMOpenCloseMotion emocm;
 	float startTime = -1f;
 
-	// Start is called before the first frame update
-	void Start()
+	// Awake runs before the first OnEnable, so the first show already has the motion
+	void Awake()
 	{
 		emocm = GetComponent<EMOpenCloseMotion>();
 	}

@@ -41,6 +41,7 @@ public class ServerPanel : MonoBehaviour
     bool hide = false;
 
     bool show = false;
+    Coroutine showUpdate;
 
     private bool doScale;
     
@@ -59,7 +60,7 @@ public class ServerPanel : MonoBehaviour
         if (updating && !updating.gameObject.activeSelf)
         {
             OnEnable();
-            StartCoroutine(ShowUpdate());
+            showUpdate = StartCoroutine(ShowUpdate());
         }
         hide = false;
     }
@@ -111,7 +112,8 @@ public class ServerPanel : MonoBehaviour
     public void UpdatingOff()
     {
         hide = false;
-        StopCoroutine(ShowUpdate());
+        if (showUpdate != null)
+            StopCoroutine(showUpdate);
         StartCoroutine(UpdatingDisable());
     }
 

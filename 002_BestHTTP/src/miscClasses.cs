@@ -145,9 +145,10 @@ public class translate : MonoBehaviour
         ProcessStrings(this.gameObject);
 
         // The course translations and labels are already loaded at this point, so both keys
-        // resolve in this single pass.
-        errorOops = ConvertString(errorOops);
-        errorPleaseMakeSure = ConvertString(errorPleaseMakeSure);
+        // resolve in this single pass. The keys are looked up, not the statics, which a
+        // translate made after a scene reload finds already translated.
+        errorOops = ConvertString("Error Oops...");
+        errorPleaseMakeSure = ConvertString("Error Please make sure...");
     }
 
     bool LookupTranslation(string originalString, ref string translatedString)
