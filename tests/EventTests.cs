@@ -33,6 +33,15 @@ public class EventTests
         Assert.Contains("exhibitorSelect/company \"TraceWise\"", screen);
     }
 
+    // The pulse survey's team and its first sheet's three ratings.
+    const string TeamAndFirstRatings = @"
+            tap Team/dropdown set_value 1
+            tap buttonNext
+            tap ""star(Clone)#3""
+            tap ""star(Clone)#8""
+            tap ""star(Clone)#15""
+            tap buttonNext";
+
     [Fact]
     public void AnswersThePulseSurveyOfASessionAndEarnsItsPoints()
     {
@@ -43,13 +52,7 @@ public class EventTests
             tap ""Spotting money laundering/survey""
             tap buttonNext
             tap buttonNext
-            show
-            tap Team/dropdown set_value 1
-            tap buttonNext
-            tap ""star(Clone)#3""
-            tap ""star(Clone)#8""
-            tap ""star(Clone)#15""
-            tap buttonNext
+            show" + TeamAndFirstRatings + @"
             show
             tap ""star(Clone)#4""
             tap buttonNext
@@ -93,6 +96,35 @@ public class EventTests
         Assert.DoesNotContain("Take Survey", again);
         Assert.Contains(Row + "Monday/Reporting suspicions/survey/buttonText \"Play Quiz\"", again);
         Assert.Contains("playPanel/quiz/QuestionTitleMotion/QuestionTitle \"Reporting suspicions\"", again);
+
+        // Bob attended two sessions, as the server holds them. On a new device his first survey's send, with the
+        // server down, offers Retry; once sent, the second survey asks its questions again.
+        Session.Play(server, Session.TempDir(), "core", Session.SignIn("bob@example.com", "Bob Ray") + "\nquit\ntap quit");
+        var bob = Session.Registration(server, "bob@example.com");
+        var session = JObject.Parse((string)bob["session"]);
+        session["courseStatus"] = new JArray("completed", "validated", "completed");
+        server.Send(HttpMethod.Put, "/session/" + (string)bob["public_id"], "session", session.ToString());
+        using var app = new Live(server, "core");
+        app.Do(Session.SignIn("bob@example.com", "Bob Ray") + @"
+            tap scheduleButton
+            tap ""Spotting money laundering/survey""
+            tap buttonNext" + TeamAndFirstRatings + @"
+            tap ""star(Clone)#4""
+            tap buttonNext
+            tap ""answer(Clone)#2""
+            tap buttonNext
+            tap point4
+            tap buttonNext");
+        server.Dispose();
+        string down = app.Do("tap buttonNext\nwait 2");
+        server.Start();
+        string sentOnRetry = app.Do("tap retry\nwait 3");
+        string second = app.Do("tap \"Reporting workshop/survey\"\ntap buttonNext\ntap Team/dropdown set_value 2\ntap buttonNext");
+        Assert.Contains("errorScreen/retry [button]", down);
+        Assert.Contains(Row + "Monday/Spotting money laundering/complete \"Surveyed\"", sentOnRetry);
+        Assert.Contains("stars/question \"How was the session?\"", second);
+        Assert.Equal(new[] { "Spotting money laundering" }, server.State()["rows"]["survey"].Skip(1)
+            .Select(r => (string)JObject.Parse((string)r["survey_data"])["courseName"]));
     }
 
     // The refusal, the contact form, and a Send with no name.

@@ -456,6 +456,7 @@ public class Survey : PlaceholderPanel
         backButtonText.text = translate.instance.ConvertString("No Thanks");
         nextButtonText.text = translate.instance.ConvertString("Yes");
 
+        ClearDelegates();
         onButtonBack += PartakeOnButtonBack;
         onButtonNext += PartakeOnButtonNext;
     }
@@ -590,11 +591,17 @@ public class Survey : PlaceholderPanel
 
     private void Initialise()
     {
-        // Recomputed on every start from the survey content. Old star and radio objects are
-        // destroyed so a restart does not stack duplicates.
+        // Recomputed on every start from the survey content. Old dropdown, star and radio objects
+        // are destroyed so a restart does not stack duplicates.
         totalProgress = 0;
 
         // select
+        foreach (SurveyDropDown dropdown in selectData.questions)
+        {
+            Destroy(dropdown.gameObject);
+        }
+        selectData.questions.Clear();
+        selectData.selectorDepth = 0;
         if(
             (survey.select != null) &&
             (survey.select.intro != null) &&
@@ -1727,6 +1734,8 @@ public class Survey : PlaceholderPanel
                 }
                 break;
 
+            case HTTPRequestStates.Error:
+            case HTTPRequestStates.Aborted:
             case HTTPRequestStates.ConnectionTimedOut:
             case HTTPRequestStates.TimedOut:
                 if (GeneralData.IsMobileBuild)
@@ -1740,7 +1749,7 @@ public class Survey : PlaceholderPanel
                         translate.instance.ConvertString("Please try again."), this.RetryLoad);
                 }
                 break;
-            // Other states, such as errors or aborts, show nothing.
+            // Other states show nothing.
             default:
                 break;
         }
@@ -1840,6 +1849,8 @@ public class Survey : PlaceholderPanel
                 }
                 break;
 
+            case HTTPRequestStates.Error:
+            case HTTPRequestStates.Aborted:
             case HTTPRequestStates.ConnectionTimedOut:
             case HTTPRequestStates.TimedOut:
                 if (GeneralData.IsMobileBuild)
