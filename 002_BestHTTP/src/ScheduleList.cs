@@ -69,7 +69,7 @@ public class ScheduleList : MonoBehaviour
         // afterwards the last item is that entry, so it is added only once.
         ScheduleItem item = null;
         if (newDay != null)
-            if (newDay.scheduleItems != null)
+            if (newDay.scheduleItems != null && newDay.scheduleItems.Count > 0)
                 item = newDay.scheduleItems[newDay.scheduleItems.Count - 1];
 
         if (item)

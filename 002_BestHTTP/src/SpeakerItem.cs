@@ -42,7 +42,7 @@ public class SpeakerItem : MonoBehaviour {
 
         // The photo is requested only for a non-empty URL, and it arrives later through
         // ImageLoaded.
-        if (speaker.imageURL != string.Empty)
+        if (speaker.imageURL != null && speaker.imageURL != string.Empty)
         {
             DownloadManager.instance.Load(speaker.imageURL, DownloadManager.Type.texture, false, ImageLoaded);
         }
