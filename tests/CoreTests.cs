@@ -47,6 +47,15 @@ public class CoreTests
         Assert.Contains("panelContinueWelcome/userName \"Ann Lee\"", again);
         Assert.DoesNotContain("signIn/email", again);
 
+        // Quiz data with no round-one questions and no extra settings is kept as the saved quiz data.
+        var quiz = (JObject)Session.Sample("questions.json")["quiz"];
+        quiz["extraSettings"] = null;
+        foreach (var topic in quiz["topic"]) topic["round"][0]["questionGroup"] = new JArray();
+        server.Send(HttpMethod.Put, "/questions/101/" + (string)Session.Registration(server)["public_id"], "question[quiz]", quiz.ToString());
+        string noRoundOne = Session.TempDir();
+        Session.Play(server, noRoundOne, "core", Session.SignIn("bo.ek@example.com", "Bo Ek") + "\nquit\ntap quit");
+        Assert.Equal(2, (int)JObject.Parse((string)Session.Prefs(noRoundOne)["GameDataJSON"])["version"]);
+
         // With the server down at start the progress load offers Retry; once the server is back, Retry reaches home.
         server.Dispose();
         using var app = new Live(server, "core", data);

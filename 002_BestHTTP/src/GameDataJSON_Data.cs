@@ -265,6 +265,8 @@ public class GameDataJSON_Data : playerPrefsLoadSave
                     if (data.quiz.extraSettings == null || !data.quiz.extraSettings.noRoundOne)
                     {
                         Debug.LogError("There are no round one questions but 'noRoundOne' is FALSE");
+                        if (data.quiz.extraSettings == null)
+                            data.quiz.extraSettings = new QD_ExtraSettings(String.Empty, true, 28, NudgeData.maxQuestionsPerDay, NudgeData.dayTypesFriday);
                         data.quiz.extraSettings.noRoundOne = true;
                     }
                 }
