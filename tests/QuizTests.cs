@@ -20,6 +20,8 @@ public class QuizTests
 
     static string Select(string screen, bool right) => Pick(screen, "cards/question/question", "/(select\\d)", right);
 
+    static int Score(string screen) => int.Parse(Regex.Match(screen, "scoreText \"(-?\\d+)\"").Groups[1].Value);
+
     [Fact]
     public void PlaysATopicsRoundsWithEveryKindOfAnswer()
     {
@@ -74,7 +76,9 @@ public class QuizTests
             Assert.DoesNotContain("scoreText \"0\"", next);
             string explain = app.Do("tap " + Select(next, false) + "\nwait 3");
             Assert.Contains("explain/intruction \"Sorry, you have answered incorrectly\"", explain);
-            Assert.Contains("explain/intruction \"Sorry, you ran out of timed\"", app.Do("tap explainNext\nwait 62"));
+            string late = app.Do("tap explainNext\nwait 62");
+            Assert.Contains("explain/intruction \"Sorry, you ran out of timed\"", late);
+            Assert.True(Score(late) < Score(explain));  // running out of time earns no points
             string end = app.Do("tap nextCard\nwait 3");
             score = Regex.Match(end, "scoreText \"(-?\\d+)\"").Groups[1].Value;
             string results = app.Do("tap roundEnd/continue\nwait 3");

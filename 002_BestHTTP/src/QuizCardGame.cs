@@ -462,9 +462,9 @@ public class QuizCardGame : MonoBehaviour
         answerResult = new QuizQuestionsGame.AnswerResult();
         answerResult.type = QuizQuestionsGame.AnswerResultType.OUTOFTIME;
 
-        // A timeout is scored with the round's correct value, not its incorrect value, and it gets
-        // no time bonus. It does not change the correctAnswers or wrongAnswers counts.
-        int value = ScoreSystem.scoreValues.round[1].correct;
+        // A timeout is scored with the round's timeout value, and it gets no time bonus. It does not
+        // change the correctAnswers or wrongAnswers counts.
+        int value = ScoreSystem.scoreValues.round[1].timeout;
 
         // The correct answer's button is flashed in the correct colour. answerResult must be set
         // before QuestionWrong reaches OnQuestionWrong, because that method chooses its message
