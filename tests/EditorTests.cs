@@ -29,6 +29,8 @@ public class EditorTests
             tap round1 OnClickPrevQuestion
             type questionText Laundering makes dirty money look clean.
             type button1 Not at all
+            type button0
+            type button0 Right
             tap infobox OnClickSaveLocal
             tap okButton
             tap okButton
@@ -50,6 +52,7 @@ public class EditorTests
         (screen, log) = Session.Play(server, data, "editor", "tap okButton\ntap infobox OnClickRound1\nshow");
         Assert.Contains("round1/questionText [input \"Laundering makes dirty money look clean.\"]", screen);
         Assert.Contains("round1/button1 [input \"Not at all\"]", screen);
+        Assert.Contains("round1/button0 [input \"Right\"]", screen);  // the correct answer cleared, then typed again
         Assert.Contains("versionInfo \"Local is V:2(", screen);
     }
 

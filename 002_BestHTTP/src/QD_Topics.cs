@@ -54,7 +54,8 @@ public class QD_Question
 
 	/// <summary>
 	/// Prefers the correct field. When that is empty it falls back to the first entry of the older
-	/// answers list, where the correct answer comes first.
+	/// answers list, where the correct answer comes first; without one it returns the empty correct
+	/// field, so that an edit of it is kept.
 	/// </summary>
 	public Answer_Explain GetCorrectAnswer()
 	{
@@ -63,12 +64,12 @@ public class QD_Question
 		  return correct;
 		}
 
-		if ((answers != null) && (answers[0] != null))
+		if ((answers != null) && (answers.Count > 0) && (answers[0] != null))
 		{
 			return answers[0];
 		};
 
-		return new Answer_Explain();
+		return (correct != null) ? correct : new Answer_Explain();
 	}
 
 	public Answer_Explain GetWrongAnswer(int nIndex)
