@@ -518,7 +518,7 @@ public class NudgeData : MonoBehaviour
         }
 
         // Just to make sure we are playing what the day type says
-        if (daysMissed == 0)
+        if (daysMissed < 0)
         {
             return;
         }
@@ -685,8 +685,8 @@ public class NudgeData : MonoBehaviour
 
                 if (GetDayType() != NudgeData.DayType.none)
                 {
-                    // Simulates each day as a single fresh day, so GetTodaysQuestions does not
-                    // return early.
+                    // Simulates each day as a single fresh day, so GetTodaysQuestions also looks
+                    // back one day for missed repeats.
                     daysMissed = 1;
                     // Try get the next questions
                     GetTodaysQuestions(GeneralData.savedData.nudge.day);

@@ -142,8 +142,10 @@ public class QuizCard : MonoBehaviour
         setActive = false;
 
 		if (this.onCloseEnd == null) { return; }
-		this.onCloseEnd();
+		// Cleared before the call, so a callback that closes the card again starts afresh.
+		Action closeEnd = this.onCloseEnd;
 		this.onCloseEnd = null;
+		closeEnd();
 	}
 
     public void OnOpenEnd()
