@@ -255,7 +255,9 @@ public class AnswerButtons : MonoBehaviour
 				bd.button.enabled					= true;
 				EnableColourPingPongOnButton(i, true);
 				bd.colourPingPong.Initialise();
-				selectables.Add( bd.selectable );
+				// Slot 1 joins the navigation only when it is shown below.
+				if( answerNumber != 1 || (question != null && question.numberCorrect > 0) )
+					selectables.Add( bd.selectable );
 
 				// Slot 1 is shown only for multiple choice, and starts non-interactable until
 				// MultiSelect sees at least one selection.

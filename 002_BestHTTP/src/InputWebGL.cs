@@ -130,10 +130,18 @@ public class InputWebGL : MonoBehaviour, ISelectHandler, IDeselectHandler, IPoin
         {
             uiAutoScroll?.SetSelectedObject(gameObject);
         }
+        if (onSelect != null)
+        {
+            onSelect.Invoke();
+        }
     }
 
     public void OnDeselect(BaseEventData eventData)
     {
+        if (onDeselect != null)
+        {
+            onDeselect.Invoke();
+        }
     }
 
     public void SetMaskSelected()

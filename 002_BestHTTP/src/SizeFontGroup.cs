@@ -78,6 +78,7 @@ public class SizeFontGroup : MonoBehaviour
                     {
                         sizeFont.Text.enableAutoSizing = true;
                         sizeFont.Text.fontSize = maxSize;
+                        sizeFont.Text.fontSizeMax = maxSize;
                     }
                 }
                 else if (sizeFont.TextOld.resizeTextForBestFit)
