@@ -160,8 +160,8 @@ public class QD_Question
 	/// </summary>
 	public string ReplaceLigature(string text)
 	{
-		text = text.Normalize(System.Text.NormalizationForm.FormKC);
 		text = text.Normalize(System.Text.NormalizationForm.FormKD);
+		text = text.Normalize(System.Text.NormalizationForm.FormKC);
 
 		return text;
 	}

@@ -379,7 +379,7 @@ public class Round1Test : MonoBehaviour
         // answer at its position.
         foreach(WrongOrDontKnowDialog text in wrongDontKnow)
         {
-            if (text == null) continue;
+            if (text == null) { nTemp++; continue; }
 
             text.headingText.text = questionData.GetCorrectAnswer().answer;
             text.explanationText.text = questionData.GetWrongAnswer(nTemp).explain;

@@ -167,6 +167,7 @@ public class ShuffledQuestions  {
         if (topicIndex >= topics.Length)
         {
             Debug.LogError("Something has gone very wrong!");
+            return;
         }
         ShuffledRounds thisShuffledRound = topics[topicIndex];
         for (int nround = 0; nround < 2; nround++)
