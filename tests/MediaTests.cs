@@ -46,6 +46,14 @@ public class MediaTests
         Assert.Contains("panelContinueWelcome/userName \"Ann Lee\"", screen);
         Assert.Equal(Md5(Served("topic1.mp4")), Md5(Path.Combine(data, "topic1.mp4")));
         Assert.False(File.Exists(Path.Combine(data, "topic2.mp4")));
+
+        // Topic 1's video in two parts, the second being topic2.mp4: both parts are fetched.
+        ((JArray)topics[0]["mediaAssets"]).Add(new JObject { ["video_download_url"] = server.Url + "/files/topic2.mp4" });
+        server.Send(HttpMethod.Put, "/questions/" + quiz["id"] + "/" + id, "question[quiz]", quiz["quiz"].ToString());
+        data = Session.TempDir();
+        (screen, _) = Session.Play(server, data, "core", SignIn);
+        Assert.Contains("panelContinueWelcome/userName \"Ann Lee\"", screen);
+        Assert.Equal(Md5(Served("topic2.mp4")), Md5(Path.Combine(data, "topic2.mp4")));
     }
 
     // A video the server does not have (404) is skipped; the download ends and home opens.

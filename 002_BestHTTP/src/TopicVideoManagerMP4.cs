@@ -1047,9 +1047,8 @@ public class TopicVideoManagerMP4 : MonoBehaviour
 
                 for (int part = 0; part < topicAnimationsData.topicAnimations[topicAnimationIndex].localMedia.Length; part++)
                 {
-                    // Only the state left by the last part counts, because every pass overwrites
-                    // the single topic-wide state; if the last part is a duplicate, the topic is
-                    // already Downloaded and no part is fetched.
+                    // Every pass overwrites the single topic-wide state; the part loop below sets
+                    // it again for each part before that part is started.
                     if (IsDuplicate(topicAnimationIndex, part))
                     {
                         topicAnimationsData.topicAnimations[topicAnimationIndex].videoDownloadState = DownloadState.Downloaded;
@@ -1078,6 +1077,14 @@ public class TopicVideoManagerMP4 : MonoBehaviour
                     {
                         yield return new WaitForSeconds(3f);
                         topicAnimationsData.topicAnimations[topicAnimationIndex].videoDownloadState = DownloadState.Downloading;
+                    }
+
+                    // Each part sets the state again, as the previous part left it Downloaded: a
+                    // duplicate part is Downloaded and not requested, any other part Downloading
+                    // so that it is requested. After a FileNotFound part the rest are skipped.
+                    if (topicAnimationsData.topicAnimations[topicAnimationIndex].videoDownloadState != DownloadState.FileNotFound)
+                    {
+                        topicAnimationsData.topicAnimations[topicAnimationIndex].videoDownloadState = IsDuplicate(topicAnimationIndex, countPart) ? DownloadState.Downloaded : DownloadState.Downloading;
                     }
 
                     StartCoroutine(DownloadVideoPartAsync(topicAnimationIndex, countPart));
