@@ -56,7 +56,7 @@ public class MediaTests
         Assert.Equal(Md5(Served("topic2.mp4")), Md5(Path.Combine(data, "topic2.mp4")));
     }
 
-    // A video the server does not have (404) is skipped; the download ends and home opens.
+    // A video the server does not have (404), or fails to give (500), is skipped and not saved; the download ends and home opens.
     [Fact]
     public void AMissingVideoIsSkippedAndHomeOpens()
     {
@@ -65,13 +65,17 @@ public class MediaTests
         string id = (string)Session.Registration(server)["public_id"];
         var quiz = JObject.Parse(server.Send(HttpMethod.Get, "/questions/" + id + "?public_id=" + id));
         quiz["quiz"]["topic"][1]["mediaAssets"][0]["video_download_url"] = server.Url + "/files/missing.mp4";
+        ((JArray)quiz["quiz"]["topic"]).Add(quiz["quiz"]["topic"][1].DeepClone());
+        quiz["quiz"]["topic"][2]["topicID"] = 3;
+        quiz["quiz"]["topic"][2]["mediaAssets"] = new JArray(new JObject { ["video_download_url"] = server.Url + "/failing/500/topic3.mp4" });
         server.Send(HttpMethod.Put, "/questions/" + quiz["id"] + "/" + id, "question[quiz]", quiz["quiz"].ToString());
 
         string data = Session.TempDir();
-        var (screen, _) = Session.Play(server, data, "core", SignIn);
+        var (screen, _) = Session.Play(server, data, "core", Session.SignIn() + "\n" + Restart);
         Assert.Contains("panelContinueWelcome/userName \"Ann Lee\"", screen);
         Assert.True(File.Exists(Path.Combine(data, "topic1.mp4")));
         Assert.False(File.Exists(Path.Combine(data, "missing.mp4")));
+        Assert.False(File.Exists(Path.Combine(data, "topic3.mp4")));
     }
 
     [Fact]

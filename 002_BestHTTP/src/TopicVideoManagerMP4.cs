@@ -1481,10 +1481,11 @@ public class TopicVideoManagerMP4 : MonoBehaviour
             // fragments through this callback while the request is still Processing.
             case HTTPRequestStates.Processing:
             case HTTPRequestStates.Finished:
-                if (resp != null && resp.StatusCode == 404) { 
-                    // A 404 marks the topic FileNotFound, not Error, so the part loop in
-                    // DownloadVideoAsync moves past it and the final check in DownloadVideosAsync
-                    // skips the topic instead of retrying it without end.
+                if (resp != null && !resp.IsSuccess) { 
+                    // A 404, or any other error status, marks the topic FileNotFound, not Error, and
+                    // its body is not saved as the video, so the part loop in DownloadVideoAsync
+                    // moves past it and the final check in DownloadVideosAsync skips the topic
+                    // instead of retrying it without end. The next start asks for it again.
                     topicAnimationsData.topicAnimations[tag.topicAnimationIndex].videoDownloadState = DownloadState.FileNotFound;
                 }
                 else { 

@@ -254,6 +254,8 @@ app.MapGet("/files/{name}", (string name) =>
         return Results.StatusCode(404);
     return Results.File(file, new FileExtensionContentTypeProvider().TryGetContentType(file, out string type) ? type : "application/octet-stream");
 });
+// A file that the server fails to give: it answers the status in its address, e.g. /failing/500/topic3.mp4.
+app.MapGet("/failing/{status:int}/{name}", (int status) => Results.Text("Server error", statusCode: status));
 
 Route("GET", "/admin/state", (r, f) => Json(200, store.ToJson()));
 Route("POST", "/admin/{command}", (r, f) =>
