@@ -31,6 +31,21 @@ public class EventTests
         Assert.Contains("beaconConnect/courseName \"Reporting workshop\"", screen);
         Assert.Contains("[url] https://www.example.com/northgate", log);
         Assert.Contains("exhibitorSelect/company \"TraceWise\"", screen);
+
+        // An exhibitor with no logo: home opens and the exhibitor is listed.
+        string id = (string)Session.Registration(server)["public_id"];
+        var course = JObject.Parse(server.Send(HttpMethod.Get, "/questions/" + id + "?public_id=" + id));
+        course["dataWeek"]["exhibitors"][1]["logoURL"] = "";
+        server.Send(HttpMethod.Put, "/questions/" + course["id"] + "/" + id, "question[quiz]", course["quiz"].ToString(), "question[dataWeek]", course["dataWeek"].ToString());
+        (screen, _) = Session.Play(server, Session.TempDir(), "core", Session.SignIn() + @"
+            show
+            tap exhibitorButton
+            tap ""dayPrefab(Clone)#2""
+            show
+            quit
+            tap quit");
+        Assert.Contains("panelContinueWelcome/userName \"Ann Lee\"", screen);
+        Assert.Contains("exhibitorSelect/company \"TraceWise\"", screen);
     }
 
     [Fact]

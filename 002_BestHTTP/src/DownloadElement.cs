@@ -50,7 +50,7 @@ public class DownloadElement : MonoBehaviour
         justFilename = Path.GetFileName(url);
         using (MD5 md5 = MD5.Create())
         {
-            byte[] inputBytes = Encoding.UTF8.GetBytes(Path.GetDirectoryName(url));
+            byte[] inputBytes = Encoding.UTF8.GetBytes(Path.GetDirectoryName(url) ?? string.Empty);
             directoyrmd5 = BitConverter.ToString(md5.ComputeHash(inputBytes)).Replace("-", String.Empty);
         }
 
@@ -87,6 +87,7 @@ public class DownloadElement : MonoBehaviour
 
         if (url == null || url == string.Empty)
         {
+            status = Status.loaded;
             completed?.Invoke(true, texture);
         }
         else if (File.Exists(localName))

@@ -115,7 +115,7 @@ Route("PUT", "/questions/{qid}/{id}", (r, f) => ForReg(Id(r), (reg, player) =>
         return Json(422, new { status = "unprocessable", error = "question[quiz] holds no quiz." });
     }
     int version = (int)data["version"] + 1;
-    store.questions[reg.mnemonic] = new Store.Questions { version = version, date = DateTime.UtcNow.ToString("yyyy-MM-dd"), quiz = quiz.Replace(server, "{server}"), description = f.GetValueOrDefault("question[description]") };
+    store.questions[reg.mnemonic] = new Store.Questions { version = version, date = DateTime.UtcNow.ToString("yyyy-MM-dd"), quiz = quiz.Replace(server, "{server}"), description = f.GetValueOrDefault("question[description]"), dataWeek = f.GetValueOrDefault("question[dataWeek]")?.Replace(server, "{server}") };
     return Json(200, new { status = "ok", version });
 }));
 
@@ -365,6 +365,8 @@ JsonObject QuizData(Store.Registration reg)
         data["version"] = edit.version;
         data["date"] = edit.date;
         data["quiz"] = JsonNode.Parse(edit.quiz.Replace("{server}", server));
+        if (edit.dataWeek != null)
+            data["dataWeek"] = JsonNode.Parse(edit.dataWeek.Replace("{server}", server));
     }
     foreach (JsonNode topic in data["quiz"]?["topic"]?.AsArray() ?? new JsonArray())
     {

@@ -26,7 +26,7 @@ public class Store
     public class Questions
     {
         public int version;
-        public string date, quiz, description;
+        public string date, quiz, description, dataWeek;
     }
 
     public class ResetOrder
