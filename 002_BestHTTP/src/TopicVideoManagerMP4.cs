@@ -902,10 +902,9 @@ public class TopicVideoManagerMP4 : MonoBehaviour
             {
                 filesToDownload++;
             }
-            else
+            else if (topic.localMedia.Length > 0)
             {
-                // This reaches localMedia[0] without a length check; a topic with no media throws
-                // here.
+                // Reached only for a topic with media; one with none has no subtitles to check.
                 string serverMD5 = topic.localMedia[0].subtitles_url_md5;
                 if (serverMD5 != null && serverMD5 != string.Empty)
                 {
@@ -940,7 +939,7 @@ public class TopicVideoManagerMP4 : MonoBehaviour
             for (int topicIndex = 0; topicIndex < GameDataJSON_Data.data.quiz.topic.Count; topicIndex++)
             {
                 TopicAnimation topic = topicAnimationsData.topicAnimations[topicIndex];
-                if (topic.localMedia[0].video_url != null)
+                if (topic.localMedia.Length > 0 && topic.localMedia[0].video_url != null)
                 {
                     topic.videoDownloadState = DownloadState.Uninitialised;
                     topic.subtitleDownloadState = DownloadState.Uninitialised;
