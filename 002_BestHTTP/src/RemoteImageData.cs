@@ -56,6 +56,14 @@ public class RemoteImageData
 
         WWW www = new WWW(url);
         yield return www;
+        // A failed download is neither cached nor reported as a success.
+        if (!string.IsNullOrEmpty(www.error))
+        {
+            status = RemoteImageDataStatus.Error;
+            if (completed != null)
+                completed(false, texture);
+            yield break;
+        }
         www.LoadImageIntoTexture(texture);
         // The downloaded bytes are cached under the same name so the next load is served from
         // disk.
