@@ -66,6 +66,17 @@ public class XZCompress
 		myProcess.Exited += new EventHandler(ExitProcessEventHandler);
 		myProcess.ErrorDataReceived += new DataReceivedEventHandler(ErrorEventHandler);
 		
-		myProcess.Start();
+		// An archiver that cannot start ends the run with an error code, so a poll does not wait
+		// for ever.
+		try
+		{
+			myProcess.Start();
+		}
+		catch (Exception e)
+		{
+			UnityEngine.Debug.Log("Error!" + e);
+			errorCode = -1;
+			isDone = true;
+		}
 	}
 }
