@@ -62,7 +62,10 @@ public class TextureFromWeb
             }
             else
             {
-                HTTPRequest ck = new HTTPRequest(new Uri(url), new OnRequestFinishedDelegate(ImageDownloaded));
+                // The texture and callback of this call travel with the request, so a later call
+                // does not take this download's place.
+                Texture2D texture = this.texture;
+                HTTPRequest ck = new HTTPRequest(new Uri(url), (request, response) => ImageDownloaded(request, response, texture, completed));
                 // The cache path travels on the request so the callback knows where to write.
                 ck.Tag = path;
                 ck.Send();
@@ -70,8 +73,9 @@ public class TextureFromWeb
         }
     }
 
-    private void ImageDownloaded(HTTPRequest request, HTTPResponse response)
+    private void ImageDownloaded(HTTPRequest request, HTTPResponse response, Texture2D texture, OnCompleted completed)
     {
+        bool loaded = false;
         switch(request.State)
         {
             case HTTPRequestStates.Finished:
@@ -80,8 +84,8 @@ public class TextureFromWeb
                     // The bytes are written to the cache before the decode, so bad data is still
                     // cached.
                     File.WriteAllBytes(request.Tag as string, response.Data);
-                    this.loaded = true;
-                    this.texture.LoadImage(response.Data);
+                    this.loaded = loaded = true;
+                    texture.LoadImage(response.Data);
                 }
                 else
                 {
@@ -106,9 +110,9 @@ public class TextureFromWeb
                 break;
         }
         // The callback always fires, even on failure, with loaded false and the 16x16 placeholder.
-        if (this.completed != null)
+        if (completed != null)
         {
-            this.completed(this.loaded, this.texture);
+            completed(loaded, texture);
         }
     }
 }
