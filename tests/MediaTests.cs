@@ -56,7 +56,8 @@ public class MediaTests
         Assert.Equal(Md5(Served("topic2.mp4")), Md5(Path.Combine(data, "topic2.mp4")));
     }
 
-    // A video the server does not have (404), or fails to give (500), is skipped and not saved; the download ends and home opens.
+    // A video the server does not have (404), also when a second topic shares it and its MD5 is given, or that it
+    // fails to give (500), is skipped and not saved; the download ends and home opens.
     [Fact]
     public void AMissingVideoIsSkippedAndHomeOpens()
     {
@@ -64,10 +65,13 @@ public class MediaTests
         Session.Play(server, Session.TempDir(), "core", SignIn);
         string id = (string)Session.Registration(server)["public_id"];
         var quiz = JObject.Parse(server.Send(HttpMethod.Get, "/questions/" + id + "?public_id=" + id));
-        quiz["quiz"]["topic"][1]["mediaAssets"][0]["video_download_url"] = server.Url + "/files/missing.mp4";
-        ((JArray)quiz["quiz"]["topic"]).Add(quiz["quiz"]["topic"][1].DeepClone());
-        quiz["quiz"]["topic"][2]["topicID"] = 3;
-        quiz["quiz"]["topic"][2]["mediaAssets"] = new JArray(new JObject { ["video_download_url"] = server.Url + "/failing/500/topic3.mp4" });
+        var topics = (JArray)quiz["quiz"]["topic"];
+        topics[1]["mediaAssets"] = new JArray(new JObject { ["video_download_url"] = server.Url + "/files/missing.mp4", ["video_download_url_md5"] = Md5(Served("topic2.mp4")) });
+        topics.Add(topics[1].DeepClone());
+        topics.Add(topics[1].DeepClone());
+        topics[2]["topicID"] = 3;
+        topics[3]["topicID"] = 4;
+        topics[3]["mediaAssets"] = new JArray(new JObject { ["video_download_url"] = server.Url + "/failing/500/topic4.mp4" });
         server.Send(HttpMethod.Put, "/questions/" + quiz["id"] + "/" + id, "question[quiz]", quiz["quiz"].ToString());
 
         string data = Session.TempDir();
@@ -75,7 +79,7 @@ public class MediaTests
         Assert.Contains("panelContinueWelcome/userName \"Ann Lee\"", screen);
         Assert.True(File.Exists(Path.Combine(data, "topic1.mp4")));
         Assert.False(File.Exists(Path.Combine(data, "missing.mp4")));
-        Assert.False(File.Exists(Path.Combine(data, "topic3.mp4")));
+        Assert.False(File.Exists(Path.Combine(data, "topic4.mp4")));
     }
 
     [Fact]

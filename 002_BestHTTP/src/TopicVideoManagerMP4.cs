@@ -1079,11 +1079,13 @@ public class TopicVideoManagerMP4 : MonoBehaviour
                     }
 
                     // Each part sets the state again, as the previous part left it Downloaded: a
-                    // duplicate part is Downloaded and not requested, any other part Downloading
-                    // so that it is requested. After a FileNotFound part the rest are skipped.
+                    // duplicate part whose file an earlier part fetched is Downloaded and not
+                    // requested, any other part Downloading so that it is requested (a duplicate of
+                    // a file the server did not give then ends FileNotFound like that one). After a
+                    // FileNotFound part the rest are skipped.
                     if (topicAnimationsData.topicAnimations[topicAnimationIndex].videoDownloadState != DownloadState.FileNotFound)
                     {
-                        topicAnimationsData.topicAnimations[topicAnimationIndex].videoDownloadState = IsDuplicate(topicAnimationIndex, countPart) ? DownloadState.Downloaded : DownloadState.Downloading;
+                        topicAnimationsData.topicAnimations[topicAnimationIndex].videoDownloadState = IsDuplicate(topicAnimationIndex, countPart) && File.Exists(TopicAnimation.GetFullPathFromFilename(topicAnimationsData.topicAnimations[topicAnimationIndex].localFilenames[countPart])) ? DownloadState.Downloaded : DownloadState.Downloading;
                     }
 
                     StartCoroutine(DownloadVideoPartAsync(topicAnimationIndex, countPart));
