@@ -46,9 +46,18 @@ public class MediaTests
         Assert.Contains("panelContinueWelcome/userName \"Ann Lee\"", screen);
         Assert.Equal(Md5(Served("topic1.mp4")), Md5(Path.Combine(data, "topic1.mp4")));
         Assert.False(File.Exists(Path.Combine(data, "topic2.mp4")));
+
+        // Topic 1's video in two parts, the second being topic2.mp4: both parts are fetched.
+        ((JArray)topics[0]["mediaAssets"]).Add(new JObject { ["video_download_url"] = server.Url + "/files/topic2.mp4" });
+        server.Send(HttpMethod.Put, "/questions/" + quiz["id"] + "/" + id, "question[quiz]", quiz["quiz"].ToString());
+        data = Session.TempDir();
+        (screen, _) = Session.Play(server, data, "core", SignIn);
+        Assert.Contains("panelContinueWelcome/userName \"Ann Lee\"", screen);
+        Assert.Equal(Md5(Served("topic2.mp4")), Md5(Path.Combine(data, "topic2.mp4")));
     }
 
-    // A video the server does not have (404) is skipped; the download ends and home opens.
+    // A video the server does not have (404), also when a second topic shares it and its MD5 is given, or that it
+    // fails to give (500), is skipped and not saved; the download ends and home opens.
     [Fact]
     public void AMissingVideoIsSkippedAndHomeOpens()
     {
@@ -56,14 +65,21 @@ public class MediaTests
         Session.Play(server, Session.TempDir(), "core", SignIn);
         string id = (string)Session.Registration(server)["public_id"];
         var quiz = JObject.Parse(server.Send(HttpMethod.Get, "/questions/" + id + "?public_id=" + id));
-        quiz["quiz"]["topic"][1]["mediaAssets"][0]["video_download_url"] = server.Url + "/files/missing.mp4";
+        var topics = (JArray)quiz["quiz"]["topic"];
+        topics[1]["mediaAssets"] = new JArray(new JObject { ["video_download_url"] = server.Url + "/files/missing.mp4", ["video_download_url_md5"] = Md5(Served("topic2.mp4")) });
+        topics.Add(topics[1].DeepClone());
+        topics.Add(topics[1].DeepClone());
+        topics[2]["topicID"] = 3;
+        topics[3]["topicID"] = 4;
+        topics[3]["mediaAssets"] = new JArray(new JObject { ["video_download_url"] = server.Url + "/failing/500/topic4.mp4" });
         server.Send(HttpMethod.Put, "/questions/" + quiz["id"] + "/" + id, "question[quiz]", quiz["quiz"].ToString());
 
         string data = Session.TempDir();
-        var (screen, _) = Session.Play(server, data, "core", SignIn);
+        var (screen, _) = Session.Play(server, data, "core", Session.SignIn() + "\n" + Restart);
         Assert.Contains("panelContinueWelcome/userName \"Ann Lee\"", screen);
         Assert.True(File.Exists(Path.Combine(data, "topic1.mp4")));
         Assert.False(File.Exists(Path.Combine(data, "missing.mp4")));
+        Assert.False(File.Exists(Path.Combine(data, "topic4.mp4")));
     }
 
     [Fact]

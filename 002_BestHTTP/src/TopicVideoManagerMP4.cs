@@ -433,7 +433,7 @@ public class TopicVideoManagerMP4 : MonoBehaviour
                 chain.ChainPolicy.RevocationFlag = X509RevocationFlag.EntireChain;
                 chain.ChainPolicy.RevocationMode = X509RevocationMode.Online;
                 chain.ChainPolicy.UrlRetrievalTimeout = new TimeSpan(0, 1, 0);
-                chain.ChainPolicy.VerificationFlags = X509VerificationFlags.AllFlags;
+                chain.ChainPolicy.VerificationFlags = X509VerificationFlags.NoFlag;
                 bool chainIsValid = chain.Build((X509Certificate2)certificate);
                 if (!chainIsValid)
                 {
@@ -902,10 +902,9 @@ public class TopicVideoManagerMP4 : MonoBehaviour
             {
                 filesToDownload++;
             }
-            else
+            else if (topic.localMedia.Length > 0)
             {
-                // This reaches localMedia[0] without a length check; a topic with no media throws
-                // here.
+                // Reached only for a topic with media; one with none has no subtitles to check.
                 string serverMD5 = topic.localMedia[0].subtitles_url_md5;
                 if (serverMD5 != null && serverMD5 != string.Empty)
                 {
@@ -940,7 +939,7 @@ public class TopicVideoManagerMP4 : MonoBehaviour
             for (int topicIndex = 0; topicIndex < GameDataJSON_Data.data.quiz.topic.Count; topicIndex++)
             {
                 TopicAnimation topic = topicAnimationsData.topicAnimations[topicIndex];
-                if (topic.localMedia[0].video_url != null)
+                if (topic.localMedia.Length > 0 && topic.localMedia[0].video_url != null)
                 {
                     topic.videoDownloadState = DownloadState.Uninitialised;
                     topic.subtitleDownloadState = DownloadState.Uninitialised;
@@ -1047,9 +1046,8 @@ public class TopicVideoManagerMP4 : MonoBehaviour
 
                 for (int part = 0; part < topicAnimationsData.topicAnimations[topicAnimationIndex].localMedia.Length; part++)
                 {
-                    // Only the state left by the last part counts, because every pass overwrites
-                    // the single topic-wide state; if the last part is a duplicate, the topic is
-                    // already Downloaded and no part is fetched.
+                    // Every pass overwrites the single topic-wide state; the part loop below sets
+                    // it again for each part before that part is started.
                     if (IsDuplicate(topicAnimationIndex, part))
                     {
                         topicAnimationsData.topicAnimations[topicAnimationIndex].videoDownloadState = DownloadState.Downloaded;
@@ -1078,6 +1076,16 @@ public class TopicVideoManagerMP4 : MonoBehaviour
                     {
                         yield return new WaitForSeconds(3f);
                         topicAnimationsData.topicAnimations[topicAnimationIndex].videoDownloadState = DownloadState.Downloading;
+                    }
+
+                    // Each part sets the state again, as the previous part left it Downloaded: a
+                    // duplicate part whose file an earlier part fetched is Downloaded and not
+                    // requested, any other part Downloading so that it is requested (a duplicate of
+                    // a file the server did not give then ends FileNotFound like that one). After a
+                    // FileNotFound part the rest are skipped.
+                    if (topicAnimationsData.topicAnimations[topicAnimationIndex].videoDownloadState != DownloadState.FileNotFound)
+                    {
+                        topicAnimationsData.topicAnimations[topicAnimationIndex].videoDownloadState = IsDuplicate(topicAnimationIndex, countPart) && File.Exists(TopicAnimation.GetFullPathFromFilename(topicAnimationsData.topicAnimations[topicAnimationIndex].localFilenames[countPart])) ? DownloadState.Downloaded : DownloadState.Downloading;
                     }
 
                     StartCoroutine(DownloadVideoPartAsync(topicAnimationIndex, countPart));
@@ -1474,10 +1482,11 @@ public class TopicVideoManagerMP4 : MonoBehaviour
             // fragments through this callback while the request is still Processing.
             case HTTPRequestStates.Processing:
             case HTTPRequestStates.Finished:
-                if (resp != null && resp.StatusCode == 404) { 
-                    // A 404 marks the topic FileNotFound, not Error, so the part loop in
-                    // DownloadVideoAsync moves past it and the final check in DownloadVideosAsync
-                    // skips the topic instead of retrying it without end.
+                if (resp != null && !resp.IsSuccess) { 
+                    // A 404, or any other error status, marks the topic FileNotFound, not Error, and
+                    // its body is not saved as the video, so the part loop in DownloadVideoAsync
+                    // moves past it and the final check in DownloadVideosAsync skips the topic
+                    // instead of retrying it without end. The next start asks for it again.
                     topicAnimationsData.topicAnimations[tag.topicAnimationIndex].videoDownloadState = DownloadState.FileNotFound;
                 }
                 else { 
