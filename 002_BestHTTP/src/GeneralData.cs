@@ -2967,7 +2967,7 @@ public class GeneralData : MonoBehaviour {
             {
                 s.RecalculateNudgeScores();
             }
-            else if (QuizQuestionsData.GetTopicFromTopicID(topic) != null)
+            else
             {
                 s.RecalculateRoundData(QuizQuestionsData.GetTopicFromTopicID(topic));
             }
