@@ -223,19 +223,19 @@ public class HUB_Main : IntroPanel
     {
         ClearOldElement();
 
-        HUB_CourseList feedbackTemp = GeneralData.HubCourseData;
+        HUB_CourseList courseList = GeneralData.HubCourseData;
 
-        if (feedbackTemp == null)
+        if (courseList == null)
         {
             return;
         }
 
-        if (feedbackTemp.player_registrations == null)
+        if (courseList.player_registrations == null)
         {
             return;
         }
 
-        foreach (HUB_CourseWrapper item in feedbackTemp.player_registrations)
+        foreach (HUB_CourseWrapper item in courseList.player_registrations)
         {
             // A registration whose mnemonic has no panel data is logged and skipped, not shown.
             HUB_PanelDataItem panelDataItem = HUB_panelDataLookup.Lookup(item.course.mnemonic);
@@ -1005,9 +1005,9 @@ public class HUB_Main : IntroPanel
     {
         // Random.Range with ints excludes the upper bound. With an empty list it returns 0, which
         // fails the bounds check, so the method returns null.
-        int num = UnityEngine.Random.Range(0, sortedList.Count);
-        if (num >= 0 && num < sortedList.Count)
-            return sortedList[num];
+        int index = UnityEngine.Random.Range(0, sortedList.Count);
+        if (index >= 0 && index < sortedList.Count)
+            return sortedList[index];
         return null;
     }
 
@@ -1031,10 +1031,10 @@ public class HUB_Main : IntroPanel
 
                 // How many Course have been completed?
                 int completedCount = 0;
-                foreach (var card in sortedList)
+                foreach (var pair in sortedList)
                 {
-                    var item = card.card;
-                    var data = item.feedback.GetData();
+                    var card = pair.card;
+                    var data = card.feedback.GetData();
                     if (data != null)
                     {
                         switch (data.status)
@@ -1086,12 +1086,12 @@ public class HUB_Main : IntroPanel
 
 
             default:
-                HUB_InfoPair courseWrapper = RollingInfoGetCourse();
+                HUB_InfoPair shownPair = RollingInfoGetCourse();
 
-                if (courseWrapper != null)
+                if (shownPair != null)
                 {
-                    var item = courseWrapper.card;
-                    var data = item.feedback.GetData();
+                    var card = shownPair.card;
+                    var data = card.feedback.GetData();
                     if (data != null)
                     {
                         switch (data.status)
@@ -1100,19 +1100,19 @@ public class HUB_Main : IntroPanel
 
                                 rollingInfo.title.text = rollingInfo.green + translate.instance.ConvertString("COURSE COMPLETE") + "</color>";
 
-                                if (item.feedback.myLastScore != null && item.feedback.myLastScore.public_id == item.feedback.public_id)
+                                if (card.feedback.myLastScore != null && card.feedback.myLastScore.public_id == card.feedback.public_id)
                                 {
                                     switch (UnityEngine.Random.Range(0, 2))
                                     {
                                         case 0:
-                                            rollingInfo.text.text = "<b>" + courseWrapper.panelDataItem.courseText + "</b>\n";
-                                            rollingInfo.text.text += string.Format(translate.instance.ConvertString("Score: "), leaderboardItem.GetStringFromScore(item.feedback.myLastScore.score));
+                                            rollingInfo.text.text = "<b>" + shownPair.panelDataItem.courseText + "</b>\n";
+                                            rollingInfo.text.text += string.Format(translate.instance.ConvertString("Score: "), leaderboardItem.GetStringFromScore(card.feedback.myLastScore.score));
                                             break;
                                         case 1:
-                                            rollingInfo.text.text = "<b>" + courseWrapper.panelDataItem.courseText + "</b>\n";
+                                            rollingInfo.text.text = "<b>" + shownPair.panelDataItem.courseText + "</b>\n";
                                             // ranking is zero-based here, so 0 is shown as the
                                             // ordinal of 1.
-                                            rollingInfo.text.text += string.Format(translate.instance.ConvertString("Ranking: "), Continue_Welcome.ToOrdinal(item.feedback.ranking + 1));
+                                            rollingInfo.text.text += string.Format(translate.instance.ConvertString("Ranking: "), Continue_Welcome.ToOrdinal(card.feedback.ranking + 1));
                                             break;
 
                                         default:
@@ -1121,7 +1121,7 @@ public class HUB_Main : IntroPanel
                                 }
                                 else
                                 {
-                                    rollingInfo.text.text = string.Format(translate.instance.ConvertString("You have passed"), courseWrapper.panelDataItem.courseText);
+                                    rollingInfo.text.text = string.Format(translate.instance.ConvertString("You have passed"), shownPair.panelDataItem.courseText);
                                 }
 
 
@@ -1133,7 +1133,7 @@ public class HUB_Main : IntroPanel
                                 rollingInfo.title.text = rollingInfo.blue + translate.instance.ConvertString("COURSE IN PROGRESS") + " </color>";
 
 
-                                rollingInfo.text.text = "<b>" + courseWrapper.panelDataItem.courseText + "</b>\n";
+                                rollingInfo.text.text = "<b>" + shownPair.panelDataItem.courseText + "</b>\n";
 
                                 RollingInfoDataRandom(data);
 
@@ -1147,7 +1147,7 @@ public class HUB_Main : IntroPanel
                     else
                     {
                         rollingInfo.title.text = rollingInfo.red + translate.instance.ConvertString("COURSE NOT STARTED") + " </color>";
-                        rollingInfo.text.text = "<b>" + courseWrapper.panelDataItem.courseText + "</b>";
+                        rollingInfo.text.text = "<b>" + shownPair.panelDataItem.courseText + "</b>";
                         rollingInfo.textObject.SetActive(true);
                     }
 

@@ -98,11 +98,11 @@ public class InputWebGL : MonoBehaviour, ISelectHandler, IDeselectHandler, IPoin
 
     public void SetCurrent(GameObject go)
     {
-        InputField izzy = go.GetComponent<InputField>();
+        InputField inputField = go.GetComponent<InputField>();
         EventSystem.current.SetSelectedGameObject(go, new BaseEventData(EventSystem.current));
-        if (izzy != null)
+        if (inputField != null)
         {
-            izzy.OnPointerClick(new PointerEventData(EventSystem.current)); //this sets it and eventually calls the 
+            inputField.OnPointerClick(new PointerEventData(EventSystem.current)); //this sets it and eventually calls the 
                                                                             // gameObject.GetComponent<InputWebGL>().onSelect.Invoke();
         }
     }

@@ -44,19 +44,19 @@ public class Panel_TopicResults : MonoBehaviour
 
 	private void SetupRoundScores()
 	{
-		int[] myscores;
+		int[] roundScores;
 		int topicIndex = GeneralData.GetLastCompletedTopicIndex();
 		// The arrays are indexed 0–2, one entry per round.
-		GeneralData.ScoreEntry_GetLastRoundScores(topicIndex, out myscores);
-		string round1ScoreText = leaderboardItem.GetStringFromScore(myscores[0], 0f);
-		string round2ScoreText = leaderboardItem.GetStringFromScore(myscores[1], 0f);
-		string round3ScoreText = leaderboardItem.GetStringFromScore(myscores[2], 0f);
-		int[] rane;
-		GeneralData.ScoreEntry_GetRoundCorrectAnswers(topicIndex, out rane);
-		int[] rasqs;
-		GeneralData.ScoreEntry_GetRoundAskedQuestions(topicIndex, out rasqs);
+		GeneralData.ScoreEntry_GetLastRoundScores(topicIndex, out roundScores);
+		string round1ScoreText = leaderboardItem.GetStringFromScore(roundScores[0], 0f);
+		string round2ScoreText = leaderboardItem.GetStringFromScore(roundScores[1], 0f);
+		string round3ScoreText = leaderboardItem.GetStringFromScore(roundScores[2], 0f);
+		int[] roundCorrectAnswers;
+		GeneralData.ScoreEntry_GetRoundCorrectAnswers(topicIndex, out roundCorrectAnswers);
+		int[] roundAskedQuestions;
+		GeneralData.ScoreEntry_GetRoundAskedQuestions(topicIndex, out roundAskedQuestions);
 		// A correct count of -1 marks round 3 as not played.
-		if (rane[2] == -1)
+		if (roundCorrectAnswers[2] == -1)
 		{
 			this.round3Row.gameObject.SetActive(false);
 		}
@@ -64,14 +64,14 @@ public class Panel_TopicResults : MonoBehaviour
 		{
 			this.round3Row.gameObject.SetActive(true);
 		}
-		string round1Correct = ScoreSystem.xOutOfy(rane[0], rasqs[0]);
-		string round2Correct = ScoreSystem.xOutOfy(rane[1], rasqs[1]);
-		string round3Correct = ScoreSystem.xOutOfy(rane[2], rasqs[2]);
+		string round1Correct = ScoreSystem.xOutOfy(roundCorrectAnswers[0], roundAskedQuestions[0]);
+		string round2Correct = ScoreSystem.xOutOfy(roundCorrectAnswers[1], roundAskedQuestions[1]);
+		string round3Correct = ScoreSystem.xOutOfy(roundCorrectAnswers[2], roundAskedQuestions[2]);
 		this.round1Row.SetupUpperRow(this.round1Image, this.round1Colour, round1Correct, round1ScoreText);
 		this.round2Row.SetupUpperRow(this.round2Image, this.round2Colour, round2Correct, round2ScoreText);
 		this.round3Row.SetupUpperRow(this.round3Image, this.round3Colour, round3Correct, round3ScoreText);
-		int[] rawra;
-		GeneralData.ScoreEntry_GetWrongAndTimeoutAnswersForRound(topicIndex, out rawra);
+		int[] roundWrongAndTimeoutAnswers;
+		GeneralData.ScoreEntry_GetWrongAndTimeoutAnswersForRound(topicIndex, out roundWrongAndTimeoutAnswers);
 		// Round 1 passes a timeout value of 0, so only wrong answers count there.
 		int round1WrongScore = GeneralData.ScoreEntry_GetWrongAndTimeoutScore(topicIndex, 0, ScoreSystem.scoreValues.round[0].incorrect, 0);
 		int round2WrongScore = GeneralData.ScoreEntry_GetWrongAndTimeoutScore(topicIndex, 1, ScoreSystem.scoreValues.round[1].incorrect, ScoreSystem.scoreValues.round[1].timeout);
@@ -81,11 +81,11 @@ public class Panel_TopicResults : MonoBehaviour
 		string round3WrongText = leaderboardItem.GetStringFromScore(round3WrongScore, 0f);
 		// Don't-know answers are counted only for round index 1.
 		int dontKnowCount = GeneralData.ScoreEntry_GetDontKnowAnswers(topicIndex, 1);
-		this.round1Row.SetupLowerRow1("Incorrect:", rawra[0].ToString(), round1WrongText);
+		this.round1Row.SetupLowerRow1("Incorrect:", roundWrongAndTimeoutAnswers[0].ToString(), round1WrongText);
 		this.round1Row.SetupLowerRow2(string.Empty, string.Empty, string.Empty);
-		this.round2Row.SetupLowerRow1("Incorrect:", rawra[1].ToString(), round2WrongText);
+		this.round2Row.SetupLowerRow1("Incorrect:", roundWrongAndTimeoutAnswers[1].ToString(), round2WrongText);
 		this.round2Row.SetupLowerRow2("Don't know:", dontKnowCount.ToString(), string.Empty);
-		this.round3Row.SetupLowerRow1("Incorrect:", rawra[2].ToString(), round3WrongText);
+		this.round3Row.SetupLowerRow1("Incorrect:", roundWrongAndTimeoutAnswers[2].ToString(), round3WrongText);
 		this.round3Row.SetupLowerRow2(string.Empty, string.Empty, string.Empty);
 	}
 

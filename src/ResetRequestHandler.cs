@@ -167,13 +167,13 @@ public class ResetRequestHandler : MonoBehaviour
         return ResetRequest_DecodePayload(ref resetDataFromServer, jsonString);
     }
 
-    static bool ResetRequest_DecodePayload(ref ResetDataRootObject obj, string jsonString)
+    static bool ResetRequest_DecodePayload(ref ResetDataRootObject resetData, string jsonString)
     {
         try
         {
             // On success the target is replaced by a whole new object, so fields missing from the
             // JSON fall back to their defaults; an empty body or a JSON null gives all defaults.
-            obj= JsonConvert.DeserializeObject<ResetDataRootObject>(jsonString) ?? new ResetDataRootObject();
+            resetData= JsonConvert.DeserializeObject<ResetDataRootObject>(jsonString) ?? new ResetDataRootObject();
             return true;
         }
         catch (Exception e)

@@ -261,8 +261,8 @@ public class Round1Test : MonoBehaviour
     public void UpdateQuestionFromInput(InputField input)
     {
         QD_Topic topicData = GameDataJSON_Data.data.quiz.topic[nTopicIndex[infobox.round]];
-        QuestionGroup topicDataSent = topicData.round[infobox.round].questionGroup[nQuestionGroup[infobox.round]];
-        QD_Question questionData = topicDataSent.question[nQuestion[infobox.round]];
+        QuestionGroup questionGroup = topicData.round[infobox.round].questionGroup[nQuestionGroup[infobox.round]];
+        QD_Question questionData = questionGroup.question[nQuestion[infobox.round]];
 
         if (input.text.Length > 0)
             Debug.Log("Text has been entered");
@@ -287,8 +287,8 @@ public class Round1Test : MonoBehaviour
 
         QD_Topic topicData = GameDataJSON_Data.data.quiz.topic[nTopicIndex[infobox.round]];
         string topicString = topicData.heading;
-        QuestionGroup topicDataSent = topicData.round[infobox.round].questionGroup[nQuestionGroup[infobox.round]];
-        QD_Question questionData = topicDataSent.question[nQuestion[infobox.round]];
+        QuestionGroup questionGroup = topicData.round[infobox.round].questionGroup[nQuestionGroup[infobox.round]];
+        QD_Question questionData = questionGroup.question[nQuestion[infobox.round]];
 
         foreach (GameObject text in topicText)
         {
@@ -374,38 +374,37 @@ public class Round1Test : MonoBehaviour
         }
 
         //Wrong mouse over 
-        int nTemp = 0;
+        int wrongAnswerIndex = 0;
         // Each entry shows the correct answer as its heading and the explanation of the wrong
         // answer at its position.
-        foreach(WrongOrDontKnowDialog text in wrongDontKnow)
+        foreach(WrongOrDontKnowDialog dialog in wrongDontKnow)
         {
-            if (text == null) { nTemp++; continue; }
+            if (dialog == null) { wrongAnswerIndex++; continue; }
 
-            text.headingText.text = questionData.GetCorrectAnswer().answer;
-            text.explanationText.text = questionData.GetWrongAnswer(nTemp).explain;
+            dialog.headingText.text = questionData.GetCorrectAnswer().answer;
+            dialog.explanationText.text = questionData.GetWrongAnswer(wrongAnswerIndex).explain;
 
-            if (text.explanationTextInput)
+            if (dialog.explanationTextInput)
             {
-                text.explanationTextInput.text = questionData.GetWrongAnswer(nTemp).explain;
+                dialog.explanationTextInput.text = questionData.GetWrongAnswer(wrongAnswerIndex).explain;
             }
 
-            text.SetDialogueAsWrongDialog(true, false);
+            dialog.SetDialogueAsWrongDialog(true, false);
 
-            nTemp++;
+            wrongAnswerIndex++;
         }
 
         //Round 1 stuff
-        nTemp = 0;
+        wrongAnswerIndex = 0;
         // These entries show wrong answers in order, each with an "Answer : " prefix.
         foreach (GameObject text in answerText)
         {
             if (text == null) continue;
 
             Text textCont = text.GetComponentInChildren<Text>();
-            string textTemp = "Answer : " + questionData.GetWrongAnswer(nTemp).answer;
-            textCont.text = textTemp;
+            textCont.text = "Answer : " + questionData.GetWrongAnswer(wrongAnswerIndex).answer;
 
-            nTemp++;
+            wrongAnswerIndex++;
         }
 
         if (outOfTime != null)
@@ -475,8 +474,8 @@ public class Round1Test : MonoBehaviour
     public void UpdateButtonFromInput(InputField input, int button)
     {
         QD_Topic topicData = GameDataJSON_Data.data.quiz.topic[nTopicIndex[infobox.round]];
-        QuestionGroup topicDataSent = topicData.round[infobox.round].questionGroup[nQuestionGroup[infobox.round]];
-        QD_Question questionData = topicDataSent.question[nQuestion[infobox.round]];
+        QuestionGroup questionGroup = topicData.round[infobox.round].questionGroup[nQuestionGroup[infobox.round]];
+        QD_Question questionData = questionGroup.question[nQuestion[infobox.round]];
 
         if (button == 0)
         {
@@ -496,8 +495,8 @@ public class Round1Test : MonoBehaviour
         if (dialog == null) return;
 
         QD_Topic topicData = GameDataJSON_Data.data.quiz.topic[nTopicIndex[infobox.round]];
-        QuestionGroup topicDataSent = topicData.round[infobox.round].questionGroup[nQuestionGroup[infobox.round]];
-        QD_Question questionData = topicDataSent.question[nQuestion[infobox.round]];
+        QuestionGroup questionGroup = topicData.round[infobox.round].questionGroup[nQuestionGroup[infobox.round]];
+        QD_Question questionData = questionGroup.question[nQuestion[infobox.round]];
 
         // The text is taken from the dialog's own input field. Without one, nothing is written,
         // but the view still refreshes.
