@@ -392,7 +392,7 @@ public class NudgeData : MonoBehaviour
     public static int DayToActualDay(int today)
     {
         // StartDateTime.DayOfWeek We can go back an extra week if we have already played today
-        int startDateOfWeek = (StartDateTime.DayOfWeek == System.DayOfWeek.Sunday) ? 6 : ((int)(StartDateTime.DayOfWeek) -1);
+        int startDateOfWeek = (StartDateTime.DayOfWeek == System.DayOfWeek.Sunday) ? (int)Day.Sunday : ((int)(StartDateTime.DayOfWeek) -1);
         return startDateOfWeek + today;
     }
     #endregion
@@ -647,9 +647,9 @@ public class NudgeData : MonoBehaviour
     /// Moves the simulated date and recomputes day. A fractional value is passed to AddDays as
     /// given.
     /// </summary>
-    public static void IncrementDay(float today = 1)
+    public static void IncrementDay(float days = 1)
     {
-        VirtualDateTime = VirtualDateTime.AddDays(today);
+        VirtualDateTime = VirtualDateTime.AddDays(days);
         NudgeData.SetDay();
     }
 
@@ -813,8 +813,7 @@ public class NudgeData : MonoBehaviour
     }
 
     /// <summary>
-    /// Points rise with repeats: 25 per step, with repeat capped at 9, so 25 to 250. 25 matches
-    /// scorePerAnswer.
+    /// Points rise with repeats: scorePerAnswer (25) per step, with repeat capped at 9, so 25 to 250.
     /// </summary>
     public static int AnswerScore(Question question)
     {
@@ -827,7 +826,7 @@ public class NudgeData : MonoBehaviour
             rep = NudgeData.maxScoreIndex;
         }
 
-        score = 25 * (rep + 1); // So that the values here is the same as in Data
+        score = scorePerAnswer * (rep + 1); // So that the values here is the same as in Data
         return score;
     }
 

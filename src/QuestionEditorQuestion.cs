@@ -19,9 +19,8 @@ public class QuestionEditorQuestion : MonoBehaviour
         SetQuestionText(question.question);
 
         TextMeshProUGUI text = GetComponentInChildren<TextMeshProUGUI>();
-        string s = text.text;
 
-        text.text = s + "\t\t" + question.uniqueID + ": " + question.question;
+        text.text += "\t\t" + question.uniqueID + ": " + question.question;
 
         transform.localPosition = Vector3.zero;
         transform.localScale = Vector3.one;
@@ -47,9 +46,8 @@ public class QuestionEditorQuestion : MonoBehaviour
         }
 
         TextMeshProUGUI t = GetComponentInChildren<TextMeshProUGUI>();
-        string s = t.text;
 
-        t.text = s + "\t\t" + question.uniqueID + ": " + text;
+        t.text += "\t\t" + question.uniqueID + ": " + text;
     }
 
     public void SetAnswerText(string text, int index)

@@ -62,7 +62,7 @@ public class QuizCardGame : MonoBehaviour
         selections.gameObject.SetActive(false);
         nextCard.gameObject.SetActive(false);
         
-        QuizQuestionsData.SetRound(1);
+        QuizQuestionsData.SetRound((int)GeneralData.RoundNumber.GRADED);
         // This reads the group index before it is reset to 0 below. The value is restored when the
         // timed questions start.
         questionIndex = QuizQuestionsData.GetQuestionGroupIndex();
@@ -76,7 +76,7 @@ public class QuizCardGame : MonoBehaviour
         questionsAsked = 0;
 
         QuizQuestionsData.SetQuestionGroupIndex(0);
-        QuizQuestionsData.SetRound(1);
+        QuizQuestionsData.SetRound((int)GeneralData.RoundNumber.GRADED);
         GeneralData.Round = (int)GeneralData.RoundNumber.GRADED;
 
         QuizQuestionsData.Instance.ClearAsked();
@@ -125,8 +125,7 @@ public class QuizCardGame : MonoBehaviour
 
     bool SetupVideo()
     {
-        bool isVideo = false;
-        return isVideo;
+        return false;
     }
 
     void PauseVideo()
@@ -464,7 +463,7 @@ public class QuizCardGame : MonoBehaviour
 
         // A timeout is scored with the round's timeout value, and it gets no time bonus. It does not
         // change the correctAnswers or wrongAnswers counts.
-        int value = ScoreSystem.scoreValues.round[1].timeout;
+        int value = ScoreSystem.scoreValues.round[(int)GeneralData.RoundNumber.GRADED].timeout;
 
         // The correct answer's button is flashed in the correct colour. answerResult must be set
         // before QuestionWrong reaches OnQuestionWrong, because that method chooses its message
@@ -493,7 +492,7 @@ public class QuizCardGame : MonoBehaviour
             correctAnswers++;
 
             // include timer value in score
-            value = ScoreSystem.scoreValues.round[1].correct;
+            value = ScoreSystem.scoreValues.round[(int)GeneralData.RoundNumber.GRADED].correct;
             
             // calculate points awarded based on time to answer question
             value += (int)((questionTimer / questionTime) * timerValue);
@@ -505,7 +504,7 @@ public class QuizCardGame : MonoBehaviour
             answerResult.type = QuizQuestionsGame.AnswerResultType.WRONG;
             wrongAnswers++;
             // handle wrong answer animation and display;
-            value = ScoreSystem.scoreValues.round[1].incorrect;
+            value = ScoreSystem.scoreValues.round[(int)GeneralData.RoundNumber.GRADED].incorrect;
 
             StartCoroutine(QuestionWrong(answer, buttonWrong));
         }

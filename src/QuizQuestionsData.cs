@@ -805,13 +805,11 @@ public class QuizQuestionsData : MonoBehaviour
     {
         int   indexIndex    =   GetIndexIndex(question);
 
-        int lp = indexMashup[indexIndex].Length - 1;
+        int lastIndex = indexMashup[indexIndex].Length - 1;
 
-        int loopIndex = index;
-
-        int temp = indexMashup[indexIndex][lp];
-        indexMashup[indexIndex][lp] = indexMashup[indexIndex][loopIndex];
-        indexMashup[indexIndex][loopIndex] = temp;
+        int temp = indexMashup[indexIndex][lastIndex];
+        indexMashup[indexIndex][lastIndex] = indexMashup[indexIndex][index];
+        indexMashup[indexIndex][index] = temp;
     }
 
     /// <summary>
@@ -1012,8 +1010,7 @@ public class QuizQuestionsData : MonoBehaviour
 
     public static string Serialize(QD_Topics value)
     {
-        string text = Newtonsoft.Json.JsonConvert.SerializeObject(value, Newtonsoft.Json.Formatting.Indented);
-        return text;
+        return Newtonsoft.Json.JsonConvert.SerializeObject(value, Newtonsoft.Json.Formatting.Indented);
     }
 
     /// <summary>

@@ -600,7 +600,7 @@ public class QuizQuestionsGame : MonoBehaviour
 		float timeToAnswer = Time.time - dateTime;
 
 		scoreThisRound += ScoreSystem.Score(nudgeScore, timerGraphic, scoreHoldTime, false);
-		ScoreSystem.AddToTime((float)timeToAnswer);
+		ScoreSystem.AddToTime(timeToAnswer);
  
 		SendStats(-1, nudgeScore, timeToAnswer, 2, null);
 	}
@@ -1292,7 +1292,7 @@ public class QuizQuestionsGame : MonoBehaviour
 		else
 		{
 			GeneralData.ScoreEntry_SetStats(QuizQuestionsData.GetCurrentTopic(), GeneralData.Round, correctAnswers, wrongAnswers, dontKnowAnswer, outOfTimeAnswer, scoreThisRound, gameElapsedTime);
-			GeneralData.ScoreEntry_SetTopicAnswersInfo(answersArray, (int)GeneralData.Round);
+			GeneralData.ScoreEntry_SetTopicAnswersInfo(answersArray, GeneralData.Round);
  
 			// Always possibe to play practice themselves
 			// Always possible to play round 1
@@ -1338,8 +1338,7 @@ public class QuizQuestionsGame : MonoBehaviour
 
 		if(GeneralData.Round == (int)GeneralData.RoundNumber.GRADED)
 		{
-			// Index 1 of the topic's round list is read as the graded round.
-			Round gradedRound = QuizQuestionsData.GetCurrentTopic().round[1];
+			Round gradedRound = QuizQuestionsData.GetCurrentTopic().round[(int)GeneralData.RoundNumber.GRADED];
 			if(gradedRound == null || gradedRound.questionGroup.Count == 0)
 			{
 				GeneralData.Round = 3;		// Nothing to grade, skip past practice too
