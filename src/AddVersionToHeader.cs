@@ -17,12 +17,12 @@ public class AddVersionToHeader : MonoBehaviour
         var FullVersion = Application.version;
         string[] SplitFullVersion = FullVersion.Split('.');
         string ExtractedVersion = string.Empty;
-        int NumberOfCharacters = SplitFullVersion.Length - 1;
+        int NumberOfDots = SplitFullVersion.Length - 1;
 
         int i = 0;
         // Runs Length - 2 times and then adds the part at index i. A version without a dot stays
         // as it is.
-        for ( ; i < NumberOfCharacters - 1; i++ )
+        for ( ; i < NumberOfDots - 1; i++ )
         {
             ExtractedVersion += SplitFullVersion[i] + ".";
         }

@@ -659,15 +659,15 @@ public class AnswerButtons : MonoBehaviour
 	/// Sets the image, the stored colour and the ping-pong base together so GetColor and the
 	/// animation stay in step.
 	/// </summary>
-	private void SetButton(ButtonData buttonDatas, Color color, Color textColor)
+	private void SetButton(ButtonData buttonData, Color color, Color textColor)
 	{
-		buttonDatas.normalButtonImage.color 				= color;
-		buttonDatas.colour 									= color;
-		buttonDatas.whiteText.color 						= textColor;
-		if(buttonDatas.colourPingPong != null)
+		buttonData.normalButtonImage.color 				= color;
+		buttonData.colour 									= color;
+		buttonData.whiteText.color 						= textColor;
+		if(buttonData.colourPingPong != null)
 		{
-			buttonDatas.colourPingPong.SetImageColor( buttonDatas.colour );
-			buttonDatas.colourPingPong.ResampleColour();
+			buttonData.colourPingPong.SetImageColor( buttonData.colour );
+			buttonData.colourPingPong.ResampleColour();
 		}
 	}
 

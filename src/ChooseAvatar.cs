@@ -70,18 +70,18 @@ public class ChooseAvatar : MonoBehaviour, ISelectHandler
     {
         if (itemPrefab != null)
         {
-            GameObject its = GameObject.Instantiate(itemPrefab);
-            its.name = gameObjectName;
-            its.transform.SetParent(gridLayout.transform, false);
+            GameObject item = GameObject.Instantiate(itemPrefab);
+            item.name = gameObjectName;
+            item.transform.SetParent(gridLayout.transform, false);
             // Parenting with worldPositionStays false can leave a scale copied from the template,
             // so it is reset here.
-            its.transform.localScale = Vector3.one;
+            item.transform.localScale = Vector3.one;
             
-            avatarButton avatarButtonMono = its.GetComponentInChildren<avatarButton>(true);
+            avatarButton avatarButtonMono = item.GetComponentInChildren<avatarButton>(true);
             avatarButtonMono.avatarImage.sprite = avatarSprite;
-            its.SetActive(true);
+            item.SetActive(true);
 
-            return its;
+            return item;
         }
 
         return null;
@@ -98,8 +98,8 @@ public class ChooseAvatar : MonoBehaviour, ISelectHandler
         list.Clear();
         for (int i = 0; i < AvatarNameMapping.Instance.iconMapping.Count; i++)
         {
-            GameObject its = InitializeNewItem("Item " + (i + 1), AvatarNameMapping.Instance.iconMapping[i]);
-            list.Add(its);
+            GameObject item = InitializeNewItem("Item " + (i + 1), AvatarNameMapping.Instance.iconMapping[i]);
+            list.Add(item);
         }
 
         // A saved name that is not in iconMapping keeps index 0 and leaves the large image
@@ -116,13 +116,13 @@ public class ChooseAvatar : MonoBehaviour, ISelectHandler
         Sprite sprite = AvatarNameMapping.Instance.FindSpriteFromName(lastName);
         if (sprite != null)
         {
-            int dd = -1;
-            if ( AvatarNameMapping.Instance.FindSpriteInIconMapping( sprite.name, ref dd ) )
+            int avatarIndex = -1;
+            if ( AvatarNameMapping.Instance.FindSpriteInIconMapping( sprite.name, ref avatarIndex ) )
             {
                 bigAvatarImage.sprite = sprite;
                 GeneralData.AvatarSprite_global = sprite;
 
-                indexToScrollTo = dd;
+                indexToScrollTo = avatarIndex;
             }
         }
 
@@ -159,10 +159,10 @@ public class ChooseAvatar : MonoBehaviour, ISelectHandler
             autoScrollTriggered--;
             if (autoScroll)
             {
-                int dd = -1;
-                if (AvatarNameMapping.Instance.FindSpriteInIconMapping(bigAvatarImage.sprite.name, ref dd))
+                int avatarIndex = -1;
+                if (AvatarNameMapping.Instance.FindSpriteInIconMapping(bigAvatarImage.sprite.name, ref avatarIndex))
                 {
-                    var GOFromIndex = list[dd];
+                    var GOFromIndex = list[avatarIndex];
 
                     autoScroll.SetSelectedObject(GOFromIndex);
                 }
@@ -232,33 +232,33 @@ public class ChooseAvatar : MonoBehaviour, ISelectHandler
         Vector2 csize = gridLayout.cellSize;
         
         // Example: 1000 wide with 220 cells gives 4 columns.
-        int cc = (int)r.width / avatarCellWidth;
-        if (cc<1) { cc = 1; }
+        int columnCount = (int)r.width / avatarCellWidth;
+        if (columnCount<1) { columnCount = 1; }
 
         int numAvatar = AvatarNameMapping.Instance.iconMapping.Count;
-        // With more than 4 columns, tries cc-1, then cc+1, then cc-2, so that the last row can
-        // come out full. Example: 12 avatars and 5 columns become 4.
-        if ( ( numAvatar % cc ) != 0 && cc > 4 )
+        // With more than 4 columns, tries columnCount-1, then columnCount+1, then columnCount-2, so
+        // that the last row can come out full. Example: 12 avatars and 5 columns become 4.
+        if ( ( numAvatar % columnCount ) != 0 && columnCount > 4 )
         {
-            if ( ( numAvatar % (cc-1) ) == 0 )
+            if ( ( numAvatar % (columnCount-1) ) == 0 )
             {
-                cc--;
+                columnCount--;
             }
-            else if( ( numAvatar % (cc+1) ) == 0 )
+            else if( ( numAvatar % (columnCount+1) ) == 0 )
             {
-                cc++;
+                columnCount++;
             }
-            else if( ( numAvatar % (cc-2) ) == 0 )
+            else if( ( numAvatar % (columnCount-2) ) == 0 )
             {
-                cc-=2;
+                columnCount-=2;
             }
         }
 
-        if (cc < 1)  { cc = 1 ; }
+        if (columnCount < 1)  { columnCount = 1 ; }
 
         if (gridLayout.constraint != GridLayoutGroup.Constraint.Flexible)
         {
-            gridLayout.constraintCount = cc;
+            gridLayout.constraintCount = columnCount;
         }
 
         // Cell width is the width per column less one spacing. The height is set to the same
@@ -446,7 +446,7 @@ public class ChooseAvatar : MonoBehaviour, ISelectHandler
                 {
                     GeneralData.GetServerData_Error = false;
                     ChooseAvatar.ServerDetails serverDetails = new ServerDetails();
-                    JsonUtility.FromJsonOverwrite((string)response.DataAsText, serverDetails);
+                    JsonUtility.FromJsonOverwrite(response.DataAsText, serverDetails);
                     if (serverDetails == null)
                     {
                         Debug.LogError("Server returned response of null " + response.StatusCode + " request " + request.Uri);

@@ -150,9 +150,7 @@ public class ComplianceGame : MonoBehaviour
 
 	public static int GetNumberOfTopics()
 	{
-		int numberOfTopics = GameDataJSON_Data.GetNumberOfTopics();
-
-		return numberOfTopics;
+		return GameDataJSON_Data.GetNumberOfTopics();
 	}
 
 	public static bool IsTopicValid(uint topicID)

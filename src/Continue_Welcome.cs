@@ -281,9 +281,9 @@ public class Continue_Welcome : IntroPanel
     {
       // Integer division truncates before conversion to float; for example, 2 of 3 topics gives
       // 66, not 66.67.
-      float progressRatio = (GeneralData.ScoreEntry_CountTopicsCompleted() * 100) / ComplianceGame.GetNumberOfTopics();
+      float progressPercent = (GeneralData.ScoreEntry_CountTopicsCompleted() * 100) / ComplianceGame.GetNumberOfTopics();
       Vector2 sizeDelta = information.progress.transform.parent.transform.parent.GetComponentInChildren<RectTransform>(true).sizeDelta;
-      sizeDelta.x *= progressRatio / 100.0f;
+      sizeDelta.x *= progressPercent / 100.0f;
 
       // The bar never shrinks below 150 units, so a 0% bar stays visible and is drawn black
       // instead.
@@ -292,7 +292,7 @@ public class Continue_Welcome : IntroPanel
         sizeDelta.x = 150;
       }
 
-      if (progressRatio == 0)
+      if (progressPercent == 0)
       {
         information.progress.GetComponentInChildren<Image>(true).color = Color.black;
       }

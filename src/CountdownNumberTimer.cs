@@ -45,10 +45,8 @@ public class CountdownNumberTimer : MonoBehaviour
         image.fillAmount = (timerValue / timerStartValue);
         if (colorChange)
         {
-          Color imageColor = image.color;
           // Colour goes from red when empty to green when full.
-          imageColor = Color.Lerp(Color.red, Color.green, image.fillAmount);
-          image.color = imageColor;
+          image.color = Color.Lerp(Color.red, Color.green, image.fillAmount);
         }
       }
       else

@@ -51,11 +51,11 @@ public class DebugMenu : MonoBehaviour
         if(AlwaysPass)
             GeneralData.debugInfo.alwaysPass = AlwaysPass.isOn;
 
-        int pc;
+        int percent;
         if (GeneralData.debugInfo.alwaysCorrect
-            && percentCorrect && int.TryParse(percentCorrect.GetComponentInChildren<InputField>(true).text, out pc))
+            && percentCorrect && int.TryParse(percentCorrect.GetComponentInChildren<InputField>(true).text, out percent))
         {
-            GeneralData.debugInfo.percentCorrect = Mathf.Clamp((float)pc / 100f, 0f, 1f);
+            GeneralData.debugInfo.percentCorrect = Mathf.Clamp((float)percent / 100f, 0f, 1f);
         }
 
         GeneralData.resetProgress = ResetProgress.isOn;

@@ -95,10 +95,10 @@ public class DownloadManager : SimplePanel
             }
         }
 
-        var element2 = Instantiate(elementPrefab);
-        elements.Add(element2);
-        element2.transform.SetParent(transform);
-        element2.Set(name, obj, type, permanent, onCompleted);
+        var newElement = Instantiate(elementPrefab);
+        elements.Add(newElement);
+        newElement.transform.SetParent(transform);
+        newElement.Set(name, obj, type, permanent, onCompleted);
         gameObject.SetActive(true);
     }
 
@@ -118,17 +118,17 @@ public class DownloadManager : SimplePanel
                 case DownloadElement.Status.loaded:
                     if (element.permanent)
                     {
-                        bool add = false;
-                        foreach (var element2 in permanentElements)
+                        bool alreadyKept = false;
+                        foreach (var permanentElement in permanentElements)
                         {
-                            if (element2.url == element.url)
+                            if (permanentElement.url == element.url)
                             {
-                                add = true;
+                                alreadyKept = true;
                                 break;
                             }
                         }
 
-                        if (!add)
+                        if (!alreadyKept)
                             permanentElements.Add(element);
                     }
                     count++;

@@ -202,13 +202,13 @@ public class EOT_BestComment : MonoBehaviour
         yield return new WaitForSeconds(5);
 
         float time = 1;
-        Color tmp = bestOrComment.color;
+        Color fadeColor = bestOrComment.color;
         while (time > 0)
         {
             time -= Time.deltaTime;
             time = Mathf.Clamp(time, 0, 1);
-            tmp.a = time;
-            bestOrComment.color = tmp;
+            fadeColor.a = time;
+            bestOrComment.color = fadeColor;
             yield return null;
         }
 
@@ -236,8 +236,8 @@ public class EOT_BestComment : MonoBehaviour
         {
             time += Time.deltaTime;
             time = Mathf.Clamp(time, 0, 1);
-            tmp.a = time;
-            bestOrComment.color = tmp;
+            fadeColor.a = time;
+            bestOrComment.color = fadeColor;
             yield return null;
         }
         yield return null;

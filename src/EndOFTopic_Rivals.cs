@@ -108,9 +108,9 @@ public class EndOFTopic_Rivals : MonoBehaviour
                     leaderboard.FindScoresAboveAndBelow(myScore.score, out belowScore, out aboveScore);
                     if (belowScore != null && aboveScore != null)
                     {
-                        int N1 = Mathf.Abs(belowScore.score - myScore.score);
-                        int N2 = Mathf.Abs(aboveScore.score - myScore.score);
-                        if (N1 >= N2) aboveScore = belowScore;
+                        int gapBelow = Mathf.Abs(belowScore.score - myScore.score);
+                        int gapAbove = Mathf.Abs(aboveScore.score - myScore.score);
+                        if (gapBelow >= gapAbove) aboveScore = belowScore;
                     }
                     else if(aboveScore == null)
                     {

@@ -155,14 +155,14 @@ public class ExhibitorList : MonoBehaviour
 
     public void ScrollToObject(GameObject go)
     {
-        Vector3 temp = scrollContent.localPosition;
-        temp.y = -go.transform.parent.localPosition.y;
-        temp.y -= go.transform.localPosition.y;
+        Vector3 targetPosition = scrollContent.localPosition;
+        targetPosition.y = -go.transform.parent.localPosition.y;
+        targetPosition.y -= go.transform.localPosition.y;
         // Moves a fifth of the way per second of frame time toward the target and stops tracking
         // once within 50 units.
-        scrollContent.localPosition = Vector2.Lerp(scrollContent.localPosition, temp, Time.deltaTime * 5);
+        scrollContent.localPosition = Vector2.Lerp(scrollContent.localPosition, targetPosition, Time.deltaTime * 5);
 
-        if (Vector2.Distance(scrollContent.localPosition, temp) < 50) nearest = null;
+        if (Vector2.Distance(scrollContent.localPosition, targetPosition) < 50) nearest = null;
 
         scrollRect.verticalNormalizedPosition = Mathf.Clamp(scrollRect.verticalNormalizedPosition, 0, 1);
     }

@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Net;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -47,9 +48,8 @@ public class GameEndSendServerData : MonoBehaviour {
         {
             return;
         }
-        // Despite the name, sent is true while something is still waiting to go out.
-        bool sent = GeneralData.UpdateHandler_IsThereUnsentData() || !GeneralData.PassFail_SentOK() || ServerDataSender.AnyItemsToSend();
-        if (sent == false)
+        bool anythingUnsent = GeneralData.UpdateHandler_IsThereUnsentData() || !GeneralData.PassFail_SentOK() || ServerDataSender.AnyItemsToSend();
+        if (anythingUnsent == false)
         {
             gameObject.SetActive(false);
         }
@@ -62,7 +62,7 @@ public class GameEndSendServerData : MonoBehaviour {
                 GeneralData.Instance.serverPanelLight.errorScreen.SetupDialogue(message, OnClickTryAgain);
                 // Resetting the stored error to 200 and an empty message makes the dialog appear
                 // once per error instead of every frame.
-                GeneralData.PassFail_SentError(200, string.Empty);
+                GeneralData.PassFail_SentError((int)HttpStatusCode.OK, string.Empty);
             }
             else
             if (GeneralData.UpdateHandler_IsError())
@@ -70,7 +70,7 @@ public class GameEndSendServerData : MonoBehaviour {
                 Debug.LogError("GeneralData.UpdateHandler_IsError() returned TRUE (" + GeneralData.lastErrorCode + ")");
                 string message = translate.errorOops + GeneralData.lastErrorMessage + string.Format(translate.errorPleaseMakeSure, -17, GeneralData.lastErrorMessage);
                 GeneralData.Instance.serverPanelLight.errorScreen.SetupDialogue(message, OnClickTryAgain);
-                GeneralData.UpdateHandler_SentError(200, string.Empty);
+                GeneralData.UpdateHandler_SentError((int)HttpStatusCode.OK, string.Empty);
             }
             else
             {
@@ -94,8 +94,8 @@ public class GameEndSendServerData : MonoBehaviour {
     public void OnClickTryAgain(bool retry)
 	{
         // Both error states are cleared before the send is retried.
-        GeneralData.UpdateHandler_SentError(200, string.Empty);
-        GeneralData.PassFail_SentError(200, string.Empty);
+        GeneralData.UpdateHandler_SentError((int)HttpStatusCode.OK, string.Empty);
+        GeneralData.PassFail_SentError((int)HttpStatusCode.OK, string.Empty);
         RetryData();
     }
 }

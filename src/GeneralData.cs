@@ -282,11 +282,11 @@ public class GeneralData : MonoBehaviour {
         if (QuizQuestionsData.NoRoundOneQuestions())
         {
             //Jump to round 2
-            Round = 1;
+            Round = (int)RoundNumber.GRADED;
         }
         else
         {
-            Round = 0;
+            Round = (int)RoundNumber.SAMPLE;
         }
     }
 
@@ -2038,8 +2038,7 @@ public class GeneralData : MonoBehaviour {
                         }
                         else
                         {
-                            int tempscore_version = GameDataJSON_Data.data.score_version;
-                            if (tempscore_version == 0)
+                            if (GameDataJSON_Data.data.score_version == 0)
                             {
                                 maxscore += roundScores[i];
                                 continue;
@@ -2062,9 +2061,7 @@ public class GeneralData : MonoBehaviour {
 
         public int GetTotalScore()
         {
-            int totalScore = 0;
-            totalScore = roundScores[0] + roundScores[1] + roundScores[2];
-            return totalScore;
+            return roundScores[0] + roundScores[1] + roundScores[2];
         }
 
 
@@ -3101,20 +3098,20 @@ public class GeneralData : MonoBehaviour {
 
     public static string FormatSeconds(float elapsed)
     {
-        int d = (int)(elapsed * 100.0f);
-        int minutes = d / (60 * 100 * 60);
+        int totalHundredths = (int)(elapsed * 100.0f);
+        int hours = totalHundredths / (60 * 100 * 60);
 
-        int seconds = (d / (100 * 60)) % 60;
-        int millisec = (d % (100 * 60)) / 100;
-        int milliseconds = d % 100;
+        int minutes = (totalHundredths / (100 * 60)) % 60;
+        int seconds = (totalHundredths % (100 * 60)) / 100;
+        int hundredths = totalHundredths % 100;
 
-        if (minutes > 0)
+        if (hours > 0)
         {
-            return String.Format("{0:00}:{1:00}:{2:00}.{3:00}", minutes, seconds, millisec, milliseconds);
+            return String.Format("{0:00}:{1:00}:{2:00}.{3:00}", hours, minutes, seconds, hundredths);
         }
         else
         {
-            return string.Format("{0:00}:{1:00}.{2:00}", seconds, millisec, milliseconds);
+            return string.Format("{0:00}:{1:00}.{2:00}", minutes, seconds, hundredths);
         }
     }
 
@@ -3407,20 +3404,20 @@ public class GeneralData : MonoBehaviour {
 
         try
         {
-            BestHTTP.HTTPRequest hTTPRequest = new HTTPRequest(new Uri(strurl), BestHTTP.HTTPMethods.Post, ProcessPassFailResponse);
+            BestHTTP.HTTPRequest request = new HTTPRequest(new Uri(strurl), BestHTTP.HTTPMethods.Post, ProcessPassFailResponse);
 
-            if (hTTPRequest != null)
+            if (request != null)
             {
                 if (serverRegistrationData != null && Public_id != null)
                 {
-                    hTTPRequest.AddField("public_id", Public_id);
+                    request.AddField("public_id", Public_id);
                 }
 
-                hTTPRequest.AddField("score", ScoreEntry_CalculateRealTotalScore(0).ToString());
-                hTTPRequest.AddField("app_duration", ((int)PlayTime_GetTime()).ToString());
+                request.AddField("score", ScoreEntry_CalculateRealTotalScore(0).ToString());
+                request.AddField("app_duration", ((int)PlayTime_GetTime()).ToString());
 
                 bool bPassed = ComplianceGame.HasPlayerPassedAllTopics();
-                hTTPRequest.AddField("passed", bPassed.ToString());
+                request.AddField("passed", bPassed.ToString());
 
                 passFail.recievedNewFormat = false;
                 if (IsNinjaMode())
@@ -3434,19 +3431,19 @@ public class GeneralData : MonoBehaviour {
                     passFail.passed_normal = bPassed;
                 }
 
-                hTTPRequest.AddField("completed_ninja", passFail.completed_ninja.ToString());
-                hTTPRequest.AddField("passed_ninja", passFail.passed_ninja.ToString());
+                request.AddField("completed_ninja", passFail.completed_ninja.ToString());
+                request.AddField("passed_ninja", passFail.passed_ninja.ToString());
 
-                hTTPRequest.AddField("completed_normal", passFail.completed_normal.ToString());
-                hTTPRequest.AddField("passed_normal", passFail.passed_normal.ToString());
+                request.AddField("completed_normal", passFail.completed_normal.ToString());
+                request.AddField("passed_normal", passFail.passed_normal.ToString());
 
                 if (ComplianceGame.HasPlayerPassedAllTopics())
                 {
                     passFail.fromServer.course_passed = true;
                 }
 
-                hTTPRequest.AddField("ninja", IsNinjaMode().ToString());
-                hTTPRequest.Send();
+                request.AddField("ninja", IsNinjaMode().ToString());
+                request.Send();
             }
         }
         catch (Exception e)

@@ -79,17 +79,17 @@ public class GeneralDataAssetBundle : MonoBehaviour
         yield return StartCoroutine(request);
 
         // Get the asset.
-        Texture2D prefab = request.GetAsset<Texture2D>();
+        Texture2D texture = request.GetAsset<Texture2D>();
 
         // A failed load leaves every pulse logo with its previous sprite.
-        if (prefab)
+        if (texture)
         {
             // Initialize the instance.
-            Sprite sprit = Sprite.Create(prefab, new Rect(0, 0, prefab.width, prefab.height), new Vector2(0, 1), 1);
+            Sprite sprit = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0, 1), 1);
 
-            foreach (Image i in pulseLogos)
+            foreach (Image pulseLogo in pulseLogos)
             {
-                i.sprite = sprit;
+                pulseLogo.sprite = sprit;
             }
         }
     }
@@ -123,8 +123,7 @@ public class GeneralDataAssetBundle : MonoBehaviour
     //Async load for scenes
     protected IEnumerator InitializeLevelAsync(string levelName, LoadMinigameCallback loadMinigameCallback)
     {
-        AsyncOperation request = null;
-        request = UnityEngine.SceneManagement.SceneManager.LoadSceneAsync(levelName, UnityEngine.SceneManagement.LoadSceneMode.Additive);
+        AsyncOperation request = UnityEngine.SceneManagement.SceneManager.LoadSceneAsync(levelName, UnityEngine.SceneManagement.LoadSceneMode.Additive);
 
         if (request == null)
         {

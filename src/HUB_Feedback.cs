@@ -204,8 +204,8 @@ public class HUB_Feedback
                 // sends them again.
                 GeneralData.RequestServerProgressData(OnGetProgressDataCallback, public_id);
 
-                LeaderboardScores testScore = new LeaderboardScores(0);
-                testScore.GetQuizLeaderboard(0, OnLeaderboardDataRecieved, public_id);
+                LeaderboardScores leaderboard = new LeaderboardScores(0);
+                leaderboard.GetQuizLeaderboard(0, OnLeaderboardDataRecieved, public_id);
                 GeneralData.GetServerQuestionsData(OnGetLatestQuestions, public_id);
             }
 
@@ -366,8 +366,7 @@ public class HUB_Feedback
                     if (endTime.Date > DateTime.Now.Date)
                     {
                         card.feedbackDisplay.status.text                = translate.instance.ConvertString("UP TO DATE");
-                        // Index 2 is Status.passed.
-                        card.feedbackDisplay.daysRemaining.color        = HUB_Main.Instance.statusData[2].panelColor.image;
+                        card.feedbackDisplay.daysRemaining.color        = HUB_Main.Instance.statusData[(int)Status.passed].panelColor.image;
                         card.feedbackDisplay.daysRemaining.text        += GeneralData.LongDate(endTime);
 
                         card.SetButtonText("View", HUB_Main.clearButton, false);
