@@ -611,7 +611,7 @@ public class ServerDataSender : MonoBehaviour
                     request.AddField("topic_id", item.topicID.ToString());
                 request.AddField("score", item.score.ToString());
                 // uTime holds milliseconds, set by Add_Leaderboard as seconds times 1000.
-                request.AddField("app_duration", ((Int32)item.uTime).ToString());
+                request.AddField("app_duration", item.uTime.ToString());
                 request.AddField("passed", item.passed.ToString());
                 request.AddField("ninja", item.ninja.ToString());
                 request.AddField("star_count", item.numStars.ToString());

@@ -20,8 +20,8 @@ public class SetInputFieldTexture : UIBehaviour
         }
         if (inputField != null)
         {
-            var temp = inputField.transform.Find(inputField.transform.name + " Input Caret");
-            temp.GetComponent<CanvasRenderer>().SetMaterial(Graphic.defaultGraphicMaterial, Texture2D.whiteTexture);
+            var caret = inputField.transform.Find(inputField.transform.name + " Input Caret");
+            caret.GetComponent<CanvasRenderer>().SetMaterial(Graphic.defaultGraphicMaterial, Texture2D.whiteTexture);
         }
     }
 }

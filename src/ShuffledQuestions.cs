@@ -103,9 +103,9 @@ public class ShuffledQuestions  {
             return 0;
         }
         ShuffledRounds thisRound = topics[topicIndex];
-        ShuffledList thefuckingList = thisRound.roundLists[nRound];
-        thefuckingList.VerifyList();
-        return thefuckingList.GetQuestionIndex();
+        ShuffledList roundList = thisRound.roundLists[nRound];
+        roundList.VerifyList();
+        return roundList.GetQuestionIndex();
 
     }
     /// <summary>
@@ -125,9 +125,9 @@ public class ShuffledQuestions  {
             return;
         }
         ShuffledRounds thisRound = topics[topicIndex];
-        ShuffledList thefuckingList = thisRound.roundLists[nRound];
-        thefuckingList.VerifyList();
-        thefuckingList.SetQuestionIndex(index);
+        ShuffledList roundList = thisRound.roundLists[nRound];
+        roundList.VerifyList();
+        roundList.SetQuestionIndex(index);
 
     }
 
@@ -137,8 +137,8 @@ public class ShuffledQuestions  {
     public int NumberOfQuestions(int topicIndex, int nRound)
     {
         ShuffledRounds thisRound = topics[topicIndex];
-        ShuffledList thefuckingList = thisRound.roundLists[nRound];
-        return thefuckingList.list.Count;
+        ShuffledList roundList = thisRound.roundLists[nRound];
+        return roundList.list.Count;
     }
     public void IncrementCurrentQuestionIndex(int topicIndex, int nRound)
     {
@@ -153,8 +153,8 @@ public class ShuffledQuestions  {
             return;
         }
         ShuffledRounds thisRound = topics[topicIndex];
-        ShuffledList thefuckingList = thisRound.roundLists[nRound];
-        thefuckingList.IncrementQuestionIndex();
+        ShuffledList roundList = thisRound.roundLists[nRound];
+        roundList.IncrementQuestionIndex();
     }
     /// <summary>
     /// Required question groups are moved ahead of the others, and the required ones keep their
@@ -180,8 +180,8 @@ public class ShuffledQuestions  {
             ShuffledList thisShuffledList = thisShuffledRound.roundLists[nround];
             for (int count = 0; count < thisShuffledList.list.Count; count++)
             {
-                int listCount = thisShuffledList.list[count];
-                QuestionGroup thisQuestionGroup = thisRound.questionGroup[listCount];
+                int groupIndex = thisShuffledList.list[count];
+                QuestionGroup thisQuestionGroup = thisRound.questionGroup[groupIndex];
                 if (thisQuestionGroup.requiredQuestion)
                 {
                     continue;
@@ -196,8 +196,8 @@ public class ShuffledQuestions  {
             {
                 for (int count = movePosition; count < thisShuffledList.list.Count; count++)
                 {
-                    int listCount = thisShuffledList.list[count];
-                    QuestionGroup thisQuestionGroup = thisRound.questionGroup[listCount];
+                    int groupIndex = thisShuffledList.list[count];
+                    QuestionGroup thisQuestionGroup = thisRound.questionGroup[groupIndex];
                     if (thisQuestionGroup.requiredQuestion)
                     {
 

@@ -197,7 +197,7 @@ public class SignIn : MonoBehaviour
     
     private GameObject panelToReturnTo;
     
-    int closed = 0;
+    int closedFrames = 0;
     public bool PinFound { get; private set; } = false;
     private bool firstRun = true;
 
@@ -413,7 +413,7 @@ public class SignIn : MonoBehaviour
             userEnteredPin.text = GeneralData.UserEmailAddress.Substring(0, GeneralData.UserEmailAddress.IndexOf('@'));
         }
 
-        string alphanumeric = "0123456789";
+        string digits = "0123456789";
         // A name shorter than 8 gets "_" plus max(4, 8 - length) random digits. For example "bo"
         // becomes "bo_" followed by 6 digits, and "abcdef" gets 4 digits.
         if (userEnteredPin.text.Length < 8)
@@ -423,7 +423,7 @@ public class SignIn : MonoBehaviour
             userEnteredPin.text += "_";
             for (; amount > 0; amount--)
             {
-                char c = alphanumeric[UnityEngine.Random.Range(0, alphanumeric.Length)];
+                char c = digits[UnityEngine.Random.Range(0, digits.Length)];
                 userEnteredPin.text += c;
             }
         }
@@ -594,9 +594,9 @@ public class SignIn : MonoBehaviour
             !serverErrorScreen.gameObject.activeSelf &&
             !panelCountdownToStart.gameObject.activeSelf)
         {
-            closed++;
+            closedFrames++;
 
-            if (closed > 99)
+            if (closedFrames > 99)
             {
                 this.gameObject.SetActive(false);
             }
@@ -604,7 +604,7 @@ public class SignIn : MonoBehaviour
         }
         else
         {
-            closed = 0;
+            closedFrames = 0;
         }
     }
 }

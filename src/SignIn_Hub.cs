@@ -82,7 +82,7 @@ public class SignIn_Hub : MonoBehaviour {
             panelSignin.SetActive(true);
 		}
 		
-		if((bool)panelConnecting) {
+		if(panelConnecting) {
 			panelConnecting.Close (true);
 		}
 

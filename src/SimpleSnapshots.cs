@@ -35,11 +35,11 @@ public class SimpleSnapshots : MonoBehaviour
 						// null snapshot leaves that vertex at its previous position.
 						for (var j = 0; j < finger.Snapshots.Count; j++)
 						{
-							var lean = finger.Snapshots[j];
+							var snapshot = finger.Snapshots[j];
 							// Update this vertex
-							if (lean != null)
+							if (snapshot != null)
 							{
-								lineRenderer.SetPosition(j, lean.GetWorldPosition(1.0f));
+								lineRenderer.SetPosition(j, snapshot.GetWorldPosition(1.0f));
 							}
 						}
 					}

@@ -785,21 +785,21 @@ public class Survey : PlaceholderPanel
             // Depth counts levels along the first-child chain from the first dropdown, with one
             // send slot per level. With A→B→D it is 3, and Next waits until three visible
             // dropdowns are answered.
-            SurveyDropDown d1 = selectData.questions[0];
+            SurveyDropDown levelDropDown = selectData.questions[0];
             GeneralData.surveySendData.selector = new SurveySendData.Selectors(survey.select.selectName);
-            while(d1 != null)
+            while(levelDropDown != null)
             {
                 selectData.selectorDepth++;
                 // This question text is only a placeholder; SelectOnButtonNext overwrites it with
                 // the selector name once that level is answered.
                 GeneralData.surveySendData.selector.selectors.Add(new SurveySendData.Selector(selectData.questions[0].unanswered.text, string.Empty));
-                if(d1.child.Count > 0)
+                if(levelDropDown.child.Count > 0)
                 {
-                    d1 = d1.child[0];
+                    levelDropDown = levelDropDown.child[0];
                 }
                 else
                 {
-                    d1 = null;
+                    levelDropDown = null;
                 }
             }
         }
@@ -881,13 +881,13 @@ public class Survey : PlaceholderPanel
     {
         SelectOnChanged(dd, dd.dropdown.options[dd.dropdown.value]);
     }
-    public void SelectOnChanged(SurveyDropDown dd, TMP_Dropdown.OptionData dropdown)
+    public void SelectOnChanged(SurveyDropDown dd, TMP_Dropdown.OptionData option)
     {
         int i = selectData.questions.IndexOf(dd);
         // When reached from the listener, value already equals this index, so reassigning it
         // changes nothing there.
-        dd.dropdown.value = dd.dropdown.options.IndexOf(dropdown);
-        dd.dropdown.captionText.text = dropdown.text;
+        dd.dropdown.value = dd.dropdown.options.IndexOf(option);
+        dd.dropdown.captionText.text = option.text;
         selectData.questions[i].selection = dd.dropdown.options[dd.dropdown.value].text;
 
         // The whole subtree is hidden first, so a branch chosen earlier disappears when the parent

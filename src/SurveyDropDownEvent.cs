@@ -25,11 +25,11 @@ public class SurveyDropDownEvent : MonoBehaviour
             survey = GetComponentInParent<Survey>();
             // Matches the item's label text against the option texts; if none matches, nothing is
             // reported.
-            foreach(var x in surveyDropDown.dropdown.options)
+            foreach(var option in surveyDropDown.dropdown.options)
             {
-                if(x.text == gameObject.GetComponentInChildren<TextMeshProUGUI>().text)
+                if(option.text == gameObject.GetComponentInChildren<TextMeshProUGUI>().text)
                 {
-                    survey.SelectOnChanged(surveyDropDown, x);
+                    survey.SelectOnChanged(surveyDropDown, option);
                     return;
                 }
             }

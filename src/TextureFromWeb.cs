@@ -65,10 +65,10 @@ public class TextureFromWeb
                 // The texture and callback of this call travel with the request, so a later call
                 // does not take this download's place.
                 Texture2D texture = this.texture;
-                HTTPRequest ck = new HTTPRequest(new Uri(url), (request, response) => ImageDownloaded(request, response, texture, completed));
+                HTTPRequest imageRequest = new HTTPRequest(new Uri(url), (request, response) => ImageDownloaded(request, response, texture, completed));
                 // The cache path travels on the request so the callback knows where to write.
-                ck.Tag = path;
-                ck.Send();
+                imageRequest.Tag = path;
+                imageRequest.Send();
             }
         }
     }

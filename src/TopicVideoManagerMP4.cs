@@ -73,9 +73,9 @@ public class TopicVideoManagerMP4 : MonoBehaviour
                     return null;
                 }
                 char directory_sep = Path.DirectorySeparatorChar;
-                string fileName_low = Path.GetFileName(localMedia[0].video_download_HQ_url);
-                fileName_low = GeneralData.DemoVideoMnemonic + directory_sep + fileName_low;
-                return fileName_low;
+                string fileName = Path.GetFileName(localMedia[0].video_download_HQ_url);
+                fileName = GeneralData.DemoVideoMnemonic + directory_sep + fileName;
+                return fileName;
             }
             return null;
         }
@@ -91,9 +91,9 @@ public class TopicVideoManagerMP4 : MonoBehaviour
         public string GetDemoLocalPath(int index)
         {
             char directory_sep = Path.DirectorySeparatorChar;
-            string fileName_low = Path.GetFileName(localMedia[0].video_url);
-            fileName_low = GeneralData.DemoVideoMnemonic + directory_sep + fileName_low;
-            return fileName_low;
+            string fileName = Path.GetFileName(localMedia[0].video_url);
+            fileName = GeneralData.DemoVideoMnemonic + directory_sep + fileName;
+            return fileName;
         }
 
         public string LocalFullPath(int index)
@@ -110,9 +110,9 @@ public class TopicVideoManagerMP4 : MonoBehaviour
         public string GetDemoLocalFullPathSubtitles(int index)
         {
             char directory_sep = Path.DirectorySeparatorChar;
-            string fileName_low = Path.GetFileName(localFilenamesSubtitles[index]);
-            fileName_low = "" + Application.streamingAssetsPath + directory_sep + GeneralData.DemoVideoMnemonic + directory_sep + fileName_low;
-            return fileName_low;
+            string fileName = Path.GetFileName(localFilenamesSubtitles[index]);
+            fileName = "" + Application.streamingAssetsPath + directory_sep + GeneralData.DemoVideoMnemonic + directory_sep + fileName;
+            return fileName;
         }
 
         public static string GetFullPathFromFilename(string filename)

@@ -32,7 +32,7 @@ public class UpdateQuestions : PlaceholderPanel
     /// Count of splash images still loading; BrandingExit waits until this drops to zero before
     /// closing.
     /// </summary>
-    int brandImagesLoaded;
+    int brandImagesLoading;
 
     private GameDataJSON currentJSONdata;
 
@@ -317,7 +317,7 @@ public class UpdateQuestions : PlaceholderPanel
                             // Set before loading so a later call does not start a second load; one
                             // splash image is awaited.
                             brandingLoaded = true; 
-                            brandImagesLoaded =1;
+                            brandImagesLoading =1;
                             BrandingHandler.Instance.resellerLarge.LoadTexture(brandSplashLargeURL, BrandingSplashLoaded);
                             // StartCoroutine fails on an inactive object, so in that case the
                             // wait-and-close is skipped.
@@ -352,8 +352,8 @@ public class UpdateQuestions : PlaceholderPanel
                         if (data.quiz.branding.logo != null && data.quiz.branding.logo != string.Empty)
                         {
                             brandingLoaded = true;
-                            brandImagesLoaded = 1;
-                            BrandingHandler.Instance.customerSmall.LoadTexture(GameDataJSON_Data.data.quiz.branding.logo, (bOk, tex) => { GeneralData.Instance.header.BrandingLoaded(bOk, tex); --brandImagesLoaded; });
+                            brandImagesLoading = 1;
+                            BrandingHandler.Instance.customerSmall.LoadTexture(GameDataJSON_Data.data.quiz.branding.logo, (bOk, tex) => { GeneralData.Instance.header.BrandingLoaded(bOk, tex); --brandImagesLoading; });
                             if (this.gameObject.activeSelf)
                                 StartCoroutine(BrandingExit());
                                 
@@ -373,13 +373,13 @@ public class UpdateQuestions : PlaceholderPanel
             GeneralData.Instance.serverPanel.SetImage(texture, currentJSONdata);
         
         // Decremented even on failure so BrandingExit still closes the panel.
-        --brandImagesLoaded;
+        --brandImagesLoading;
     }
 
     IEnumerator BrandingExit()
     {
         // Polls every 0.1 s instead of every frame.
-        while (brandImagesLoaded > 0)
+        while (brandImagesLoading > 0)
             yield return new WaitForSeconds(0.1f);             
 
         ExitThisPanel();

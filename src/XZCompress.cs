@@ -12,12 +12,12 @@ public class XZCompress
 	/// Queues the archiver on the main thread and returns true at once. Callers poll isDone and
 	/// errorCode.
 	/// </summary>
-	public bool Compress_XZ(string s, string destination)
+	public bool Compress_XZ(string sourcePath, string destination)
 	{
 		string fileName = "";
 		string parameters = "";
 
-		string assetPath = Path.GetFullPath(s);
+		string assetPath = Path.GetFullPath(sourcePath);
 		// Reset here so a poll never sees the previous run's result.
 		isDone = false;
 		errorCode = 0;

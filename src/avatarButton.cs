@@ -15,8 +15,8 @@ public class avatarButton : MonoBehaviour
     {
         if ( avatarImage == null )
         {
-            var go = gameObject.GetComponent<Image>();
-            ChooseAvatar.ButtonPressed(go, go.name);
+            var image = gameObject.GetComponent<Image>();
+            ChooseAvatar.ButtonPressed(image, image.name);
         }
         else
         {

@@ -41,8 +41,7 @@ public class fpsUI : MonoBehaviour
             {
                 // display two fractional digits (f2 format)
                 float fps = accum / frames;
-                string format = System.String.Format("{0:F2} FPS", fps);
-                fpsCounterText.text = format;
+                fpsCounterText.text = System.String.Format("{0:F2} FPS", fps);
 
                 // Below 10 the text is red, from 10 up to 30 yellow, and 30 or more green.
                 if (fps < 10)

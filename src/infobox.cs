@@ -484,8 +484,7 @@ public class infobox : MonoBehaviour
         }
         else
         {
-            var obj = csvFile[row][entry];
-            return obj.ToString();
+            return csvFile[row][entry].ToString();
         }
         return "Error :(";
     }

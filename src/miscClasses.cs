@@ -201,10 +201,10 @@ public class translate : MonoBehaviour
             if (text.StartsWith("["))
             {
                 text = text.TrimEnd(']').TrimStart('[');
-                string textt = t.text;
+                string labelText = t.text;
               
-                TranslateTextEntry(ref textt, t.gameObject, t.name);
-                            t.text = textt;
+                TranslateTextEntry(ref labelText, t.gameObject, t.name);
+                            t.text = labelText;
 
             }
             else if (text.StartsWith("!["))
@@ -216,12 +216,12 @@ public class translate : MonoBehaviour
             }
             else if(text != string.Empty)
             {
-                string textt = t.text;
+                string labelText = t.text;
                 // Plain text is itself tried as a key, and it is replaced only when a translation
                 // exists.
-                if (TranslateTextEntry(ref textt, t.gameObject, t.name))
+                if (TranslateTextEntry(ref labelText, t.gameObject, t.name))
                 {
-                    t.text = textt;
+                    t.text = labelText;
                 }
             }
         }
@@ -238,9 +238,9 @@ public class translate : MonoBehaviour
                 text.Trim();
 
                 text = text.TrimEnd(']').TrimStart('[');
-                string textt = t.text;
-                TranslateTextEntry(ref textt, t.gameObject, t.name);
-                t.text = textt;
+                string labelText = t.text;
+                TranslateTextEntry(ref labelText, t.gameObject, t.name);
+                t.text = labelText;
             }
             else if (text.StartsWith("!["))
             {
@@ -249,10 +249,10 @@ public class translate : MonoBehaviour
             }
             else if (text != string.Empty)
             {
-                string textt = t.text;
-                if (TranslateTextEntry(ref textt, t.gameObject, t.name))
+                string labelText = t.text;
+                if (TranslateTextEntry(ref labelText, t.gameObject, t.name))
                 {
-                    t.text = textt;
+                    t.text = labelText;
                 }
             }
         }
@@ -349,16 +349,16 @@ public class translate : MonoBehaviour
     public void ChangeString(string lookupString, string replacement)
     {
         //look for strings to replace e.g. _hazard name etc
-        foreach (var go in untranslated)
-            if (go.text == lookupString)
+        foreach (var label in untranslated)
+            if (label.text == lookupString)
             {
-                go.text = replacement;
+                label.text = replacement;
             }
 
-        foreach (var go in untranslated2)
-            if (go.text == lookupString)
+        foreach (var label in untranslated2)
+            if (label.text == lookupString)
             {
-                go.text = replacement;
+                label.text = replacement;
             }
     }
 
